@@ -1,0 +1,6 @@
+using strange.extensions.signal.impl;
+
+namespace TabTale.Zenmenia
+{
+	public class TermsOfUseSignal : Signal {}
+}
