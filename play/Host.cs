@@ -1,0 +1,147 @@
+using System;
+using System.Linq;
+using strange.extensions.context.impl;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace Play
+{
+    /// <summary>
+    /// The host's part: what Unity's player does for the game. It starts the first scene, runs
+    /// frames on the engine stand-in's clock, and delivers the taps and drags that it is told to
+    /// the objects of those names.
+    /// </summary>
+    public static class Host
+    {
+        /// <summary>A fresh start of the player: everything goes, the first scene is loaded, and
+        /// the game runs for a second.</summary>
+        public static void Start()
+        {
+            Engine.Reset();
+            Scenes.Register();
+            Engine.LoadScene(Scenes.First);
+            Engine.Run(1f);
+        }
+
+        /// <summary>Runs the game for the given seconds of its clock.</summary>
+        public static void Wait(float seconds) { Engine.Run(seconds); }
+
+        /// <summary>Opens a scene as the host would.</summary>
+        public static void Open(string scene)
+        {
+            Engine.LoadScene(scene);
+            Engine.Run(1f);
+        }
+
+        /// <summary>What the running context has bound for the type.</summary>
+        public static T Get<T>() { return Context.firstContext.injectionBinder.GetInstance<T>(); }
+
+        /// <summary>The active object of that name (or path end, "Parent/Child"); the latest made
+        /// when there are several, as the newest is on top.</summary>
+        public static GameObject Find(string name)
+        {
+            return UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
+                .LastOrDefault(g => Path(g).EndsWith("/" + name));
+        }
+
+        static string Path(GameObject go)
+        {
+            return (go.transform.parent == null ? string.Empty : Path(go.transform.parent.gameObject)) + "/" + go.name;
+        }
+
+        /// <summary>Pointer down, up and click on the object, a frame apart.</summary>
+        public static bool Tap(string name)
+        {
+            GameObject go = Target(name);
+            if (go == null) return false;
+            var data = new PointerEventData { position = ScreenPoint(go) };
+            Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
+            Engine.Step();
+            Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
+            Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
+            Engine.Step();
+            return true;
+        }
+
+        /// <summary>Pointer down, a drag by (dx, dy) screen pixels over ten frames, pointer up.</summary>
+        public static bool Drag(string name, float dx, float dy)
+        {
+            GameObject go = Target(name);
+            if (go == null) return false;
+            const int steps = 10;
+            var data = new PointerEventData { position = ScreenPoint(go) };
+            Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
+            Send<IBeginDragHandler>(go, h => h.OnBeginDrag(data));
+            for (int i = 0; i < steps; i++)
+            {
+                Engine.Step();
+                data.delta = new Vector2(dx / steps, dy / steps);
+                data.position = data.position + data.delta;
+                Send<IDragHandler>(go, h => h.OnDrag(data));
+            }
+            data.delta = Vector2.zero;
+            Send<IEndDragHandler>(go, h => h.OnEndDrag(data));
+            Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
+            Engine.Step();
+            return true;
+        }
+
+        static GameObject Target(string name)
+        {
+            GameObject go = Find(name);
+            if (go == null)
+            {
+                Debug.Log("Host: no active object named " + name);
+                return null;
+            }
+            if (EventSystem.current == null || !EventSystem.current.enabled)
+            {
+                Debug.Log("Host: input is off, " + name + " is not reached");
+                return null;
+            }
+            return go;
+        }
+
+        static Vector2 ScreenPoint(GameObject go) { return go.transform.position; }
+
+        // As Unity's event system does: the event goes to the nearest object, from the target up
+        // through its parents, that has an enabled handler for it.
+        static void Send<T>(GameObject go, Action<T> call) where T : IEventSystemHandler
+        {
+            for (Transform t = go.transform; t != null; t = t.parent)
+            {
+                T[] handlers = t.GetComponents<T>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToArray();
+                if (handlers.Length == 0) continue;
+                foreach (T h in handlers)
+                {
+                    try { call(h); }
+                    catch (Exception e) { Debug.LogException(e); }
+                }
+                return;
+            }
+        }
+
+        /// <summary>Runs the commands of a command line: tap NAME, drag NAME DX DY, wait SECONDS,
+        /// open SCENE, focus on|off, quit.</summary>
+        public static void Run(string[] args)
+        {
+            Start();
+            for (int i = 0; i < args.Length; i++)
+            {
+                switch (args[i])
+                {
+                    case "tap": Tap(args[++i]); break;
+                    case "drag": Drag(args[++i], Number(args[++i]), Number(args[++i])); break;
+                    case "wait": Wait(Number(args[++i])); break;
+                    case "open": Open(args[++i]); break;
+                    case "focus": Engine.Focus(args[++i] == "on"); break;
+                    case "quit": Engine.Quit(); break;
+                    default: throw new ArgumentException("Unknown command: " + args[i]);
+                }
+            }
+            Engine.Run(1f);
+        }
+
+        static float Number(string s) { return float.Parse(s, System.Globalization.CultureInfo.InvariantCulture); }
+    }
+}

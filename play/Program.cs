@@ -1,0 +1,7 @@
+namespace Play
+{
+    public static class Program
+    {
+        public static void Main(string[] args) { Host.Run(args); }
+    }
+}

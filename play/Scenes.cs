@@ -1,0 +1,38 @@
+using TabTale.Zenmenia;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace Play
+{
+    /// <summary>
+    /// What each scene contains (there are no scene files): its manager and the views and objects
+    /// that its jobs need. The engine builds a scene when it is loaded.
+    /// </summary>
+    public static partial class Scenes
+    {
+        public const string First = "Root";
+
+        public static void Register()
+        {
+            Engine.Scenes[First] = Root;
+            Engine.Scenes["Empty"] = () => { };
+            Engine.Scenes["CoverPage"] = () => { };
+        }
+
+        /// <summary>The first scene: the game's root (which makes the context and stays) and the
+        /// event system.</summary>
+        static void Root()
+        {
+            GameObject root = Make("GameRoot", null);
+            root.AddComponent<GameRoot>();
+            Make("EventSystem", root.transform).AddComponent<EventSystem>();
+        }
+
+        static GameObject Make(string name, Transform parent)
+        {
+            var go = new GameObject(name);
+            if (parent != null) go.transform.SetParent(parent, false);
+            return go;
+        }
+    }
+}

@@ -1,0 +1,124 @@
+// Stand-in for the publisher's SDK ads: rewarded ads have none ready and report not watched (only a
+// test's own call may have one watched); an ad location that is shown closes at once.
+using System;
+using System.Collections.Generic;
+using strange.extensions.signal.impl;
+using UnityEngine;
+
+namespace TabTale
+{
+    public enum ApplicationLocation { SceneTransitions, Interstitial, MoreApps }
+}
+
+namespace TabTale.Publishing
+{
+    public class LocationResult
+    {
+        internal LocationResult(ApplicationLocation location) { this.location = location; }
+
+        public ApplicationLocation location { get; private set; }
+    }
+
+    public class LocationClosedSignal : Signal<LocationResult> { }
+
+    public class RequestAppShelfSignal : Signal { }
+
+    public class RequestInterstitialSignal : Signal { }
+
+    /// <summary>Dispatched when rewarded-ad readiness changes (it never does here).</summary>
+    public class RewardedAdReadySignal : Signal<bool> { }
+
+    public interface ILocationManager
+    {
+        bool IsReady(ApplicationLocation location);
+
+        void Show(ApplicationLocation location);
+    }
+
+    /// <summary>Interstitial and scene-transition locations count as loaded, the app shelf
+    /// (MoreApps) does not; SetReady changes that. Show (also asked through RequestAppShelfSignal
+    /// and RequestInterstitialSignal) closes the location at once with LocationClosedSignal.</summary>
+    public class LocationManager : ILocationManager
+    {
+        readonly Dictionary<ApplicationLocation, bool> m_Ready = new Dictionary<ApplicationLocation, bool>
+        {
+            { ApplicationLocation.SceneTransitions, true },
+            { ApplicationLocation.Interstitial, true },
+            { ApplicationLocation.MoreApps, false },
+        };
+        RequestAppShelfSignal m_AppShelfSignal;
+        RequestInterstitialSignal m_InterstitialSignal;
+
+        [Inject]
+        internal LocationClosedSignal locationClosedSignal { get; set; }
+
+        [Inject]
+        internal RequestAppShelfSignal requestAppShelfSignal
+        {
+            get { return m_AppShelfSignal; }
+            set
+            {
+                m_AppShelfSignal?.RemoveListener(ShowAppShelf);
+                m_AppShelfSignal = value;
+                m_AppShelfSignal?.AddListener(ShowAppShelf);
+            }
+        }
+
+        [Inject]
+        internal RequestInterstitialSignal requestInterstitialSignal
+        {
+            get { return m_InterstitialSignal; }
+            set
+            {
+                m_InterstitialSignal?.RemoveListener(ShowInterstitial);
+                m_InterstitialSignal = value;
+                m_InterstitialSignal?.AddListener(ShowInterstitial);
+            }
+        }
+
+        public bool IsReady(ApplicationLocation location)
+        {
+            bool ready;
+            return m_Ready.TryGetValue(location, out ready) && ready;
+        }
+
+        /// <summary>Sets whether the location counts as loaded.</summary>
+        public void SetReady(ApplicationLocation location, bool ready) { m_Ready[location] = ready; }
+
+        public void Show(ApplicationLocation location)
+        {
+            Debug.Log("Location " + location + ": shown and closed");
+            locationClosedSignal?.Dispatch(new LocationResult(location));
+        }
+
+        void ShowAppShelf() { Show(ApplicationLocation.MoreApps); }
+
+        void ShowInterstitial() { Show(ApplicationLocation.Interstitial); }
+    }
+
+    public interface IRewardedAds
+    {
+        bool IsAdReady();
+
+        /// <summary>Asks for an ad; onClosed gets whether it was watched to the end.</summary>
+        void ShowAd(Action<bool> onClosed);
+    }
+
+    public class RewardedAds : IRewardedAds
+    {
+        int m_TestAdsWatched;
+
+        public bool IsAdReady() { return false; }
+
+        public void ShowAd(Action<bool> onClosed)
+        {
+            bool watched = m_TestAdsWatched > 0;
+            if (watched) m_TestAdsWatched--;
+            Debug.Log(watched ? "Rewarded ad: test ad watched" : "Rewarded ad: none ready, not watched");
+            onClosed?.Invoke(watched);
+        }
+
+        /// <summary>For tests only: the next show request reports its ad watched.</summary>
+        public void CompleteNextTestAd() { m_TestAdsWatched++; }
+    }
+}

@@ -1,0 +1,239 @@
+// Stand-in for the Unity engine: the device and its services as a plain Android device answers
+// them (screen, input, system info, cache, file loading with WWW, the Java bridge, immediate-mode
+// GUI, physics queries). No keys or mouse from the host, no network, no physics world.
+using System;
+using System.IO;
+using System.Text;
+
+namespace UnityEngine
+{
+    public static class Screen
+    {
+        public static int width { get { return 1024; } }
+
+        public static int height { get { return 768; } }
+
+        /// <summary>0: the device does not report its density.</summary>
+        public static float dpi { get { return 0f; } }
+    }
+
+    public enum KeyCode { A, E, H, L, R, S, T, U, W, Y }
+
+    /// <summary>The host sends taps and drags through the event system, never keys or mouse buttons.</summary>
+    public static class Input
+    {
+        public static bool multiTouchEnabled { get; set; } = true;
+
+        public static bool GetKey(KeyCode key) { return false; }
+
+        public static bool GetKeyDown(KeyCode key) { return false; }
+
+        public static bool GetMouseButtonDown(int button) { return false; }
+    }
+
+    public static class SystemInfo
+    {
+        public static string deviceModel { get { return "Google Pixel 4a"; } }
+    }
+
+    public static class Caching
+    {
+        /// <summary>Nothing is downloaded, so the cache is always empty and cleaning succeeds.</summary>
+        public static bool CleanCache() { return true; }
+    }
+
+    public static class GUI
+    {
+        /// <summary>Draws nothing and is never clicked.</summary>
+        public static bool Button(Rect position, string text) { return false; }
+    }
+
+    /// <summary>Loads a file (a file:// URL or a plain path) from disk at once, so it is done by the
+    /// time a coroutine yields it. There is no network: an http(s) URL answers the error "no network".</summary>
+    public class WWW : IDisposable
+    {
+        readonly byte[] m_Bytes;
+        readonly string m_Error;
+
+        public WWW(string url)
+        {
+            string u = url ?? string.Empty;
+            if (u.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || u.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
+            {
+                m_Error = "no network";
+                return;
+            }
+            string path = u;
+            if (u.StartsWith("file://", StringComparison.OrdinalIgnoreCase)) path = Uri.UnescapeDataString(u.Substring("file://".Length));
+            else if (u.Contains("://"))
+            {
+                m_Error = "unsupported URL: " + u;
+                return;
+            }
+            try { m_Bytes = File.ReadAllBytes(path); }
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is ArgumentException || e is NotSupportedException)
+            {
+                m_Error = "Couldn't open file " + path;
+            }
+        }
+
+        /// <summary>Null when the file was read.</summary>
+        public string error { get { return m_Error; } }
+
+        /// <summary>The file as UTF-8 text (a byte order mark is dropped); empty after an error.</summary>
+        public string text
+        {
+            get
+            {
+                if (m_Bytes == null) return string.Empty;
+                int skip = m_Bytes.Length >= 3 && m_Bytes[0] == 0xEF && m_Bytes[1] == 0xBB && m_Bytes[2] == 0xBF ? 3 : 0;
+                return Encoding.UTF8.GetString(m_Bytes, skip, m_Bytes.Length - skip);
+            }
+        }
+
+        /// <summary>A new texture from the file (a PNG); anything else gives an 8x8 blank texture.</summary>
+        public Texture2D texture { get { return Texture2D.FromImage(m_Bytes); } }
+
+        public void Dispose() { }
+    }
+
+    /// <summary>The Java side of a plain Android device, for the calls the game makes: the Unity
+    /// player's current activity (package com.zenmenia.solnotra), Settings' action names,
+    /// Uri.parse, Intents, and startActivity, which is written to the log. Anything else is
+    /// logged and answers nothing.</summary>
+    public class AndroidJavaObject : IDisposable
+    {
+        const string PackageName = "com.zenmenia.solnotra";
+
+        readonly string m_ClassName;
+        readonly string m_Text;    // what the object's toString() gives
+
+        public AndroidJavaObject(string className, params object[] args)
+        {
+            m_ClassName = className;
+            m_Text = Describe(className, args ?? new object[0]);
+        }
+
+        public T Call<T>(string methodName, params object[] args)
+        {
+            object result = null;
+            if (methodName == "toString") result = m_Text;
+            else if (methodName == "getPackageName" && m_ClassName == Activity) result = PackageName;
+            return Answer<T>(result, "Call", methodName);
+        }
+
+        public void Call(string methodName, params object[] args)
+        {
+            if (methodName == "startActivity" && m_ClassName == Activity)
+            {
+                Debug.Log("AndroidJavaObject: startActivity " + (args != null && args.Length > 0 ? args[0] : null));
+                return;
+            }
+            Debug.Log("AndroidJavaObject: " + m_ClassName + "." + methodName + " is not answered on this device");
+        }
+
+        public T CallStatic<T>(string methodName, params object[] args)
+        {
+            object result = null;
+            if (m_ClassName == "android.net.Uri" && methodName == "parse" && args != null && args.Length == 1)
+                result = new AndroidJavaObject("android.net.Uri", args[0]);
+            return Answer<T>(result, "CallStatic", methodName);
+        }
+
+        public T GetStatic<T>(string fieldName)
+        {
+            object result = null;
+            if (m_ClassName == "com.unity3d.player.UnityPlayer" && fieldName == "currentActivity")
+                result = new AndroidJavaObject(Activity);
+            else if (m_ClassName == "android.provider.Settings" && fieldName == "ACTION_APPLICATION_DETAILS_SETTINGS")
+                result = "android.settings.APPLICATION_DETAILS_SETTINGS";
+            return Answer<T>(result, "GetStatic", fieldName);
+        }
+
+        public void Dispose() { }
+
+        public override string ToString() { return m_Text; }
+
+        const string Activity = "com.unity3d.player.UnityPlayerActivity";
+
+        T Answer<T>(object result, string how, string member)
+        {
+            if (result is T typed) return typed;
+            Debug.Log("AndroidJavaObject: " + how + " " + m_ClassName + "." + member + " is not answered on this device");
+            return default(T);
+        }
+
+        static string Describe(string className, object[] args)
+        {
+            switch (className)
+            {
+                case "android.net.Uri":
+                    return args.Length > 0 ? Convert.ToString(args[0]) : string.Empty;
+                case "android.content.Intent":
+                    return "Intent { act=" + (args.Length > 0 ? args[0] : null) + (args.Length > 1 ? " dat=" + args[1] : string.Empty) + " }";
+                case Activity:
+                    return Activity + "@" + PackageName;
+                default:
+                    return className;
+            }
+        }
+    }
+
+    public class AndroidJavaClass : AndroidJavaObject
+    {
+        public AndroidJavaClass(string className) : base(className) { }
+    }
+
+    public struct Ray
+    {
+        readonly Vector3 m_Origin;
+        readonly Vector3 m_Direction;
+
+        internal Ray(Vector3 origin, Vector3 direction)
+        {
+            m_Origin = origin;
+            m_Direction = direction.normalized;
+        }
+
+        public Vector3 origin { get { return m_Origin; } }
+
+        public Vector3 direction { get { return m_Direction; } }
+
+        public Vector3 GetPoint(float distance) { return m_Origin + m_Direction * distance; }
+    }
+
+    /// <summary>Never filled: there is no physics world to hit.</summary>
+    public struct RaycastHit
+    {
+        Collider m_Collider;
+        Vector2 m_TextureCoord;
+
+        public Collider collider { get { return m_Collider; } }
+
+        public Transform transform { get { return m_Collider == null ? null : m_Collider.transform; } }
+
+        public Vector2 textureCoord { get { return m_TextureCoord; } }
+    }
+
+    /// <summary>There is no physics world (colliders have no shapes), so every query hits nothing.</summary>
+    public static class Physics
+    {
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo)
+        {
+            hitInfo = default(RaycastHit);
+            return false;
+        }
+
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        {
+            hitInfo = default(RaycastHit);
+            return false;
+        }
+
+        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo)
+        {
+            hitInfo = default(RaycastHit);
+            return false;
+        }
+    }
+}

@@ -1,0 +1,39 @@
+// Stand-in for the Unity engine's event system: the pointer and drag handler interfaces that the
+// host's taps and drags are delivered through, and the scene's EventSystem (input on or off).
+namespace UnityEngine.EventSystems
+{
+    public interface IEventSystemHandler { }
+    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
+    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
+    public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
+    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
+    public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+
+    public class BaseEventData { }
+
+    public class PointerEventData : BaseEventData
+    {
+        public Vector2 position { get; set; }
+        public Vector2 delta { get; set; }
+    }
+
+    public class UIBehaviour : MonoBehaviour { }
+
+    /// <summary>The scene's event system; while it is disabled the host's taps reach nothing.</summary>
+    public class EventSystem : UIBehaviour
+    {
+        public static EventSystem current { get; private set; }
+
+        public int pixelDragThreshold { get; set; } = 10;
+
+        void OnEnable() { current = this; }
+
+        void OnDestroy()
+        {
+            if (current == this) current = null;
+        }
+    }
+}

@@ -1,0 +1,114 @@
+// Stand-in for the Unity engine's UI: graphics keep their colour, sprite, text and fill; a Button
+// invokes onClick when clicked; layout and scroll components keep their settings.
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class Graphic : UIBehaviour
+    {
+        public Color color { get; set; } = Color.white;
+
+        public Material material { get; set; }
+
+        public bool raycastTarget { get; set; } = true;
+
+        public RectTransform rectTransform { get { return (RectTransform)transform; } }
+
+        public virtual Texture mainTexture { get { return null; } }
+
+        public void SetNativeSize() { }
+    }
+
+    public class MaskableGraphic : Graphic { }
+
+    public class Image : MaskableGraphic
+    {
+        public Sprite sprite { get; set; }
+
+        public Sprite overrideSprite { get { return sprite; } set { sprite = value; } }
+
+        public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
+
+        float m_FillAmount = 1f;
+
+        public override Texture mainTexture { get { return sprite == null ? null : sprite.texture; } }
+    }
+
+    public class RawImage : MaskableGraphic
+    {
+        public Texture texture { get; set; }
+
+        public Rect uvRect { get; set; } = new Rect(0f, 0f, 1f, 1f);
+
+        public override Texture mainTexture { get { return texture; } }
+    }
+
+    public class Text : MaskableGraphic
+    {
+        public string text { get; set; } = string.Empty;
+    }
+
+    public class Mask : UIBehaviour { }
+
+    public class CanvasScaler : UIBehaviour { }
+
+    public class LayoutGroup : UIBehaviour { }
+
+    public class GridLayoutGroup : LayoutGroup
+    {
+        public Vector2 cellSize { get; set; } = new Vector2(100f, 100f);
+
+        public Vector2 spacing { get; set; }
+
+        public int constraintCount { get; set; } = 2;
+    }
+
+    public class Selectable : UIBehaviour
+    {
+        public enum Transition { None, ColorTint, SpriteSwap, Animation }
+
+        public Transition transition { get; set; } = Transition.ColorTint;
+    }
+
+    public class Button : Selectable, IPointerClickHandler
+    {
+        public class ButtonClickedEvent : UnityEvent { }
+
+        public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
+
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            if (isActiveAndEnabled) onClick.Invoke();
+        }
+    }
+
+    public class ScrollRect : UIBehaviour
+    {
+        public enum MovementType { Unrestricted, Elastic, Clamped }
+
+        public class ScrollRectEvent : UnityEvent<Vector2> { }
+
+        public RectTransform content { get; set; }
+
+        public MovementType movementType { get; set; } = MovementType.Elastic;
+
+        public Vector2 velocity { get; set; }
+
+        public ScrollRectEvent onValueChanged { get; } = new ScrollRectEvent();
+
+        public float horizontalNormalizedPosition
+        {
+            get { return m_Position.x; }
+            set { m_Position.x = value; onValueChanged.Invoke(m_Position); }
+        }
+
+        public float verticalNormalizedPosition
+        {
+            get { return m_Position.y; }
+            set { m_Position.y = value; onValueChanged.Invoke(m_Position); }
+        }
+
+        Vector2 m_Position;
+    }
+}
