@@ -16,15 +16,20 @@ namespace Play
         {
             Engine.Scenes[First] = Root;
             Engine.Scenes["Empty"] = () => { };
-            Engine.Scenes["CoverPage"] = () => { };
+            foreach (string scene in new[] { "CoverPage", "Map", "MainScene", "Home", "SelectCrew", "Dress", "MakeUp",
+                "HairSalon", "Spa", "Clinic", "PhotoStudio", "TrainingRoom", "Dance", "Show" })
+                Engine.Scenes[scene] = () => { };
         }
 
-        /// <summary>The first scene: the game's root (which makes the context and stays) and the
-        /// event system.</summary>
+        /// <summary>The first scene: the game's root, which makes the context and stays, with the
+        /// controllers that outlive the scenes, and the event system.</summary>
         static void Root()
         {
             GameObject root = Make("GameRoot", null);
             root.AddComponent<GameRoot>();
+            root.AddComponent<GameMainController>();
+            root.AddComponent<GamePluginManager>();
+            root.AddComponent<StoreData>();
             Make("EventSystem", root.transform).AddComponent<EventSystem>();
         }
 

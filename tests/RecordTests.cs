@@ -27,7 +27,7 @@ namespace Tests
                 var again = Host.Get<GameRecordStateModel>();
                 Assert.NotSame(record, again);
                 Assert.False(again.AppIsNewInstalled);
-                Assert.Equal(3, again.totalSessionNum);
+                Assert.Equal(4, again.totalSessionNum); // the second start counted its session
                 Assert.Equal(1, again.GetInt("intronStepKey"));
                 Assert.True(again.GetBool("HomeEditNameTip"));
                 Assert.Equal("Zoe", again.GetString("name"));

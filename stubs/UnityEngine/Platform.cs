@@ -98,7 +98,8 @@ namespace UnityEngine
     }
 
     /// <summary>The Java side of a plain Android device, for the calls the game makes: the Unity
-    /// player's current activity (package com.zenmenia.solnotra), Settings' action names,
+    /// player's current activity (package com.zenmenia.solnotra), the default locale (en_US),
+    /// Settings' action names,
     /// Uri.parse, Intents, and startActivity, which is written to the log. Anything else is
     /// logged and answers nothing.</summary>
     public class AndroidJavaObject : IDisposable
@@ -137,6 +138,8 @@ namespace UnityEngine
             object result = null;
             if (m_ClassName == "android.net.Uri" && methodName == "parse" && args != null && args.Length == 1)
                 result = new AndroidJavaObject("android.net.Uri", args[0]);
+            else if (m_ClassName == "java.util.Locale" && methodName == "getDefault")
+                result = new AndroidJavaObject("java.util.Locale", "en_US");
             return Answer<T>(result, "CallStatic", methodName);
         }
 
@@ -168,6 +171,7 @@ namespace UnityEngine
             switch (className)
             {
                 case "android.net.Uri":
+                case "java.util.Locale":
                     return args.Length > 0 ? Convert.ToString(args[0]) : string.Empty;
                 case "android.content.Intent":
                     return "Intent { act=" + (args.Length > 0 ? args[0] : null) + (args.Length > 1 ? " dat=" + args[1] : string.Empty) + " }";

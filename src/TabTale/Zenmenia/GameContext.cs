@@ -1,19 +1,71 @@
 using strange.extensions.context.impl;
 using TabTale;
+using TabTale.Analytics;
+using TabTale.Publishing;
 using UnityEngine;
 
 namespace TabTale.Zenmenia
 {
     /// <summary>
     /// The game's context: the models, services and signals that views and commands inject, and
-    /// the command that each signal runs.
+    /// the command that each signal runs. The controllers that outlive the scenes sit on the
+    /// root object beside the context view and are bound as they are.
     /// </summary>
     public class GameContext : Context
     {
         public GameContext(MonoBehaviour view) : base(view)
         {
+            // models and the game's controllers
             injectionBinder.Bind<GameRecordStateModel>().ToSingleton();
+            injectionBinder.Bind<GameData>().ToValue(new GameData());
+            injectionBinder.Bind<GameMainController>().ToValue(view.GetComponent<GameMainController>());
+            injectionBinder.Bind<GamePluginManager>().ToValue(view.GetComponent<GamePluginManager>());
+            injectionBinder.Bind<StoreData>().ToValue(view.GetComponent<StoreData>());
+
+            // the publisher's services
             injectionBinder.Bind<SoundManager>().ToSingleton();
+            injectionBinder.Bind<MusicManager>().ToSingleton();
+            injectionBinder.Bind<IModalityManager>().To<ModalityManager>().ToSingleton();
+            injectionBinder.Bind<IAnalyticsService>().To<AnalyticsService>().ToSingleton();
+            injectionBinder.Bind<IRewardedAds>().To<RewardedAds>().ToSingleton();
+            injectionBinder.Bind<ILocationManager>().To<LocationManager>().ToSingleton();
+            injectionBinder.Bind<IBillingService>().To<BillingService>().ToSingleton();
+            injectionBinder.Bind<InventoryStateModel>().ToSingleton();
+            injectionBinder.Bind<ItemConfigModel>().ToSingleton();
+            injectionBinder.Bind<IAPConfigModel>().ToSingleton();
+            injectionBinder.Bind<BackButtonService>().ToSingleton();
+
+            // the publisher's signals
+            injectionBinder.Bind<IAPPurchaseDoneSignal>().ToSingleton();
+            injectionBinder.Bind<PurchasesRestoredSignal>().ToSingleton();
+            injectionBinder.Bind<RewardedAdReadySignal>().ToSingleton();
+            injectionBinder.Bind<LocationClosedSignal>().ToSingleton();
+            injectionBinder.Bind<RequestInterstitialSignal>().ToSingleton();
+            injectionBinder.Bind<RequestAppShelfSignal>().ToSingleton();
+
+            // the game's signals
+            injectionBinder.Bind<GameLoadLevelSignal>().ToSingleton();
+            injectionBinder.Bind<GameLoadLevelFinishedSignal>().ToSingleton();
+            injectionBinder.Bind<GameDelayLoadLevelSignal>().ToSingleton();
+            injectionBinder.Bind<GameSceneLockMaskSignal>().ToSingleton();
+            injectionBinder.Bind<GameSceneLockAutoToMiniStore>().ToSingleton();
+            injectionBinder.Bind<RequestDressCodesSignal>().ToSingleton();
+            injectionBinder.Bind<DressCodesChangeSignal>().ToSingleton();
+            injectionBinder.Bind<RequestGeneralLocalNotificationSignal>().ToSingleton();
+            injectionBinder.Bind<RankAttenuationSignal>().ToSingleton();
+            injectionBinder.Bind<RequestRefreshButtonRvSignal>().ToSingleton();
+            injectionBinder.Bind<StoreUpdatePriceSignal>().ToSingleton();
+            injectionBinder.Bind<GameCommonNameButtonSignal>().ToSingleton();
+            injectionBinder.Bind<ForbidButtonUITouchSignal>().ToSingleton();
+            injectionBinder.Bind<SendGameSceneIdSignal>().ToSingleton();
+            injectionBinder.Bind<GameUITouchDownAnimationSignal>().ToSingleton();
+            injectionBinder.Bind<GameUITouchUpAnimationSignal>().ToSingleton();
+
+            // the command that each signal runs
+            commandBinder.Bind<GameLoadLevelSignal, GameLoadLevelButtonCommand>();
+            commandBinder.Bind<GameSceneLockMaskSignal, GameSceneLockMaskCommand>();
+            commandBinder.Bind<RequestDressCodesSignal, RequestDressCodesCommand>();
+            commandBinder.Bind<RequestGeneralLocalNotificationSignal, RequestGeneralLocalNotificationCommand>();
         }
     }
 }
