@@ -16,7 +16,8 @@ namespace Play
         {
             Engine.Scenes[First] = Root;
             Engine.Scenes["Empty"] = () => { };
-            foreach (string scene in new[] { "CoverPage", "Map", "MainScene", "Home", "SelectCrew", "Dress", "MakeUp",
+            Engine.Scenes["CoverPage"] = CoverPage;
+            foreach (string scene in new[] { "Map", "MainScene", "Home", "SelectCrew", "Dress", "MakeUp",
                 "HairSalon", "Spa", "Clinic", "PhotoStudio", "TrainingRoom", "Dance", "Show" })
                 Engine.Scenes[scene] = () => { };
         }

@@ -51,6 +51,7 @@ namespace Tests
             {
                 int requests = 0;
                 Host.Get<RequestGeneralLocalNotificationSignal>().AddListener(() => requests++);
+                Host.Tap("AgeGateOK"); // the request waits while a popup (the first start's age gate) is open
                 Engine.Focus(false);
                 Engine.Focus(true);
                 Host.Wait(1f);

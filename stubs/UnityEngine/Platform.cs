@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: the device and its services as a plain Android device answers
 // them (screen, input, system info, cache, file loading with WWW, the Java bridge, immediate-mode
-// GUI, physics queries). No keys or mouse from the host, no network, no physics world.
+// GUI, physics queries, the game service's local user). No keys or mouse from the host, no
+// network, no physics world.
 using System;
 using System.IO;
 using System.Text;
@@ -238,6 +239,43 @@ namespace UnityEngine
         {
             hitInfo = default(RaycastHit);
             return false;
+        }
+    }
+}
+
+namespace UnityEngine.SocialPlatforms
+{
+    public interface ILocalUser
+    {
+        bool authenticated { get; }
+
+        void Authenticate(Action<bool> callback);
+    }
+}
+
+namespace UnityEngine
+{
+    /// <summary>The game service (Game Center, Play Games) as Unity's own local platform answers
+    /// it: the device's player signs in at once, with no network; the leaderboard screen is
+    /// only logged.</summary>
+    public static class Social
+    {
+        static readonly LocalUser s_LocalUser = new LocalUser();
+
+        public static SocialPlatforms.ILocalUser localUser { get { return s_LocalUser; } }
+
+        public static void ShowLeaderboardUI() { Debug.Log("Social: leaderboard UI"); }
+
+        sealed class LocalUser : SocialPlatforms.ILocalUser
+        {
+            public bool authenticated { get; private set; }
+
+            public void Authenticate(Action<bool> callback)
+            {
+                authenticated = true;
+                Debug.Log("Social: the local user signs in");
+                if (callback != null) callback(true);
+            }
         }
     }
 }

@@ -66,6 +66,21 @@ namespace TabTale.Zenmenia
             commandBinder.Bind<GameSceneLockMaskSignal, GameSceneLockMaskCommand>();
             commandBinder.Bind<RequestDressCodesSignal, RequestDressCodesCommand>();
             commandBinder.Bind<RequestGeneralLocalNotificationSignal, RequestGeneralLocalNotificationCommand>();
+
+            // Cover page
+            injectionBinder.Bind<GamePlayerDressController>().ToSingleton();
+            injectionBinder.Bind<IRateUsService>().To<RateUsService>().ToSingleton();
+            injectionBinder.Bind<NetworkCheck>().ToSingleton();
+            injectionBinder.Bind<PsdkSessionStartSignal>().ToSingleton();
+            injectionBinder.Bind<ShowOrHideMoreAppsSignal>().ToSingleton();
+            injectionBinder.Bind<DownEventSignal>().ToSingleton();
+            injectionBinder.Bind<TermsOfUseSignal>().ToSingleton();
+            injectionBinder.Bind<GameForParentSignal>().ToSingleton();
+            injectionBinder.Bind<GameShowRateUsSignal>().ToSingleton();
+            injectionBinder.Bind<RateUsCloseSignal>().ToSingleton();
+            injectionBinder.Bind<SetButtonStateSignal>().ToSingleton();
+            commandBinder.Bind<TermsOfUseSignal, GameTermsOfUseButtonCommand>();
+            commandBinder.Bind<GameShowRateUsSignal, GameShowRateUsCommand>();
         }
     }
 }

@@ -79,5 +79,50 @@ namespace TabTale.Zenmenia
         }
 
         #endregion
+
+        #region Cover page
+
+        /// <summary>Set once the player pressed Start on the cover page.</summary>
+        public bool GamePlayStarted;
+
+        /// <summary>Whether rate-us may still be asked this session; its popup clears it.</summary>
+        public bool isCanShowRateUs = true;
+
+        List<List<CrewRoleData>> m_CrewGroupsList;
+        string[] m_MentorDress;
+
+        /// <summary>The crews to dance with, from DB/CrewConfig; choosing the last one means
+        /// dancing without a crew.</summary>
+        public List<List<CrewRoleData>> crewGroupsList
+        {
+            get
+            {
+                LoadCrewConfig();
+                return m_CrewGroupsList;
+            }
+        }
+
+        /// <summary>The clothes that the mentor wears, from DB/CrewConfig.</summary>
+        public string[] GetMentorDressInfo
+        {
+            get
+            {
+                LoadCrewConfig();
+                return m_MentorDress;
+            }
+        }
+
+        void LoadCrewConfig()
+        {
+            if (m_CrewGroupsList != null)
+            {
+                return;
+            }
+            LitJson.JsonData config = LitJson.JsonMapper.ToObject(Resources.Load<TextAsset>("DB/CrewConfig").text);
+            m_CrewGroupsList = LitJson.JsonMapper.ToObject<List<List<CrewRoleData>>>(config["crewGroups"].ToJson());
+            m_MentorDress = LitJson.JsonMapper.ToObject<string[]>(config["mentorDress"].ToJson());
+        }
+
+        #endregion
     }
 }

@@ -46,5 +46,66 @@ namespace TabTale.Zenmenia
         {
             modalityManager.Add(new AppModalHandle(pPrefabPath, pMaskType), false, false);
         }
+
+        #region Cover page
+
+        const string AgeGatePopupPath = "UIPrefabs/AgeGatePrefab";
+        const int AgeGateMinAge = 13;
+
+        /// <summary>The record key set once the age gate has been answered.</summary>
+        public string AgeGatePopupKey
+        {
+            get { return "AgeGatePopupKey"; }
+        }
+
+        /// <summary>The record key of the age that the player gave.</summary>
+        public string AgeGateAgeKey
+        {
+            get { return "AgeGateAgeKey"; }
+        }
+
+        /// <summary>True once the player gave an age above 13: only then is the game service
+        /// (sign-in, leaderboards) offered.</summary>
+        public bool IsAgeGateAllowed
+        {
+            get { return recordStateModel.HasKey(AgeGatePopupKey) && recordStateModel.GetInt(AgeGateAgeKey) > AgeGateMinAge; }
+        }
+
+        /// <summary>Asks the player's age, until the gate has been answered once.</summary>
+        public void ShowAgeGatePopup()
+        {
+            if (!recordStateModel.HasKey(AgeGatePopupKey))
+            {
+                ShowPopup(AgeGatePopupPath);
+            }
+        }
+
+        /// <summary>Signs the player in to the game service if not signed in yet.</summary>
+        public void ProcessAuthenticateGameCenter()
+        {
+            if (!Social.localUser.authenticated)
+            {
+                Social.localUser.Authenticate(success => Debug.Log("Game Center: " + (success ? "signed in" : "not signed in")));
+            }
+        }
+
+        /// <summary>Shows the leaderboards, signing the player in first if needed.</summary>
+        public void ShowLeaderboard()
+        {
+            if (Social.localUser.authenticated)
+            {
+                Social.ShowLeaderboardUI();
+                return;
+            }
+            Social.localUser.Authenticate(success =>
+            {
+                if (success)
+                {
+                    Social.ShowLeaderboardUI();
+                }
+            });
+        }
+
+        #endregion
     }
 }

@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+
+namespace TabTale.Zenmenia
+{
+    /// <summary>
+    /// One member of a dance crew, as DB/CrewConfig lists it: a girl or a boy, the clothes and
+    /// make-up the member wears and the skin colour.
+    /// </summary>
+    public class CrewRoleData
+    {
+        public bool isGirl;
+        public List<string> allCloths = new List<string>();
+        public List<string> allMakeupTools = new List<string>();
+        public int colorIndex;
+    }
+}
