@@ -49,16 +49,20 @@ namespace Play
             return (go.transform.parent == null ? string.Empty : Path(go.transform.parent.gameObject)) + "/" + go.name;
         }
 
-        /// <summary>Pointer down, up and click on the object, a frame apart.</summary>
+        /// <summary>Pointer down, up and click on the object, a frame apart; the finger's
+        /// touch and the tap go to FingerGestures too.</summary>
         public static bool Tap(string name)
         {
             GameObject go = Target(name);
             if (go == null) return false;
             var data = new PointerEventData { position = ScreenPoint(go) };
+            FingerGestures.Raise(new FingerDownEvent());
             Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
             Engine.Step();
             Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
             Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
+            FingerGestures.Raise(new TapGesture());
+            FingerGestures.Raise(new FingerUpEvent());
             Engine.Step();
             return true;
         }
@@ -70,18 +74,24 @@ namespace Play
             if (go == null) return false;
             const int steps = 10;
             var data = new PointerEventData { position = ScreenPoint(go) };
+            Vector2 start = data.position;
+            FingerGestures.Raise(new FingerDownEvent());
             Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
             Send<IBeginDragHandler>(go, h => h.OnBeginDrag(data));
+            FingerGestures.Raise(new DragGesture { Phase = ContinuousGesturePhase.Started, Position = start });
             for (int i = 0; i < steps; i++)
             {
                 Engine.Step();
                 data.delta = new Vector2(dx / steps, dy / steps);
                 data.position = data.position + data.delta;
                 Send<IDragHandler>(go, h => h.OnDrag(data));
+                FingerGestures.Raise(new DragGesture { Phase = ContinuousGesturePhase.Updated, Position = data.position, DeltaMove = data.delta, TotalMove = data.position - start });
             }
             data.delta = Vector2.zero;
             Send<IEndDragHandler>(go, h => h.OnEndDrag(data));
             Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
+            FingerGestures.Raise(new DragGesture { Phase = ContinuousGesturePhase.Ended, Position = data.position, TotalMove = data.position - start });
+            FingerGestures.Raise(new FingerUpEvent());
             Engine.Step();
             return true;
         }

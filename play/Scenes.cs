@@ -31,6 +31,7 @@ namespace Play
             root.AddComponent<GameMainController>();
             root.AddComponent<GamePluginManager>();
             root.AddComponent<StoreData>();
+            root.AddComponent<GameGestureView>();
             Make("EventSystem", root.transform).AddComponent<EventSystem>();
         }
 

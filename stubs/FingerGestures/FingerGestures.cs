@@ -1,5 +1,7 @@
 // Stand-in for FingerGestures: the gesture and finger event records that the game receives through
-// its own signals. They are plain data; the host that recognises a touch fills them in.
+// its own signals. They are plain data; the host that recognises a touch fills them in and raises
+// them here, to whoever listens.
+using System;
 using UnityEngine;
 
 /// <summary>Where a drag or pinch is in its course. Finished is another name for Ended, so code
@@ -19,6 +21,18 @@ public static class FingerGestures
         Left,
         Right
     }
+
+    /// <summary>Every gesture recognised.</summary>
+    public static event Action<Gesture> OnGestureEvent;
+
+    /// <summary>Every finger touching or leaving the screen.</summary>
+    public static event Action<FingerEvent> OnFingerEvent;
+
+    /// <summary>The host's side: a touch was recognised as this gesture.</summary>
+    public static void Raise(Gesture gesture) { OnGestureEvent?.Invoke(gesture); }
+
+    /// <summary>The host's side: a finger touched or left the screen.</summary>
+    public static void Raise(FingerEvent fingerEvent) { OnFingerEvent?.Invoke(fingerEvent); }
 }
 
 /// <summary>Any recognised gesture.</summary>

@@ -61,6 +61,15 @@ namespace TabTale.Zenmenia
             injectionBinder.Bind<GameUITouchDownAnimationSignal>().ToSingleton();
             injectionBinder.Bind<GameUITouchUpAnimationSignal>().ToSingleton();
 
+            // the touches and gestures (GameGestureView hands them on)
+            injectionBinder.Bind<DownEventSignal>().ToSingleton();
+            injectionBinder.Bind<UpEventSignal>().ToSingleton();
+            injectionBinder.Bind<TapGestureSignal>().ToSingleton();
+            injectionBinder.Bind<DragGestureSignal>().ToSingleton();
+            injectionBinder.Bind<TwoFingerDragGestureSignal>().ToSingleton();
+            injectionBinder.Bind<PinchGestureSignal>().ToSingleton();
+            injectionBinder.Bind<SwipeGestureSignal>().ToSingleton();
+
             // the command that each signal runs
             commandBinder.Bind<GameLoadLevelSignal, GameLoadLevelButtonCommand>();
             commandBinder.Bind<GameSceneLockMaskSignal, GameSceneLockMaskCommand>();
@@ -73,7 +82,6 @@ namespace TabTale.Zenmenia
             injectionBinder.Bind<NetworkCheck>().ToSingleton();
             injectionBinder.Bind<PsdkSessionStartSignal>().ToSingleton();
             injectionBinder.Bind<ShowOrHideMoreAppsSignal>().ToSingleton();
-            injectionBinder.Bind<DownEventSignal>().ToSingleton();
             injectionBinder.Bind<TermsOfUseSignal>().ToSingleton();
             injectionBinder.Bind<GameForParentSignal>().ToSingleton();
             injectionBinder.Bind<GameShowRateUsSignal>().ToSingleton();
