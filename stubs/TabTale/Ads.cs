@@ -1,5 +1,5 @@
 // Stand-in for the publisher's SDK ads: rewarded ads have none ready and report not watched (only a
-// test's own call may have one watched); an ad location that is shown closes at once.
+// test's own call may have one ready and watched); an ad location that is shown closes at once.
 using System;
 using System.Collections.Generic;
 using strange.extensions.signal.impl;
@@ -25,7 +25,7 @@ namespace TabTale.Publishing
 
     public class RequestInterstitialSignal : Signal { }
 
-    /// <summary>Dispatched when rewarded-ad readiness changes (it never does here).</summary>
+    /// <summary>Dispatched when rewarded-ad readiness changes (only a test's ad changes it here).</summary>
     public class RewardedAdReadySignal : Signal<bool> { }
 
     public interface ILocationManager
@@ -104,21 +104,31 @@ namespace TabTale.Publishing
         void ShowAd(Action<bool> onClosed);
     }
 
+    /// <summary>No ad is ready but the ones a test queued (CompleteNextTestAd); readiness changes
+    /// are told with RewardedAdReadySignal.</summary>
     public class RewardedAds : IRewardedAds
     {
         int m_TestAdsWatched;
 
-        public bool IsAdReady() { return false; }
+        [Inject]
+        internal RewardedAdReadySignal rewardedAdReadySignal { get; set; }
+
+        public bool IsAdReady() { return m_TestAdsWatched > 0; }
 
         public void ShowAd(Action<bool> onClosed)
         {
             bool watched = m_TestAdsWatched > 0;
             if (watched) m_TestAdsWatched--;
             Debug.Log(watched ? "Rewarded ad: test ad watched" : "Rewarded ad: none ready, not watched");
+            if (watched && m_TestAdsWatched == 0) rewardedAdReadySignal?.Dispatch(false);
             onClosed?.Invoke(watched);
         }
 
-        /// <summary>For tests only: the next show request reports its ad watched.</summary>
-        public void CompleteNextTestAd() { m_TestAdsWatched++; }
+        /// <summary>For tests only: an ad is ready, and the next show request reports it watched.</summary>
+        public void CompleteNextTestAd()
+        {
+            m_TestAdsWatched++;
+            if (m_TestAdsWatched == 1) rewardedAdReadySignal?.Dispatch(true);
+        }
     }
 }

@@ -156,9 +156,10 @@ namespace UnityEngine
         public void Release() { m_Contents = Color.clear; }
     }
 
+    /// <summary>A sprite made from no texture (an art placeholder) has a blank one.</summary>
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
+        public Texture2D texture { get; private set; } = new Texture2D();
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {

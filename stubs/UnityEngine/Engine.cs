@@ -136,6 +136,7 @@ namespace UnityEngine
             sceneLoaded = null;
             Time.Restart();
             Random.Reseed();
+            Input.multiTouchEnabled = true;
         }
 
         static void SwitchScene()

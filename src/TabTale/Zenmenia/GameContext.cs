@@ -66,6 +66,15 @@ namespace TabTale.Zenmenia
             commandBinder.Bind<GameSceneLockMaskSignal, GameSceneLockMaskCommand>();
             commandBinder.Bind<RequestDressCodesSignal, RequestDressCodesCommand>();
             commandBinder.Bind<RequestGeneralLocalNotificationSignal, RequestGeneralLocalNotificationCommand>();
+
+            // A04 stores, in-app purchases and rewarded video
+            injectionBinder.Bind<StoreManager>().ToSingleton();
+            injectionBinder.Bind<NetworkCheck>().ToSingleton();
+            injectionBinder.Bind<ProducteItemClickSingle>().ToSingleton();
+            injectionBinder.Bind<StorePopupCloseSignal>().ToSingleton();
+            injectionBinder.Bind<RequestRewardedAdsSignal>().ToSingleton();
+            injectionBinder.Bind<RewardedAdResultSignal>().ToSingleton();
+            commandBinder.Bind<RequestRewardedAdsSignal, RequestRewardedAdsCommand>();
         }
     }
 }

@@ -79,5 +79,46 @@ namespace TabTale.Zenmenia
         }
 
         #endregion
+
+        #region Stores, in-app purchases and rewarded video (A04)
+
+        /// <summary>The store's god and reset buttons belong to test builds; this is not one.</summary>
+        public const bool TestMode = false;
+
+        /// <summary>The product whose lock sent the player from the dance or show scene to the
+        /// mini store, which then offers it.</summary>
+        public GameProductID LimitShowSceneProductId;
+
+        /// <summary>The rank (from 1) that a rank-locked item needs; the rank store shows it.</summary>
+        public int rankStoreLimitIndex;
+
+        public DanceStep curDanceStep = DanceStep.None;
+        public int styleScore;
+        public int fitnessScore;
+        public int danceScore;
+
+        /// <summary>Dispatched when a training hat is tapped, to close the hat tip.</summary>
+        public Signal CloseHatTip = new Signal();
+
+        /// <summary>Carries the training hat that an unlocked hat button chose.</summary>
+        public Signal<CCButton> ChooseHat = new Signal<CCButton>();
+
+        /// <summary>The items unlocked by a watched rewarded ad in this session.</summary>
+        private List<string> rvGetButtonDatas = new List<string>();
+
+        public void AddRvGetButtonDatas(string pKey)
+        {
+            if (!rvGetButtonDatas.Contains(pKey))
+            {
+                rvGetButtonDatas.Add(pKey);
+            }
+        }
+
+        public bool GetExistRvButtonData(string pKey)
+        {
+            return rvGetButtonDatas.Contains(pKey);
+        }
+
+        #endregion
     }
 }

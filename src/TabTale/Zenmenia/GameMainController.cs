@@ -46,5 +46,18 @@ namespace TabTale.Zenmenia
         {
             modalityManager.Add(new AppModalHandle(pPrefabPath, pMaskType), false, false);
         }
+
+        #region Stores, in-app purchases and rewarded video (A04)
+
+        [Inject]
+        public GameLoadLevelSignal loadLevelSignal { get; set; }
+
+        /// <summary>Leaves for the scene, as a load button does.</summary>
+        public static void EnterScene(GameSceneID pSceneID)
+        {
+            Instance.loadLevelSignal.Dispatch(pSceneID);
+        }
+
+        #endregion
     }
 }

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+/// <summary>
+/// The in-house helpers that set one coordinate of a transform.
+/// </summary>
+public static class CCPosition
+{
+    public static void SetLocal_X(Transform pTransform, float pX)
+    {
+        Vector3 pPosition = pTransform.localPosition;
+        pPosition.x = pX;
+        pTransform.localPosition = pPosition;
+    }
+}

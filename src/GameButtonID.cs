@@ -1,0 +1,15 @@
+/// <summary>
+/// The ids of the in-house buttons (CCButton.ButtonID), by which a popup tells its buttons apart;
+/// None is a button that a popup does not handle by id.
+/// </summary>
+public enum GameButtonID
+{
+    None,
+    Popup_Close,
+    Scene_Back,
+    Store_Ministore,
+    Store_Gostore,
+    Store_Restore,
+    Store_God,
+    Store_Reset
+}
