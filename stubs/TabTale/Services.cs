@@ -1,5 +1,5 @@
 // Stand-in for the publisher's SDK small services: the back-button listeners (the host has no back
-// button, so the list is only kept), rate-us, the network check (no network here), the game state
+// button, so the list is only kept), rate-us, the network check (online), the game state
 // model, the session-start signal and the UI button interface.
 using System.Collections.Generic;
 using strange.extensions.signal.impl;
@@ -41,9 +41,11 @@ namespace TabTale
         public bool NeverShow { get; set; }
     }
 
+    /// <summary>The device is online as far as the game can tell: the SDK's services that it
+    /// reaches (billing and the rest) are the stand-ins here, which answer locally.</summary>
     public class NetworkCheck
     {
-        public bool HasInternetConnection() { return false; }
+        public bool HasInternetConnection() { return true; }
 
         public void ShowNoConnectionPopup() { Debug.Log("NetworkCheck: no internet connection"); }
     }

@@ -89,6 +89,14 @@ namespace TabTale.Zenmenia
             injectionBinder.Bind<SetButtonStateSignal>().ToSingleton();
             commandBinder.Bind<TermsOfUseSignal, GameTermsOfUseButtonCommand>();
             commandBinder.Bind<GameShowRateUsSignal, GameShowRateUsCommand>();
+
+            // Stores, in-app purchases and rewarded video
+            injectionBinder.Bind<StoreManager>().ToSingleton();
+            injectionBinder.Bind<ProducteItemClickSingle>().ToSingleton();
+            injectionBinder.Bind<StorePopupCloseSignal>().ToSingleton();
+            injectionBinder.Bind<RequestRewardedAdsSignal>().ToSingleton();
+            injectionBinder.Bind<RewardedAdResultSignal>().ToSingleton();
+            commandBinder.Bind<RequestRewardedAdsSignal, RequestRewardedAdsCommand>();
         }
     }
 }

@@ -107,5 +107,18 @@ namespace TabTale.Zenmenia
         }
 
         #endregion
+
+        #region Stores, in-app purchases and rewarded video
+
+        [Inject]
+        public GameLoadLevelSignal loadLevelSignal { get; set; }
+
+        /// <summary>Leaves for the scene, as a load button does.</summary>
+        public static void EnterScene(GameSceneID pSceneID)
+        {
+            Instance.loadLevelSignal.Dispatch(pSceneID);
+        }
+
+        #endregion
     }
 }
