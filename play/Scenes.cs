@@ -19,6 +19,7 @@ namespace Play
             foreach (string scene in new[] { "CoverPage", "Map", "MainScene", "Home", "SelectCrew", "Dress", "MakeUp",
                 "HairSalon", "Spa", "Clinic", "PhotoStudio", "TrainingRoom", "Dance", "Show" })
                 Engine.Scenes[scene] = () => { };
+            Engine.Scenes["Dance"] = Dance;
         }
 
         /// <summary>The first scene: the game's root, which makes the context and stays, with the

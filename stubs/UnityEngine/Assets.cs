@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine: art assets. None is drawn or played; each keeps the state that
 // the scripts read back. A blank asset (the placeholder that Resources answers for art that is not
-// written) is a 128x128 transparent texture, a 1-second clip, a material with a white _Color and a
-// blank _MainTex, a mixer that has the groups asked of it.
+// written) is a 128x128 transparent texture (a sprite shows one), a 1-second clip, a material with
+// a white _Color and a blank _MainTex, a mixer that has the groups asked of it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -158,7 +158,14 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
+        Texture2D m_Texture;
+
+        /// <summary>A blank sprite shows a blank texture.</summary>
+        public Texture2D texture
+        {
+            get { return m_Texture ?? (m_Texture = new Texture2D { name = name }); }
+            private set { m_Texture = value; }
+        }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {

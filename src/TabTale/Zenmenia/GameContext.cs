@@ -66,6 +66,18 @@ namespace TabTale.Zenmenia
             commandBinder.Bind<GameSceneLockMaskSignal, GameSceneLockMaskCommand>();
             commandBinder.Bind<RequestDressCodesSignal, RequestDressCodesCommand>();
             commandBinder.Bind<RequestGeneralLocalNotificationSignal, RequestGeneralLocalNotificationCommand>();
+
+            // Dance design
+            injectionBinder.Bind<GamePlayerDressController>().ToSingleton();
+            injectionBinder.Bind<IBackButtonService>().ToValue(injectionBinder.GetInstance<BackButtonService>());
+            injectionBinder.Bind<ProcessDanceStepSignal>().ToSingleton();
+            injectionBinder.Bind<HandleCommonNameButtonSignal>().ToSingleton();
+            injectionBinder.Bind<GameMusicListHoldSignal>().ToSingleton();
+            injectionBinder.Bind<DanceSaveFinishSignal>().ToSingleton();
+            injectionBinder.Bind<DownEventSignal>().ToSingleton();
+            injectionBinder.Bind<GameRequestGiftSignal>().ToSingleton();
+            injectionBinder.Bind<RequestRewardedAdsSignal>().ToSingleton();
+            injectionBinder.Bind<RewardedAdResultSignal>().ToSingleton();
         }
     }
 }

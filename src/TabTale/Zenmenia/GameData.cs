@@ -79,5 +79,250 @@ namespace TabTale.Zenmenia
         }
 
         #endregion
+
+        #region Dance design
+
+        /// <summary>The routine has eight slots.</summary>
+        private const int DanceListItemCount = 8;
+
+        /// <summary>A move dropped within this distance (in UI units) of a slot lands in it.</summary>
+        private const float DanceListItemDropDistance = 100f;
+
+        /// <summary>The move in each slot of the routine; -1 marks an empty or locked slot.</summary>
+        public int[] designDanceDataArray = NewDanceDataArray();
+
+        /// <summary>Whether the move in each slot is an advanced one.</summary>
+        public bool[] designDanceAdvancedArray = new bool[DanceListItemCount];
+
+        /// <summary>The slots' objects, by slot index.</summary>
+        public Transform[] danceListItemPosArray = new Transform[DanceListItemCount];
+
+        /// <summary>The indexes of the slots that are not locked.</summary>
+        public List<int> listAvailableDanceItem = new List<int>();
+
+        /// <summary>Side dancers dance a variant of some moves (move index to its variant); a move
+        /// without one is danced as it is.</summary>
+        public Dictionary<int, int> danceAnimIndexDic = new Dictionary<int, int>();
+
+        public DanceStep curDanceStep = DanceStep.None;
+        public int curDanceListIndex;
+        public int curDanceSkillIndex;
+        public bool designDanceIsFull;
+        public bool designDanceCanPreview;
+        public bool IsTeachStep;
+        public bool IsDelayShowHandTip;
+        public bool delayPlayVideo;
+        public string currMusicModelName = string.Empty;
+
+        /// <summary>Screen pixels per UI unit, 0 until a move button has measured it.</summary>
+        public float ScreenUIFactor;
+
+        /// <summary>The crews that may dance with the player, each a list of members (the last
+        /// group has none), read from DB/CrewGroups.</summary>
+        public List<List<CrewRoleData>> crewGroupsList
+        {
+            get
+            {
+                if (m_CrewGroupsList == null)
+                {
+                    m_CrewGroupsList = LitJson.JsonMapper.ToObject<List<List<CrewRoleData>>>(Resources.Load<TextAsset>("DB/CrewGroups").text);
+                }
+                return m_CrewGroupsList;
+            }
+        }
+        private List<List<CrewRoleData>> m_CrewGroupsList;
+
+        public Signal checkDesignDanceOverSignal = new Signal();
+        public Signal<DanceStep, string> curDanceItemSelectSignal = new Signal<DanceStep, string>();
+        public Signal<int> curDanceListSelectSignal = new Signal<int>();
+        public Signal<int> curDanceListSelectByIndexSignal = new Signal<int>();
+        public Signal<int> curDanceShowAnimSignal = new Signal<int>();
+        public Signal<int> curDanceSkillSelectSignal = new Signal<int>();
+        public Signal<DanceStep> showDanceStepTipSignal = new Signal<DanceStep>();
+        public Signal<DanceStep> hideDanceStepTipSignal = new Signal<DanceStep>();
+        public Signal<DesignDanceEffectData> initDanceListItemDataSignal = new Signal<DesignDanceEffectData>();
+        public Signal<int, Texture2D, int, bool> initDanceListItemSignal = new Signal<int, Texture2D, int, bool>();
+        public Signal<int, Texture2D> setDanceItemListItemDataSignal = new Signal<int, Texture2D>();
+        public Signal<int> showSkillItemTipSignal = new Signal<int>();
+        public Signal<Transform> showSkillItemTipByDisSignal = new Signal<Transform>();
+        public Signal<int> showEffectRoseSingal = new Signal<int>();
+        public Signal<bool> enableMeshRenderCloth = new Signal<bool>();
+        public Signal<bool> pauseGameSignal = new Signal<bool>();
+
+        /// <summary>The hint hand (by index): shown moving along the points (or pointing at one),
+        /// hidden, and done with one round of its move.</summary>
+        public Signal<int, bool, Vector3[]> showFeedTipHandSignal = new Signal<int, bool, Vector3[]>();
+        public Signal<int> hideFeedTipHandSignal = new Signal<int>();
+        public Signal<int> feedTipHandFinishedSignal = new Signal<int>();
+
+        /// <summary>A move dropped on the routine lands in the nearest slot within reach (a locked
+        /// one answers with its store).</summary>
+        public void CheckDanceListItemInitDis(Camera pUICamera, Transform pMoveTrans, Texture2D pTexture, int pAnimIndex, bool pIsAdvanced)
+        {
+            int pSlotIndex = FindDanceListItemInReach(pUICamera, pMoveTrans, -1);
+            if (pSlotIndex < 0)
+            {
+                return;
+            }
+            initDanceListItemSignal.Dispatch(pSlotIndex, pTexture, pAnimIndex, pIsAdvanced);
+        }
+
+        /// <summary>A tapped move flies into the first empty open slot; once the routine is full it
+        /// takes the place of the current slot's move.</summary>
+        public void CheckDanceListItemInitDisByPress(Transform pMoveTrans, Texture2D pTexture, int pAnimIndex, bool pIsAdvanced)
+        {
+            int pSlotIndex = -1;
+            for (int i = 0; i < designDanceDataArray.Length; i++)
+            {
+                if (listAvailableDanceItem.Contains(i) && designDanceDataArray[i] < 0)
+                {
+                    pSlotIndex = i;
+                    break;
+                }
+            }
+            if (pSlotIndex < 0)
+            {
+                if (!listAvailableDanceItem.Contains(curDanceListIndex))
+                {
+                    return;
+                }
+                pSlotIndex = curDanceListIndex;
+            }
+
+            initDanceListItemDataSignal.Dispatch(new DesignDanceEffectData
+            {
+                fromTrans = pMoveTrans,
+                toTrans = danceListItemPosArray[pSlotIndex],
+                targetIndex = pSlotIndex,
+                targetImage = pTexture,
+                targetAnimIndex = pAnimIndex,
+                isAdvanced = pIsAdvanced
+            });
+        }
+
+        /// <summary>A filled slot dropped on another open slot trades moves with it (an empty one
+        /// takes the move and leaves the dropped slot empty); the slot it went to is the current
+        /// one.</summary>
+        public void CheckChangeDanceListItemData(Camera pUICamera, int pFromIndex, Transform pFromTrans)
+        {
+            int pToIndex = FindDanceListItemInReach(pUICamera, pFromTrans, pFromIndex);
+            if (pToIndex < 0 || !listAvailableDanceItem.Contains(pToIndex))
+            {
+                return;
+            }
+
+            Texture2D pFromTexture = DanceListItemTexture(pFromIndex);
+            Texture2D pToTexture = DanceListItemTexture(pToIndex);
+
+            int pAnimIndex = designDanceDataArray[pToIndex];
+            designDanceDataArray[pToIndex] = designDanceDataArray[pFromIndex];
+            designDanceDataArray[pFromIndex] = pAnimIndex;
+            bool pIsAdvanced = designDanceAdvancedArray[pToIndex];
+            designDanceAdvancedArray[pToIndex] = designDanceAdvancedArray[pFromIndex];
+            designDanceAdvancedArray[pFromIndex] = pIsAdvanced;
+
+            curDanceListIndex = pToIndex;
+            setDanceItemListItemDataSignal.Dispatch(pToIndex, pFromTexture);
+            setDanceItemListItemDataSignal.Dispatch(pFromIndex, pToTexture);
+            curDanceListSelectSignal.Dispatch(pToIndex);
+        }
+
+        /// <summary>Forgets the routine being designed, for the next time a dance scene opens.</summary>
+        public void ResetDanceData()
+        {
+            designDanceDataArray = NewDanceDataArray();
+            designDanceAdvancedArray = new bool[DanceListItemCount];
+            danceListItemPosArray = new Transform[DanceListItemCount];
+            listAvailableDanceItem.Clear();
+            curDanceStep = DanceStep.None;
+            curDanceListIndex = 0;
+            curDanceSkillIndex = 0;
+            designDanceIsFull = false;
+            designDanceCanPreview = false;
+            IsTeachStep = false;
+            IsDelayShowHandTip = false;
+        }
+
+        private static int[] NewDanceDataArray()
+        {
+            int[] pArray = new int[DanceListItemCount];
+            for (int i = 0; i < pArray.Length; i++)
+            {
+                pArray[i] = -1;
+            }
+            return pArray;
+        }
+
+        // The nearest slot (but the one left out) within reach of the object on screen, or -1.
+        private int FindDanceListItemInReach(Camera pUICamera, Transform pTrans, int pExceptIndex)
+        {
+            float pFactor = ScreenUIFactor > 0 ? ScreenUIFactor : 1f;
+            float pReach = DanceListItemDropDistance * pFactor;
+            float pBest = pReach * pReach;
+            int pFound = -1;
+            Vector3 pScreenPos = pUICamera.WorldToScreenPoint(pTrans.position);
+            for (int i = 0; i < danceListItemPosArray.Length; i++)
+            {
+                if (i == pExceptIndex || danceListItemPosArray[i] == null)
+                {
+                    continue;
+                }
+                Vector3 pSlotPos = pUICamera.WorldToScreenPoint(danceListItemPosArray[i].position);
+                float pDistance = Vector2.SqrMagnitude((Vector2)pScreenPos - (Vector2)pSlotPos);
+                if (pDistance <= pBest)
+                {
+                    pBest = pDistance;
+                    pFound = i;
+                }
+            }
+            return pFound;
+        }
+
+        // The picture of a filled slot, null for an empty one.
+        private Texture2D DanceListItemTexture(int pIndex)
+        {
+            if (designDanceDataArray[pIndex] < 0 || danceListItemPosArray[pIndex] == null)
+            {
+                return null;
+            }
+            Sprite pSprite = danceListItemPosArray[pIndex].GetComponent<UnityEngine.UI.Image>().sprite;
+            return pSprite != null ? pSprite.texture : null;
+        }
+
+        /// <summary>The scenes finished in this session.</summary>
+        public List<GameSceneID> haveCompleteData = new List<GameSceneID>();
+
+        public void AddCompleteScene(GameSceneID pSceneId)
+        {
+            if (!haveCompleteData.Contains(pSceneId))
+            {
+                haveCompleteData.Add(pSceneId);
+            }
+        }
+
+        /// <summary>The product that a store opened from a locked item offers first.</summary>
+        public GameProductID LimitShowSceneProductId;
+        public bool isLimitShowScene;
+
+        /// <summary>The league that the rank store opened from a rank-locked item asks for.</summary>
+        public int rankStoreLimitIndex;
+
+        private readonly List<string> m_RvGetButtonDatas = new List<string>();
+
+        /// <summary>Marks the item (by its key) unlocked by a watched rewarded video.</summary>
+        public void AddRvGetButtonDatas(string pKey)
+        {
+            if (!m_RvGetButtonDatas.Contains(pKey))
+            {
+                m_RvGetButtonDatas.Add(pKey);
+            }
+        }
+
+        public bool GetExistRvButtonData(string pKey)
+        {
+            return m_RvGetButtonDatas.Contains(pKey);
+        }
+
+        #endregion
     }
 }

@@ -46,5 +46,20 @@ namespace TabTale.Zenmenia
         {
             modalityManager.Add(new AppModalHandle(pPrefabPath, pMaskType), false, false);
         }
+
+        #region Dance design
+
+        /// <summary>The player's league, 1 (the top) to 5, by rank: twenty ranks a league; a
+        /// player not ranked yet is in the last one.</summary>
+        public int curRankLevel
+        {
+            get
+            {
+                int pRank = recordStateModel.rankValue;
+                return pRank <= 0 ? 5 : Mathf.Clamp(pRank, 1, 99) / 20 + 1;
+            }
+        }
+
+        #endregion
     }
 }

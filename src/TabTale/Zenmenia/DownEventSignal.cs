@@ -1,0 +1,9 @@
+using strange.extensions.signal.impl;
+
+namespace TabTale.Zenmenia
+{
+    /// <summary>
+    /// A finger touched the screen anywhere.
+    /// </summary>
+    public class DownEventSignal : Signal<FingerDownEvent> { }
+}
