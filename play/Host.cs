@@ -109,7 +109,27 @@ namespace Play
                 Debug.Log("Host: input is off, " + name + " is not reached");
                 return null;
             }
+            if (!Hittable(go))
+            {
+                Debug.Log("Host: " + name + " takes no touch (not a raycast target, or scaled to nothing)");
+                return null;
+            }
             return go;
+        }
+
+        // As Unity's raycast: an object whose graphics are none of them raycast targets, one
+        // under a canvas group that blocks no raycasts, or one scaled to nothing, is not hit.
+        static bool Hittable(GameObject go)
+        {
+            UnityEngine.UI.Graphic[] graphics = go.GetComponents<UnityEngine.UI.Graphic>();
+            if (graphics.Length > 0 && graphics.All(g => !g.raycastTarget)) return false;
+            for (Transform t = go.transform; t != null; t = t.parent)
+            {
+                CanvasGroup group = t.GetComponent<CanvasGroup>();
+                if (group != null && !group.blocksRaycasts) return false;
+                if (t.localScale.x == 0f || t.localScale.y == 0f) return false;
+            }
+            return true;
         }
 
         static Vector2 ScreenPoint(GameObject go) { return go.transform.position; }

@@ -32,7 +32,7 @@ namespace Tests
                 Host.Tap("CoverPageStart");
                 Assert.True(Host.Get<GameData>().GamePlayStarted);
                 Host.Wait(3f);
-                Assert.NotNull(Host.Find("MentorCharacter/Girl/top_mentor"));
+                Assert.NotNull(Host.Find("MentorCharacter_Root/MentorCharacter/top_mentor"));
                 Host.Wait(70f);
                 Assert.Equal("MainScene", Engine.activeScene);
                 Assert.Equal(1, Host.Get<GameRecordStateModel>().GetInt("intronStepKey"));
@@ -212,16 +212,16 @@ namespace Tests
         {
             using (var run = new GameRun())
             {
-                Assert.NotNull(Host.Find("MainCharacter/Girl"));
-                Assert.NotNull(Host.Find("TempRole_1/Girl/hair_c011"));
-                Assert.NotNull(Host.Find("TempRole_2/Boy/shoes_c012"));
-                Assert.Equal(-1.5f, Host.Find("TempRole_1/Girl").transform.position.x);
+                Assert.NotNull(Host.Find("MainCharacter_Root/MainCharacter"));
+                Assert.NotNull(Host.Find("TempRole_1_Root/TempRole_1/hair_c011"));
+                Assert.NotNull(Host.Find("TempRole_2_Root/TempRole_2/shoes_c012"));
+                Assert.Equal(-1.5f, Host.Find("TempRole_1_Root/TempRole_1").transform.position.x);
 
                 var record = Host.Get<GameRecordStateModel>();
                 record.curCrewGroupIndex = Host.Get<GameData>().crewGroupsList.Count - 1;
                 run.Restart();
-                Assert.NotNull(Host.Find("MainCharacter/Girl"));
-                Assert.Null(Host.Find("TempRole_1"));
+                Assert.NotNull(Host.Find("MainCharacter_Root/MainCharacter"));
+                Assert.Null(Host.Find("TempRole_1_Root"));
                 Assert.NotNull(Host.Find("AgeGatePrefab(Clone)"));
                 run.AssertClean();
             }

@@ -121,10 +121,13 @@ namespace UnityEngine
     }
 
     /// <summary>Keeps the state last played on it (every state lasts one second, the length of its
-    /// clip, which is not known here) and its parameters. Only the base layer is kept.</summary>
+    /// clip, which is not known here) and its parameters. Only the base layer is kept. The game's
+    /// controllers (art, not here) enter at their "Idle" state and go back to it: a state played
+    /// runs once, then the animator is at Idle again.</summary>
     public class Animator : Behaviour
     {
         const string BaseLayer = "Base Layer.";
+        const string EntryState = "Idle";
         const float StateLength = 1f;
 
         string m_State;            // the current state's name, null before any Play
@@ -154,6 +157,11 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             if (m_State == null) return new AnimatorStateInfo(null, 0, StateLength, 0f);
+            if (m_State != EntryState && Time.time - m_StateStart >= StateLength)
+            {
+                m_StateStart += StateLength;
+                m_State = EntryState;
+            }
             return new AnimatorStateInfo(m_State, Crc32.Of(BaseLayer + m_State), StateLength, (Time.time - m_StateStart) / StateLength);
         }
 

@@ -4,17 +4,20 @@ using UnityEngine;
 namespace TabTale.Zenmenia
 {
     /// <summary>
-    /// A character's body, under its root object: it puts on the clothes asked for by their
-    /// design names. Each cloth loads from "Cloths/" + name and is worn from the next frame on;
-    /// a cloth worn again is replaced, not doubled.
+    /// One character's body, under its root object (which scenes place and turn): it puts on the
+    /// clothes asked for by their design names. Each cloth loads from "Cloths/" + name and is worn
+    /// from the next frame on; a cloth worn again is replaced, not doubled.
     /// </summary>
     public class GameCharacterController : MonoBehaviour
     {
-        const string ClothPath = "Cloths/";
+        private const string ClothPath = "Cloths/";
 
-        readonly List<string> m_PendingCloths = new List<string>();
+        private readonly List<string> m_RequestedCloths = new List<string>();
 
-        /// <summary>The object the character stands under, that scenes place and turn.</summary>
+        /// <summary>The name the dress controller knows the character by.</summary>
+        public string selfCharacterName { get; internal set; }
+
+        /// <summary>The object that places the character in the scene.</summary>
         public Transform mCharacterRootTrans
         {
             get { return transform.parent; }
@@ -23,20 +26,38 @@ namespace TabTale.Zenmenia
         /// <summary>True once every cloth asked for is worn.</summary>
         public bool IsAllClothReady
         {
-            get { return m_PendingCloths.Count == 0; }
+            get { return m_RequestedCloths.Count == 0; }
         }
 
-        public void RequestNewClothByDesign(string pDesignName)
+        public void RequestNewClothByDesign(string pClothName)
         {
-            if (!string.IsNullOrEmpty(pDesignName) && !m_PendingCloths.Contains(pDesignName))
+            RequestNewClothByDesign(pClothName, false);
+        }
+
+        /// <summary>Asks for a cloth (by its asset name) to be worn; the player's outfit is saved
+        /// (pSaveRecord) by the dress controller, a crew member's is not.</summary>
+        public void RequestNewClothByDesign(string pClothName, bool pSaveRecord)
+        {
+            if (!string.IsNullOrEmpty(pClothName) && !m_RequestedCloths.Contains(pClothName))
             {
-                m_PendingCloths.Add(pDesignName);
+                m_RequestedCloths.Add(pClothName);
+            }
+        }
+
+        /// <summary>Turns the character about its vertical axis to look at the camera.</summary>
+        public void MakeCharacterFaceToCamera(Transform pCameraTrans)
+        {
+            Vector3 pDir = pCameraTrans.position - transform.position;
+            pDir.y = 0;
+            if (pDir.sqrMagnitude > 0)
+            {
+                transform.rotation = Quaternion.LookRotation(pDir);
             }
         }
 
         void Update()
         {
-            foreach (string cloth in m_PendingCloths)
+            foreach (string cloth in m_RequestedCloths)
             {
                 Transform worn = transform.Find(cloth);
                 if (worn != null)
@@ -45,7 +66,7 @@ namespace TabTale.Zenmenia
                 }
                 CCTool.AddChild(gameObject, Resources.Load<GameObject>(ClothPath + cloth));
             }
-            m_PendingCloths.Clear();
+            m_RequestedCloths.Clear();
         }
     }
 }

@@ -97,6 +97,14 @@ namespace TabTale.Zenmenia
             injectionBinder.Bind<RequestRewardedAdsSignal>().ToSingleton();
             injectionBinder.Bind<RewardedAdResultSignal>().ToSingleton();
             commandBinder.Bind<RequestRewardedAdsSignal, RequestRewardedAdsCommand>();
+
+            // Dance design
+            injectionBinder.Bind<IBackButtonService>().ToValue(injectionBinder.GetInstance<BackButtonService>());
+            injectionBinder.Bind<ProcessDanceStepSignal>().ToSingleton();
+            injectionBinder.Bind<HandleCommonNameButtonSignal>().ToSingleton();
+            injectionBinder.Bind<GameMusicListHoldSignal>().ToSingleton();
+            injectionBinder.Bind<DanceSaveFinishSignal>().ToSingleton();
+            injectionBinder.Bind<GameRequestGiftSignal>().ToSingleton();
         }
     }
 }

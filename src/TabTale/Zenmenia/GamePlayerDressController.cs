@@ -1,50 +1,104 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace TabTale.Zenmenia
 {
     /// <summary>
-    /// Makes the characters that a scene shows: each one a body from "Characters/Girl" or
-    /// "Characters/Boy" under a root object of the character's name, in the current scene (they
-    /// go with it). mCurCharacterController is the character that the scene dresses.
+    /// Makes and keeps the characters. The player's own is made once, wearing the clothes saved in
+    /// her record, and kept across the scenes; the extra characters (crew, mentor, stand-ins) that
+    /// a scene makes go with it or are removed again. Each character is a body ("Characters/Girl"
+    /// or "Characters/Boy") named after it, under a root object "name_Root" that scenes place.
     /// </summary>
     public class GamePlayerDressController
     {
-        const string MainCharacterName = "MainCharacter";
-        const string GirlModelPath = "Characters/Girl";
-        const string BoyModelPath = "Characters/Boy";
+        private const string MainCharacterName = "MainCharacter";
+        private const string GirlModelPath = "Characters/Girl";
+        private const string BoyModelPath = "Characters/Boy";
+
+        private readonly List<GameCharacterController> m_Characters = new List<GameCharacterController>();
 
         [Inject]
         public GameRecordStateModel recordStateModel { get; set; }
 
+        /// <summary>The player's character.</summary>
+        public GameCharacterController mCharacterController { get; private set; }
+
+        /// <summary>The character that the scene dresses now.</summary>
         public GameCharacterController mCurCharacterController { get; set; }
 
-        /// <summary>
-        /// The player's character for this scene; with pWearRecord she puts on the clothes saved
-        /// in her record.
-        /// </summary>
-        public GameCharacterController CreateMainCharacter(bool pWearRecord)
+        public Transform mCharacterRootTrans
         {
-            GameCharacterController character = CreateNewCharaterTrans(MainCharacterName, DressPersonType.tallenor, 0);
-            if (pWearRecord)
-            {
-                foreach (string cloth in recordStateModel.GetCharacterRecordDataList)
-                {
-                    character.RequestNewClothByDesign(cloth);
-                }
-            }
-            return character;
+            get { return mCharacterController != null ? mCharacterController.mCharacterRootTrans : null; }
         }
 
-        /// <summary>
-        /// A new character: the girl's body for tallenor, else the boy's, on the given layer.
-        /// </summary>
-        public GameCharacterController CreateNewCharaterTrans(string pName, DressPersonType pType, int pLayer)
+        public Transform mCharacterTrans
         {
-            var root = new GameObject(pName);
-            root.layer = pLayer;
-            string model = pType == DressPersonType.tallenor ? GirlModelPath : BoyModelPath;
-            GameObject body = CCTool.AddChild(root, Resources.Load<GameObject>(model));
-            return body.GetComponent<GameCharacterController>();
+            get { return mCharacterController != null ? mCharacterController.transform : null; }
+        }
+
+        /// <summary>The player's character, made on the first call; pResetTrans puts it back at
+        /// its root's origin, unturned and unscaled.</summary>
+        public GameCharacterController CreateMainCharacter(bool pResetTrans)
+        {
+            if (mCharacterController == null)
+            {
+                mCharacterController = CreateCharacter(MainCharacterName, DressPersonType.playerGirl);
+                Object.DontDestroyOnLoad(mCharacterController.mCharacterRootTrans.gameObject);
+                foreach (string cloth in recordStateModel.GetCharacterRecordDataList)
+                {
+                    mCharacterController.RequestNewClothByDesign(cloth);
+                }
+                mCurCharacterController = mCharacterController;
+            }
+            if (pResetTrans)
+            {
+                mCharacterController.transform.localPosition = Vector3.zero;
+                mCharacterController.transform.localEulerAngles = Vector3.zero;
+                mCharacterController.transform.localScale = Vector3.one;
+            }
+            return mCharacterController;
+        }
+
+        /// <summary>A new character in the current scene, under the name given, with the body of
+        /// its type (the look index only picks art).</summary>
+        public GameCharacterController CreateNewCharaterTrans(string pName, DressPersonType pType, int pLookIndex)
+        {
+            return CreateCharacter(pName, pType);
+        }
+
+        /// <summary>Removes the characters whose names start with the given name (the player's
+        /// character stays).</summary>
+        public void RemoveCharacterController(string pName)
+        {
+            foreach (GameCharacterController pController in m_Characters.ToArray())
+            {
+                if (pController == mCharacterController || !pController.selfCharacterName.StartsWith(pName))
+                {
+                    continue;
+                }
+                m_Characters.Remove(pController);
+                if (mCurCharacterController == pController)
+                {
+                    mCurCharacterController = mCharacterController;
+                }
+                if (pController != null)
+                {
+                    Object.Destroy(pController.mCharacterRootTrans.gameObject);
+                }
+            }
+        }
+
+        private GameCharacterController CreateCharacter(string pName, DressPersonType pType)
+        {
+            m_Characters.RemoveAll(c => c == null);
+            bool pIsGirl = pType == DressPersonType.tallenor || pType == DressPersonType.Girl || pType == DressPersonType.playerGirl;
+            var pRoot = new GameObject(pName + "_Root");
+            GameObject pBody = CCTool.AddChild(pRoot, Resources.Load<GameObject>(pIsGirl ? GirlModelPath : BoyModelPath));
+            pBody.name = pName;
+            var pController = pBody.GetComponent<GameCharacterController>();
+            pController.selfCharacterName = pName;
+            m_Characters.Add(pController);
+            return pController;
         }
     }
 }
