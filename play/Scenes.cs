@@ -17,7 +17,9 @@ namespace Play
             Engine.Scenes[First] = Root;
             Engine.Scenes["Empty"] = () => { };
             Engine.Scenes["CoverPage"] = CoverPage;
-            foreach (string scene in new[] { "Map", "MainScene", "Home", "SelectCrew", "Dress", "MakeUp",
+            Engine.Scenes["Map"] = Map;
+            Engine.Scenes["MainScene"] = MainScene;
+            foreach (string scene in new[] { "Home", "SelectCrew", "Dress", "MakeUp",
                 "HairSalon", "Spa", "Clinic", "PhotoStudio", "TrainingRoom", "Dance", "Show" })
                 Engine.Scenes[scene] = () => { };
         }

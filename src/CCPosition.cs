@@ -11,4 +11,11 @@ public static class CCPosition
         pPosition.x = pX;
         pTransform.localPosition = pPosition;
     }
+
+    public static void SetLocal_Y(Transform pTransform, float pY)
+    {
+        Vector3 pPosition = pTransform.localPosition;
+        pPosition.y = pY;
+        pTransform.localPosition = pPosition;
+    }
 }

@@ -23,6 +23,8 @@ namespace Tests
             using (var run = new GameRun())
             {
                 var data = Host.Get<GameData>();
+                Host.Get<GameRecordStateModel>().curGuideIndex = data.GuideNum; // no interstitial during the guide
+                MapTests.SaveAvatar();
                 Button("GoMap", GameSceneID.Map);
                 Button("GoHome", GameSceneID.Home);
                 Assert.True(Host.Tap("GoMap"));

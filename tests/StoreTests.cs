@@ -185,6 +185,7 @@ namespace Tests
         {
             using (var run = new GameRun())
             {
+                MapTests.SaveAvatar();
                 Enter(GameSceneID.Spa);
                 Assert.Equal(1, Count(run.Log, MiniStoreOpens));
 

@@ -97,6 +97,16 @@ namespace TabTale.Zenmenia
             injectionBinder.Bind<RequestRewardedAdsSignal>().ToSingleton();
             injectionBinder.Bind<RewardedAdResultSignal>().ToSingleton();
             commandBinder.Bind<RequestRewardedAdsSignal, RequestRewardedAdsCommand>();
+
+            // Map and hub
+            injectionBinder.Bind<CanClickButtonSignal>().ToSingleton();
+            injectionBinder.Bind<GameLoadMyStatusSignal>().ToSingleton();
+            injectionBinder.Bind<MapStarFlyFinishSignal>().ToSingleton();
+            injectionBinder.Bind<CloseRankAndVideoSignal>().ToSingleton();
+            injectionBinder.Bind<EnterSceneBtnEnableSignal>().ToSingleton();
+            injectionBinder.Bind<CloseOrOpenDoor>().ToSingleton();
+            injectionBinder.Bind<ProgressBarSignal>().ToSingleton();
+            commandBinder.Bind<GameLoadMyStatusSignal, GameLoadMyStatusCommand>();
         }
     }
 }

@@ -66,7 +66,7 @@ namespace TabTale.Zenmenia
         #region guide
 
         /// <summary>The tutorial's steps; the guide is over once the saved index passes the last.</summary>
-        public List<GuideInfo> guideInfos = new List<GuideInfo>();
+        public List<GuideInfo> guideInfos = GuideSteps();
 
         public int GuideNum
         {
@@ -163,6 +163,192 @@ namespace TabTale.Zenmenia
         {
             return rvGetButtonDatas.Contains(pKey);
         }
+
+        #endregion
+
+        #region Map and hub
+
+        /// <summary>The record key of the player's name.</summary>
+        public string characterNameKey = "characterNameKey";
+
+        string m_CurCharacterName;
+
+        /// <summary>The player's name, as saved under characterNameKey until it is changed; its
+        /// changers save it again.</summary>
+        public string curCharacterName
+        {
+            get
+            {
+                if (m_CurCharacterName == null)
+                {
+                    m_CurCharacterName = GameMainController.Instance.recordStateModel.GetString(characterNameKey);
+                }
+                return m_CurCharacterName;
+            }
+            set { m_CurCharacterName = value; }
+        }
+
+        /// <summary>The character that the player is.</summary>
+        public GameCharacterTypes curRole = GameCharacterTypes.Bella;
+
+        /// <summary>The venues finished since the map was last shown; the map lights their stars
+        /// and then empties the list.</summary>
+        public List<GameSceneID> sceneIdList = new List<GameSceneID>();
+
+        /// <summary>The stars of the map's bar, shown against the record's maxStar.</summary>
+        public int lastStarCount;
+
+        /// <summary>The stars that the last scene earned; the map's star bar flies one in.</summary>
+        public int sceneStarCount;
+
+        /// <summary>Set once the show has been entered, so the map flies no star for it.</summary>
+        public bool isEnteredShow;
+
+        /// <summary>Set while the first-flow video is open from the map.</summary>
+        public bool isFristFlowOpenVideo;
+
+        /// <summary>Set while the rank list or the videos popup shows, so that a second does not
+        /// open; the popup clears it when it closes.</summary>
+        public bool popupIsShow;
+
+        /// <summary>Dispatched to refresh the map's "new" badges from the record.</summary>
+        public Signal updateNewFlagUISignal = new Signal();
+
+        /// <summary>Clears the scenes that count towards asking for rate-us, so the map asks once
+        /// for them.</summary>
+        public void ClearRateusLimitData()
+        {
+            RateusSceneList.Clear();
+        }
+
+        static LitJson.JsonData s_LevelFans;
+
+        /// <summary>The fans that each level of the rank table needs (DB/RankLevelConfig), from
+        /// the lowest level up; the player's rank is the level count less the highest level
+        /// reached.</summary>
+        public int getLevelNum(int pLevel)
+        {
+            return (int)LevelFans[pLevel];
+        }
+
+        public int getLevelCount()
+        {
+            return LevelFans.Count;
+        }
+
+        static LitJson.JsonData LevelFans
+        {
+            get
+            {
+                if (s_LevelFans == null)
+                {
+                    s_LevelFans = LitJson.JsonMapper.ToObject(Resources.Load<TextAsset>("DB/RankLevelConfig").text)["levelFans"];
+                }
+                return s_LevelFans;
+            }
+        }
+
+        /// <summary>The hub's current part (the activity panel, a saved video...).</summary>
+        public Signal<GameSceneID> ChangeMainSceneIdSignal = new Signal<GameSceneID>();
+
+        /// <summary>The scenes finished whose star has not flown to the hub's bar yet.</summary>
+        public List<GameSceneID> CompleteSceneData = new List<GameSceneID>();
+
+        /// <summary>The scenes finished in this session whose star has flown.</summary>
+        public List<GameSceneID> haveCompleteData = new List<GameSceneID>();
+
+        /// <summary>The stars shown on the hub's bar; they follow the record as the stars fly.</summary>
+        public int mCurGetStarNum;
+
+        /// <summary>The stars that open the stage door (the record's maxStar, set by the hub).</summary>
+        public static int MaxStarNum;
+
+        /// <summary>Set once the hub has read the stars of the record in this session.</summary>
+        public bool haveInitOnenterScene;
+
+        /// <summary>Whether the hub shows the stage door open.</summary>
+        public bool DoorIsOpen;
+
+        /// <summary>The stage door opens once the record's stars reach the stars needed.</summary>
+        public bool CanEnterDoor
+        {
+            get
+            {
+                GameRecordStateModel record = GameMainController.Instance.recordStateModel;
+                return record.currentStar >= record.maxStar;
+            }
+        }
+
+        /// <summary>The hub's bar as a percentage (whole numbers) of the stars that open the door.</summary>
+        public int GetProressPrecent()
+        {
+            if (MaxStarNum <= 0)
+            {
+                return 0;
+            }
+            return mCurGetStarNum * 100 / MaxStarNum;
+        }
+
+        /// <summary>Carries false while the activity panel is open (the crew is silent), true when
+        /// it closes.</summary>
+        public Signal<bool> mCrewsSoundSignal = new Signal<bool>();
+
+        /// <summary>Carries the activity to keep white and the colour for the others.</summary>
+        public Signal<GameSceneID, Color> enterSceneColorGreySignal = new Signal<GameSceneID, Color>();
+
+        /// <summary>Dispatched when the hub shows the tutorial's last step.</summary>
+        public Signal mGuideFinishSignal = new Signal();
+
+        /// <summary>The tutorial step at that index, or null past the last.</summary>
+        public GuideInfo GetGuideInfoByIndex(int pIndex)
+        {
+            if (pIndex < 0 || pIndex >= guideInfos.Count)
+            {
+                return null;
+            }
+            return guideInfos[pIndex];
+        }
+
+        /// <summary>The tutorial that the hub guides through: dress up (0), design the dance (1),
+        /// the first show (2), then, after it, the stars (3), the videos (4), the activities (5) and
+        /// the rank (6). The hand's place is on the hub's canvas (steps 2, 5 and 6 are placed at the
+        /// screen's edge by the guide itself); guideDir -1 mirrors the hand. The dialog shows its
+        /// text as it is given, so the step holds the text of its key.</summary>
+        static List<GuideInfo> GuideSteps()
+        {
+            return new List<GuideInfo>()
+            {
+                GuideStep(new Vector3(0, -200, 0), true, "txt_guide_0_mentor", 1),
+                GuideStep(new Vector3(250, -120, 0), true, "txt_guide_1_mentor", -1),
+                GuideStep(Vector3.zero, true, "txt_guide_2_mentor", -1),
+                GuideStep(new Vector3(0, -200, 0), false, "txt_guide_3_mentor", 1),
+                GuideStep(new Vector3(-380, 220, 0), true, "txt_guide_4_mentor", 1),
+                GuideStep(Vector3.zero, false, "txt_guide_5_mentor", -1),
+                GuideStep(Vector3.zero, true, "txt_guide_6_mentor", -1)
+            };
+        }
+
+        static GuideInfo GuideStep(Vector3 pPosition, bool pMask, string pDialogKey, int pDir)
+        {
+            return new GuideInfo()
+            {
+                GuidePositon = pPosition,
+                needShowMask = pMask,
+                needShowDialog = true,
+                diaologTextKey = GameLocalization.Get(pDialogKey),
+                guideDir = pDir
+            };
+        }
+
+        /// <summary>Carries the tip hand's index, whether its points are local and the points it
+        /// moves along (the first is where it starts).</summary>
+        public Signal<int, bool, Vector3[]> showFeedTipHandSignal = new Signal<int, bool, Vector3[]>();
+
+        /// <summary>Carries the index of the tip hand to hide.</summary>
+        public Signal<int> hideFeedTipHandSignal = new Signal<int>();
+
+        /// <summary>Carries the index of the tip hand that finished its moves.</summary>
+        public Signal<int> feedTipHandFinishedSignal = new Signal<int>();
 
         #endregion
     }

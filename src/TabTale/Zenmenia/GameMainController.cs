@@ -120,5 +120,50 @@ namespace TabTale.Zenmenia
         }
 
         #endregion
+
+        #region Map and hub
+
+        /// <summary>Whether the map takes drags and its status buttons take taps; off while the
+        /// map enters or travels.</summary>
+        public bool isCanDrag;
+
+        /// <summary>Rate-us is asked on the map while the session still allows it and the player
+        /// has left a scene other than the cover page and the map since it was last asked.</summary>
+        public bool canShowRateus
+        {
+            get
+            {
+                return gameData.isCanShowRateUs && gameData.RateusSceneList.Exists(id => id != GameSceneID.CoverPage && id != GameSceneID.Map);
+            }
+        }
+
+        /// <summary>The time left until the record's next daily time; once it has passed, the
+        /// next daily time moves on to the coming midnight.</summary>
+        public System.TimeSpan dailyRemaining
+        {
+            get
+            {
+                if (recordStateModel.nextDailyTime <= System.DateTime.Now)
+                {
+                    recordStateModel.nextDailyTime = System.DateTime.Today.AddDays(1);
+                }
+                return recordStateModel.nextDailyTime - System.DateTime.Now;
+            }
+        }
+
+        /// <summary>Turns the taps and drags of the UI on or off.</summary>
+        public void SetTouchEnable(bool pEnable)
+        {
+            if (UnityEngine.EventSystems.EventSystem.current != null)
+            {
+                UnityEngine.EventSystems.EventSystem.current.enabled = pEnable;
+            }
+        }
+
+        /// <summary>Carries a tip bubble's text and its side (0 left, 1 right); an empty text
+        /// closes the bubble that shows.</summary>
+        public strange.extensions.signal.impl.Signal<string, int> showOrHideTipDialogSignal = new strange.extensions.signal.impl.Signal<string, int>();
+
+        #endregion
     }
 }

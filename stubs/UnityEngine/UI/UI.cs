@@ -26,7 +26,10 @@ namespace UnityEngine.UI
     {
         public Sprite sprite { get; set; }
 
-        public Sprite overrideSprite { get { return sprite; } set { sprite = value; } }
+        /// <summary>Shown instead of the sprite while set; the sprite itself stays.</summary>
+        public Sprite overrideSprite { get { return m_OverrideSprite != null ? m_OverrideSprite : sprite; } set { m_OverrideSprite = value; } }
+
+        Sprite m_OverrideSprite;
 
         public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
 

@@ -1,0 +1,11 @@
+namespace TabTale.Zenmenia
+{
+    /// <summary>
+    /// The characters that the player can be.
+    /// </summary>
+    public enum GameCharacterTypes
+    {
+        Bella,
+        Ada
+    }
+}
