@@ -104,7 +104,7 @@ namespace Tests
 
                 Assert.Equal(new[] { 4, 1, 7, 0, -1, -1, -1, -1 }, record.designDanceStepDataList);
                 Assert.Equal(1, record.currentStar);
-                Assert.Contains(GameSceneID.Dance, Data.haveCompleteData);
+                Assert.Contains(GameSceneID.Dance, Data.CompleteSceneData);
                 Assert.Equal("MakeUp", Engine.activeScene);
                 Assert.Equal(DanceStep.None, Data.curDanceStep);
                 run.AssertClean();
@@ -116,6 +116,8 @@ namespace Tests
         {
             using (var run = new GameRun())
             {
+                // The home button is hidden while the first-time guide runs.
+                Host.Get<GameRecordStateModel>().curGuideIndex = Data.GuideNum;
                 Host.Open("Dance");
                 var music = Host.Find("music_default").GetComponent<AudioSource>();
                 Assert.True(music.isPlaying);

@@ -105,6 +105,16 @@ namespace TabTale.Zenmenia
             injectionBinder.Bind<GameMusicListHoldSignal>().ToSingleton();
             injectionBinder.Bind<DanceSaveFinishSignal>().ToSingleton();
             injectionBinder.Bind<GameRequestGiftSignal>().ToSingleton();
+
+            // Map and hub
+            injectionBinder.Bind<CanClickButtonSignal>().ToSingleton();
+            injectionBinder.Bind<GameLoadMyStatusSignal>().ToSingleton();
+            injectionBinder.Bind<MapStarFlyFinishSignal>().ToSingleton();
+            injectionBinder.Bind<CloseRankAndVideoSignal>().ToSingleton();
+            injectionBinder.Bind<EnterSceneBtnEnableSignal>().ToSingleton();
+            injectionBinder.Bind<CloseOrOpenDoor>().ToSingleton();
+            injectionBinder.Bind<ProgressBarSignal>().ToSingleton();
+            commandBinder.Bind<GameLoadMyStatusSignal, GameLoadMyStatusCommand>();
         }
     }
 }
