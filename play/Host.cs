@@ -56,6 +56,7 @@ namespace Play
             GameObject go = Target(name);
             if (go == null) return false;
             var data = new PointerEventData { position = ScreenPoint(go) };
+            PointerOver(go);
             FingerGestures.Raise(new FingerDownEvent());
             Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
             Engine.Step();
@@ -63,6 +64,7 @@ namespace Play
             Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
             FingerGestures.Raise(new TapGesture());
             FingerGestures.Raise(new FingerUpEvent());
+            PointerOver(null);
             Engine.Step();
             return true;
         }
@@ -75,6 +77,7 @@ namespace Play
             const int steps = 10;
             var data = new PointerEventData { position = ScreenPoint(go) };
             Vector2 start = data.position;
+            PointerOver(go);
             FingerGestures.Raise(new FingerDownEvent());
             Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
             Send<IBeginDragHandler>(go, h => h.OnBeginDrag(data));
@@ -92,6 +95,7 @@ namespace Play
             Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
             FingerGestures.Raise(new DragGesture { Phase = ContinuousGesturePhase.Ended, Position = data.position, TotalMove = data.position - start });
             FingerGestures.Raise(new FingerUpEvent());
+            PointerOver(null);
             Engine.Step();
             return true;
         }
@@ -133,6 +137,14 @@ namespace Play
         }
 
         static Vector2 ScreenPoint(GameObject go) { return go.transform.position; }
+
+        // The event system hears whether the finger is on a UI object (one with a graphic) or on
+        // the scene; null when the finger leaves.
+        static void PointerOver(GameObject go)
+        {
+            if (EventSystem.current == null) return;
+            EventSystem.current.SetPointerOver(go != null && go.GetComponent<UnityEngine.UI.Graphic>() != null ? go : null);
+        }
 
         // As Unity's event system does: the event goes to the nearest object, from the target up
         // through its parents, that has an enabled handler for it.

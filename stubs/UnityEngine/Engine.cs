@@ -26,6 +26,7 @@ namespace UnityEngine
         internal static readonly List<GameObject> s_Objects = new List<GameObject>();
         internal static readonly List<Invocation> s_Invokes = new List<Invocation>();
         static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
+        static long s_YieldOrder;
         static readonly List<KeyValuePair<Object, float>> s_Doomed = new List<KeyValuePair<Object, float>>();
         static readonly List<GameObject> s_Built = new List<GameObject>();
         static readonly Dictionary<string, MethodInfo> s_Methods = new Dictionary<string, MethodInfo>();
@@ -354,9 +355,10 @@ namespace UnityEngine
             }
         }
 
+        // Those due resume in the order that they yielded, as Unity's do.
         static void ResumeCoroutines(Func<Coroutine, bool> due)
         {
-            foreach (Coroutine c in s_Coroutines.Where(due).ToArray())
+            foreach (Coroutine c in s_Coroutines.Where(due).OrderBy(c => c.m_YieldOrder).ToArray())
                 if (!c.m_Done && s_Coroutines.Contains(c) && due(c)) Resume(c);
         }
 
@@ -397,6 +399,7 @@ namespace UnityEngine
                 }
                 else co.m_Wait = current is WaitForEndOfFrame ? Wait.EndOfFrame : Wait.NextFrame;
                 co.m_YieldFrame = Time.frameCount;
+                co.m_YieldOrder = ++s_YieldOrder;
                 return;
             }
         }

@@ -47,6 +47,7 @@ namespace UnityEngine
         internal Engine.Wait m_Wait;
         internal float m_ResumeAt;
         internal int m_YieldFrame;
+        internal long m_YieldOrder;
         internal Coroutine m_Child, m_Parent;
     }
 }

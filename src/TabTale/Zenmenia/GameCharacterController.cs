@@ -6,13 +6,33 @@ namespace TabTale.Zenmenia
     /// <summary>
     /// One character's body, under its root object (which scenes place and turn): it puts on the
     /// clothes asked for by their design names. Each cloth loads from "Cloths/" + name and is worn
-    /// from the next frame on; a cloth worn again is replaced, not doubled.
+    /// from the next frame on; a cloth worn again is replaced, not doubled. What it wears in each
+    /// asset category (its dressup status) starts with the body's own parts.
     /// </summary>
     public class GameCharacterController : MonoBehaviour
     {
         private const string ClothPath = "Cloths/";
+        private const float FaceTurnTime = 0.2f;
+
+        /// <summary>The body's own parts (head, body, eyes...) and, in the same order, the asset
+        /// category of each: what the character wears in those categories.</summary>
+        public AssetCategoryType[] basicPartTypes = new AssetCategoryType[0];
+        public GameObject[] basicParts = new GameObject[0];
 
         private readonly List<string> m_RequestedCloths = new List<string>();
+        private readonly List<string> m_WornCloths = new List<string>();
+        private Dictionary<AssetCategoryType, TallenorAssetData> m_DressupStatus;
+        private Transform m_FaceTurnTrans;
+        private Quaternion m_FaceTurnFrom;
+        private Quaternion m_FaceTurnTo;
+        private float m_FaceTurnTime = -1f;
+        private bool m_HairForDeco = true;
+
+        /// <summary>The clothes worn, by their design names, in the order first put on.</summary>
+        internal List<string> WornCloths
+        {
+            get { return m_WornCloths; }
+        }
 
         /// <summary>The name the dress controller knows the character by.</summary>
         public string selfCharacterName { get; internal set; }
@@ -44,19 +64,98 @@ namespace TabTale.Zenmenia
             }
         }
 
-        /// <summary>Turns the character about its vertical axis to look at the camera.</summary>
+        /// <summary>Turns the character about its vertical axis to look at the camera, over a
+        /// short moment.</summary>
         public void MakeCharacterFaceToCamera(Transform pCameraTrans)
         {
-            Vector3 pDir = pCameraTrans.position - transform.position;
+            MakeCharacterFaceToCamera(pCameraTrans, null);
+        }
+
+        /// <summary>Turns the character (or the transform given) about its vertical axis to look at
+        /// the camera (the main one when none is given), over a short moment; IsFacingCamera holds
+        /// meanwhile.</summary>
+        public void MakeCharacterFaceToCamera(Transform pCameraTrans, Transform pTargetTrans)
+        {
+            if (pCameraTrans == null)
+            {
+                pCameraTrans = Camera.main.transform;
+            }
+            m_FaceTurnTrans = pTargetTrans != null ? pTargetTrans : transform;
+            Vector3 pDir = pCameraTrans.position - m_FaceTurnTrans.position;
             pDir.y = 0;
             if (pDir.sqrMagnitude > 0)
             {
-                transform.rotation = Quaternion.LookRotation(pDir);
+                m_FaceTurnFrom = m_FaceTurnTrans.rotation;
+                m_FaceTurnTo = Quaternion.LookRotation(pDir);
+                m_FaceTurnTime = 0f;
+            }
+        }
+
+        /// <summary>True while the character turns to face the camera.</summary>
+        public bool IsFacingCamera
+        {
+            get { return m_FaceTurnTime >= 0f; }
+        }
+
+        /// <summary>The body (the object that the root places).</summary>
+        public Transform mCharacterTrans
+        {
+            get { return transform; }
+        }
+
+        /// <summary>What the character wears in the category, with the renderers that show it; null
+        /// for none.</summary>
+        public TallenorAssetData GetDressupStatusRef(AssetCategoryType pType)
+        {
+            TallenorAssetData pData;
+            return DressupStatus.TryGetValue(pType, out pData) ? pData : null;
+        }
+
+        /// <summary>Forgets what the character wears (before it is removed).</summary>
+        public void ClearDressupStatusRef()
+        {
+            DressupStatus.Clear();
+        }
+
+        /// <summary>Puts the hair in its form for a hair decoration (true) or in its form without
+        /// one (false); the hair is art, so only the form is kept.</summary>
+        public void ChangeHair(bool pForDeco)
+        {
+            m_HairForDeco = pForDeco;
+        }
+
+        private Dictionary<AssetCategoryType, TallenorAssetData> DressupStatus
+        {
+            get
+            {
+                if (m_DressupStatus == null)
+                {
+                    m_DressupStatus = new Dictionary<AssetCategoryType, TallenorAssetData>();
+                    for (int i = 0; i < basicParts.Length; i++)
+                    {
+                        var pData = new TallenorAssetData();
+                        pData.targetAssetId = basicParts[i].name;
+                        pData.targetCategoryType = basicPartTypes[i];
+                        pData.targetSMRs.AddRange(basicParts[i].GetComponentsInChildren<SkinnedMeshRenderer>(true));
+                        m_DressupStatus[basicPartTypes[i]] = pData;
+                    }
+                }
+                return m_DressupStatus;
             }
         }
 
         void Update()
         {
+            if (m_FaceTurnTime >= 0f)
+            {
+                m_FaceTurnTime += Time.deltaTime;
+                float pDone = Mathf.Clamp01(m_FaceTurnTime / FaceTurnTime);
+                m_FaceTurnTrans.rotation = Quaternion.Slerp(m_FaceTurnFrom, m_FaceTurnTo, pDone);
+                if (pDone >= 1f)
+                {
+                    m_FaceTurnTime = -1f;
+                }
+            }
             foreach (string cloth in m_RequestedCloths)
             {
                 Transform worn = transform.Find(cloth);
@@ -65,6 +164,10 @@ namespace TabTale.Zenmenia
                     Destroy(worn.gameObject);
                 }
                 CCTool.AddChild(gameObject, Resources.Load<GameObject>(ClothPath + cloth));
+                if (!m_WornCloths.Contains(cloth))
+                {
+                    m_WornCloths.Add(cloth);
+                }
             }
             m_RequestedCloths.Clear();
         }

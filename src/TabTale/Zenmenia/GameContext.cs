@@ -115,6 +115,16 @@ namespace TabTale.Zenmenia
             injectionBinder.Bind<CloseOrOpenDoor>().ToSingleton();
             injectionBinder.Bind<ProgressBarSignal>().ToSingleton();
             commandBinder.Bind<GameLoadMyStatusSignal, GameLoadMyStatusCommand>();
+
+            // Home and crew
+            injectionBinder.Bind<TallenorAssetsManager>().ToSingleton();
+            injectionBinder.Bind<InitUICategoryButtonSignal>().ToSingleton();
+            injectionBinder.Bind<InitUICategoryItemButtonSignal>().ToSingleton();
+            injectionBinder.Bind<UICategoryButtonSelectSignal>().ToSingleton();
+            injectionBinder.Bind<GiftGoldMoveFinishSignal>().ToSingleton();
+            injectionBinder.Bind<CCPopupViewCloseSignal>().ToSingleton();
+            injectionBinder.Bind<SelectCrewSignal>().ToSingleton();
+            injectionBinder.Bind<SelectCrewColorSignal>().ToSingleton();
         }
     }
 }

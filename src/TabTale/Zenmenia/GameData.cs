@@ -552,5 +552,151 @@ namespace TabTale.Zenmenia
         public Signal<int> feedTipHandFinishedSignal = new Signal<int>();
 
         #endregion
+
+        #region Home and crew
+
+        List<TallenorUICategoryData> m_SceneUIBigCategoryGroup;
+        Dictionary<DesignFaceStep, int> m_DesignFaceDataDic;
+        readonly Dictionary<GameSceneID, float> m_SceneValues = new Dictionary<GameSceneID, float>();
+
+        /// <summary>The skin colours that the face design offers, by index.</summary>
+        static readonly Color[] SkinColors =
+        {
+            new Color(1f, 0.87f, 0.77f),
+            new Color(0.94f, 0.76f, 0.6f),
+            new Color(0.78f, 0.57f, 0.42f),
+            new Color(0.55f, 0.37f, 0.26f)
+        };
+
+        /// <summary>The big UI categories of every scene, in the order of DB/AssetsCatalogue
+        /// ("uiCategories"); each scene shows those whose targetSceneId is its own.</summary>
+        public List<TallenorUICategoryData> SceneUIBigCategoryGroup
+        {
+            get
+            {
+                if (m_SceneUIBigCategoryGroup == null)
+                {
+                    m_SceneUIBigCategoryGroup = new List<TallenorUICategoryData>();
+                    LitJson.JsonData pCategories = LitJson.JsonMapper.ToObject(Resources.Load<TextAsset>("DB/AssetsCatalogue").text)["uiCategories"];
+                    for (int i = 0; i < pCategories.Count; i++)
+                    {
+                        m_SceneUIBigCategoryGroup.Add(ReadUICategory(pCategories[i]));
+                    }
+                }
+                return m_SceneUIBigCategoryGroup;
+            }
+        }
+
+        static TallenorUICategoryData ReadUICategory(LitJson.JsonData pData)
+        {
+            var pCategory = new TallenorUICategoryData();
+            pCategory.targetSceneId = (GameSceneID)System.Enum.Parse(typeof(GameSceneID), (string)pData["targetSceneId"]);
+            LitJson.JsonData pTypes = pData["assetCategoryTypes"];
+            pCategory.assetCategoryTypes = new AssetCategoryType[pTypes.Count];
+            for (int i = 0; i < pTypes.Count; i++)
+            {
+                pCategory.assetCategoryTypes[i] = (AssetCategoryType)System.Enum.Parse(typeof(AssetCategoryType), (string)pTypes[i]);
+            }
+            pCategory.itemPrefabName = (string)pData["itemPrefabName"];
+            pCategory.itemGrideCellVec = new Vector2(ReadFloat(pData["itemGrideCellVec"][0]), ReadFloat(pData["itemGrideCellVec"][1]));
+            pCategory.itemGrideSpace = new Vector2(ReadFloat(pData["itemGrideSpace"][0]), ReadFloat(pData["itemGrideSpace"][1]));
+            pCategory.itemGrideX = ReadFloat(pData["itemGrideX"]);
+            return pCategory;
+        }
+
+        static float ReadFloat(LitJson.JsonData pNumber)
+        {
+            return float.Parse(pNumber.ToString(), System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>The face design: the option chosen for each step, as the record's face list
+        /// holds it ("Step,index" entries) until choices change it.</summary>
+        public Dictionary<DesignFaceStep, int> DesignFaceDataDic
+        {
+            get
+            {
+                if (m_DesignFaceDataDic == null)
+                {
+                    m_DesignFaceDataDic = new Dictionary<DesignFaceStep, int>();
+                    foreach (string pEntry in GameMainController.Instance.recordStateModel.GetCharacterFaceRecordList)
+                    {
+                        string[] pParts = pEntry.Split(',');
+                        m_DesignFaceDataDic[(DesignFaceStep)System.Enum.Parse(typeof(DesignFaceStep), pParts[0])] = int.Parse(pParts[1]);
+                    }
+                }
+                return m_DesignFaceDataDic;
+            }
+        }
+
+        public void AddDesignFaceData(DesignFaceStep pStep, int pIndex)
+        {
+            DesignFaceDataDic[pStep] = pIndex;
+        }
+
+        /// <summary>The face design as the record keeps it: one "Step,index" entry a step.</summary>
+        public List<string> GetDesingFaceDataList()
+        {
+            var pList = new List<string>();
+            foreach (KeyValuePair<DesignFaceStep, int> pEntry in DesignFaceDataDic)
+            {
+                pList.Add(pEntry.Key.ToString() + "," + pEntry.Value.ToString());
+            }
+            return pList;
+        }
+
+        public Color GetColorByIndex(int pIndex)
+        {
+            return SkinColors[pIndex];
+        }
+
+        /// <summary>Carries the step, the item's name and the option chosen in the face design.</summary>
+        public Signal<DesignFaceStep, string, int> curDesignFaceItemSelectSignal = new Signal<DesignFaceStep, string, int>();
+
+        /// <summary>Carries a colour for the scene's other skin-coloured objects (not recorded).</summary>
+        public Signal<DesignFaceStep, string, int> ChangeSkinOtherSignal = new Signal<DesignFaceStep, string, int>();
+
+        /// <summary>Carries the character whose saved face design is to be put on again.</summary>
+        public Signal<Transform> setTargetMorphValueSignal = new Signal<Transform>();
+
+        /// <summary>Carries the character, a step and the option to put on it.</summary>
+        public Signal<Transform, DesignFaceStep, int> setTargetMorphValueByIndexSignal = new Signal<Transform, DesignFaceStep, int>();
+
+        /// <summary>Carries the character and a part newly worn, to shape it as the design says.</summary>
+        public Signal<Transform, AssetCategoryType> setTargetMorphValueByTypeSignal = new Signal<Transform, AssetCategoryType>();
+
+        /// <summary>Carries a step and the name (a prefab path) of the category chosen in it.</summary>
+        public Signal<DanceStep, string> curDanceCategorySelectSignal = new Signal<DanceStep, string>();
+
+        /// <summary>Carries the name of a design button pressed.</summary>
+        public Signal<string> curDanceButtonUIPressSignal = new Signal<string>();
+
+        /// <summary>Carries the name being typed in the name popup (not yet the player's name).</summary>
+        public Signal<string> characterNameChangeSingal = new Signal<string>();
+
+        /// <summary>Dispatched when the scene's task is done.</summary>
+        public Signal GameOver = new Signal();
+
+        /// <summary>Set while a scene shows its tip; a drag on the scene clears it.</summary>
+        public bool isTipShow;
+
+        /// <summary>Set while a category's item buttons are being made.</summary>
+        public bool processNewCategoryItem;
+
+        /// <summary>Set when the player's icon in the rank popup was tapped to remake it.</summary>
+        public bool isRankPopPlayerIconClick;
+
+        /// <summary>Carries whether the characters may make their sounds.</summary>
+        public Signal<bool> mCharacterSoundSignal = new Signal<bool>();
+
+        /// <summary>The crew group that the crew panel shows.</summary>
+        public int mCurSlectCrewInCrewScene;
+
+        /// <summary>The points that an activity scene has earned in this visit.</summary>
+        public void SetSceneValue(GameSceneID pSceneId, float pValue)
+        {
+            m_SceneValues[pSceneId] = pValue;
+        }
+
+        #endregion
     }
 }

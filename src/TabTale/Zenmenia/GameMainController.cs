@@ -180,5 +180,20 @@ namespace TabTale.Zenmenia
         public strange.extensions.signal.impl.Signal<string, int> showOrHideTipDialogSignal = new strange.extensions.signal.impl.Signal<string, int>();
 
         #endregion
+
+        #region Home and crew
+
+        /// <summary>Whether the finger that is down touched the UI (a drag that starts there
+        /// turns nothing in the scene).</summary>
+        public bool IsUGUITouched
+        {
+            get
+            {
+                UnityEngine.EventSystems.EventSystem pEventSystem = UnityEngine.EventSystems.EventSystem.current;
+                return pEventSystem != null && pEventSystem.IsPointerOverGameObject();
+            }
+        }
+
+        #endregion
     }
 }

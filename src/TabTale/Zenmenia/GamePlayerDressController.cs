@@ -88,6 +88,15 @@ namespace TabTale.Zenmenia
             }
         }
 
+        /// <summary>Saves the clothes that the player's character wears into her record.</summary>
+        public void SaveMainCharacterClothRecord()
+        {
+            if (mCharacterController != null)
+            {
+                recordStateModel.GetCharacterRecordDataList = new List<string>(mCharacterController.WornCloths);
+            }
+        }
+
         private GameCharacterController CreateCharacter(string pName, DressPersonType pType)
         {
             m_Characters.RemoveAll(c => c == null);

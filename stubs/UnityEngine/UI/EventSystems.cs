@@ -29,6 +29,16 @@ namespace UnityEngine.EventSystems
 
         public int pixelDragThreshold { get; set; } = 10;
 
+        GameObject m_PointerOver;
+
+        /// <summary>Whether the finger that is down went down on a UI object (the host says where
+        /// each touch goes down).</summary>
+        public bool IsPointerOverGameObject() { return m_PointerOver != null; }
+
+        /// <summary>The host's side: the finger went down on this UI object, or on none (null, also
+        /// when the finger leaves the screen).</summary>
+        public void SetPointerOver(GameObject uiObject) { m_PointerOver = uiObject; }
+
         void OnEnable() { current = this; }
 
         void OnDestroy()

@@ -52,6 +52,29 @@ namespace UnityEngine.UI
         public string text { get; set; } = string.Empty;
     }
 
+    /// <summary>A text field: typing sets its text, which raises onValueChanged when the text
+    /// changes (the host has no keyboard: a test sets the text as typing would).</summary>
+    public class InputField : Selectable
+    {
+        public class OnChangeEvent : UnityEvent<string> { }
+
+        string m_Text = string.Empty;
+
+        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
+
+        public string text
+        {
+            get { return m_Text; }
+            set
+            {
+                string changed = value ?? string.Empty;
+                if (changed == m_Text) return;
+                m_Text = changed;
+                onValueChanged.Invoke(m_Text);
+            }
+        }
+    }
+
     public class Mask : UIBehaviour { }
 
     public class CanvasScaler : UIBehaviour { }

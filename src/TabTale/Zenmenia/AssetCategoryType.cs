@@ -1,0 +1,21 @@
+namespace TabTale.Zenmenia
+{
+    /// <summary>
+    /// The category of an asset: a part of the body (head, body, eyes...), a piece of make-up or of
+    /// dress. The asset catalogue lists its items by these names, and a character wears at most one
+    /// asset of each.
+    /// </summary>
+    public enum AssetCategoryType
+    {
+        Basic_Head,
+        Basic_Body,
+        Basic_Eye,
+        Basic_Eyelash,
+        Basic_EyeShadow,
+        Makeup_Eyecolor,
+        Makeup_Eyelash,
+        Makeup_EyeShadow,
+        Dressup_Glasses,
+        Dressup_Hairdeco
+    }
+}

@@ -1,0 +1,27 @@
+using System.Collections.Generic;
+using TabTale.Zenmenia;
+using UnityEngine;
+
+/// <summary>
+/// An asset in use: a catalogue item as its button offers it, or a part that a character wears,
+/// with the renderers that show it (the first one carries the part's blend shapes).
+/// </summary>
+public class TallenorAssetData
+{
+    public TallenorAssetsHolder AssetsHolder;
+    public string targetAssetId = string.Empty;
+    public AssetCategoryType targetCategoryType;
+    public int targetIndex;
+    public List<SkinnedMeshRenderer> targetSMRs = new List<SkinnedMeshRenderer>();
+
+    /// <summary>
+    /// Takes the catalogue item's id, category and place.
+    /// </summary>
+    public void InitAssetData(TallenorAssetsHolder pHolder)
+    {
+        AssetsHolder = pHolder;
+        targetAssetId = pHolder.id;
+        targetCategoryType = pHolder.categoryType;
+        targetIndex = pHolder.index;
+    }
+}
