@@ -23,6 +23,7 @@ namespace Play
                 "HairSalon", "Spa", "Clinic", "PhotoStudio", "TrainingRoom", "Dance", "Show" })
                 Engine.Scenes[scene] = () => { };
             Engine.Scenes["Dance"] = Dance;
+            Engine.Scenes["HairSalon"] = HairSalon;
         }
 
         /// <summary>The first scene: the game's root, which makes the context and stays, with the

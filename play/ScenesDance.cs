@@ -31,6 +31,8 @@ namespace Play
             canvas.AddComponent<CanvasScaler>();
             ((RectTransform)canvas.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
             GameObject dragParent = Make("DragParent", canvas.transform);
+            // The star icon that the star and skill popup starts its flying star from.
+            Make("statesIcon", canvas.transform).AddComponent<Image>();
 
             GameObject managerGo = Make("GameDanceSceneManager", null);
             var musicControl = managerGo.AddComponent<GameMusicControl>();

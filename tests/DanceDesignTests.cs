@@ -79,6 +79,7 @@ namespace Tests
             using (var run = new GameRun())
             {
                 var record = Host.Get<GameRecordStateModel>();
+                Data.CurSceneID = GameSceneID.Dance;
                 Host.Open("Dance");
                 TapMoves(4, 1, 7, 0);
                 Assert.True(ButtonOn("PlayDancePreivew"));
@@ -97,8 +98,10 @@ namespace Tests
 
                 Host.Tap("DanceComplete");
                 Host.Wait(5f);
+                Assert.NotNull(Host.Find("FinishedStarPrefab(Clone)"));
                 // The popup's star view closes it when its animation ends.
-                Host.Find("FinishedStarPrefab(Clone)").GetComponent<AppModalView>().Close();
+                Host.Wait(5f);
+                Assert.Null(Host.Find("FinishedStarPrefab(Clone)"));
                 Assert.NotNull(Host.Find("SavedPopup"));
                 Host.Wait(12f);
 

@@ -211,6 +211,18 @@ namespace UnityEngine
 
     public class MeshCollider : Collider { }
 
+    /// <summary>A box about its object's position (centre and size in world units; the box is
+    /// neither turned nor scaled): <see cref="Physics.Linecast"/> hits it.</summary>
+    public class BoxCollider : Collider
+    {
+        Vector3 m_Center;
+        Vector3 m_Size = Vector3.one;
+
+        public Vector3 center { get { return m_Center; } set { m_Center = value; } }
+
+        public Vector3 size { get { return m_Size; } set { m_Size = value; } }
+    }
+
     /// <summary>Keeps its materials as Unity does: the shared ones until a script asks for
     /// <see cref="material"/> or <see cref="materials"/>, which makes the renderer its own copies
     /// first (a copy of the object starts from the shared ones again). A renderer with no material has

@@ -207,11 +207,13 @@ namespace UnityEngine
         public Vector3 GetPoint(float distance) { return m_Origin + m_Direction * distance; }
     }
 
-    /// <summary>Never filled: there is no physics world to hit.</summary>
+    /// <summary>Filled by Linecast with the box collider hit.</summary>
     public struct RaycastHit
     {
         Collider m_Collider;
         Vector2 m_TextureCoord;
+
+        internal RaycastHit(Collider collider) { m_Collider = collider; m_TextureCoord = Vector2.zero; }
 
         public Collider collider { get { return m_Collider; } }
 
@@ -220,7 +222,8 @@ namespace UnityEngine
         public Vector2 textureCoord { get { return m_TextureCoord; } }
     }
 
-    /// <summary>There is no physics world (colliders have no shapes), so every query hits nothing.</summary>
+    /// <summary>No physics world: rays hit nothing; a line hits the box colliders that it
+    /// crosses (the nearest to its start).</summary>
     public static class Physics
     {
         public static bool Raycast(Ray ray, out RaycastHit hitInfo)
@@ -238,7 +241,43 @@ namespace UnityEngine
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo)
         {
             hitInfo = default(RaycastHit);
-            return false;
+            float nearest = float.MaxValue;
+            foreach (BoxCollider box in Object.FindObjectsOfType<BoxCollider>())
+            {
+                if (!box.enabled) continue;
+                Vector3 min = box.transform.position + box.center - box.size * 0.5f;
+                Vector3 max = min + box.size;
+                float enter;
+                if (SegmentEntersBox(start, end, min, max, out enter) && enter < nearest)
+                {
+                    nearest = enter;
+                    hitInfo = new RaycastHit(box);
+                }
+            }
+            return nearest != float.MaxValue;
+        }
+
+        // The slab test: where (0..1 along the segment) the segment first is inside the box.
+        static bool SegmentEntersBox(Vector3 start, Vector3 end, Vector3 min, Vector3 max, out float enter)
+        {
+            enter = 0f;
+            float leave = 1f;
+            float[] from = { start.x, start.y, start.z }, to = { end.x, end.y, end.z };
+            float[] low = { min.x, min.y, min.z }, high = { max.x, max.y, max.z };
+            for (int axis = 0; axis < 3; axis++)
+            {
+                float delta = to[axis] - from[axis];
+                if (Mathf.Abs(delta) < 1e-6f)
+                {
+                    if (from[axis] < low[axis] || from[axis] > high[axis]) return false;
+                    continue;
+                }
+                float t1 = (low[axis] - from[axis]) / delta, t2 = (high[axis] - from[axis]) / delta;
+                enter = Math.Max(enter, Math.Min(t1, t2));
+                leave = Math.Min(leave, Math.Max(t1, t2));
+                if (enter > leave) return false;
+            }
+            return true;
         }
     }
 }

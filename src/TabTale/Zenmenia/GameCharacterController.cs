@@ -6,11 +6,13 @@ namespace TabTale.Zenmenia
     /// <summary>
     /// One character's body, under its root object (which scenes place and turn): it puts on the
     /// clothes asked for by their design names. Each cloth loads from "Cloths/" + name and is worn
-    /// from the next frame on; a cloth worn again is replaced, not doubled.
+    /// from the next frame on; a cloth worn again is replaced, not doubled, and a hair ("hair_...")
+    /// replaces the hair worn.
     /// </summary>
     public class GameCharacterController : MonoBehaviour
     {
         private const string ClothPath = "Cloths/";
+        private const string HairPrefix = "hair_";
 
         private readonly List<string> m_RequestedCloths = new List<string>();
 
@@ -44,6 +46,21 @@ namespace TabTale.Zenmenia
             }
         }
 
+        /// <summary>The salon shows a hair of its own (pTempHairId, empty for none) in place of the
+        /// player's (pHairId): her record keeps her hair, or the one shown when she had none.</summary>
+        public void SaveHairRecord(string pTempHairId, string pHairId)
+        {
+            string pKeptHairId = string.IsNullOrEmpty(pHairId) ? pTempHairId : pHairId;
+            GameRecordStateModel pRecord = GameMainController.Instance.recordStateModel;
+            List<string> pCloths = new List<string>(pRecord.GetCharacterRecordDataList);
+            pCloths.RemoveAll(c => c.StartsWith(HairPrefix));
+            if (!string.IsNullOrEmpty(pKeptHairId))
+            {
+                pCloths.Add(pKeptHairId);
+            }
+            pRecord.GetCharacterRecordDataList = pCloths;
+        }
+
         /// <summary>Turns the character about its vertical axis to look at the camera.</summary>
         public void MakeCharacterFaceToCamera(Transform pCameraTrans)
         {
@@ -63,6 +80,17 @@ namespace TabTale.Zenmenia
                 if (worn != null)
                 {
                     Destroy(worn.gameObject);
+                }
+                // A hair of the salon takes the place of the hair worn.
+                if (cloth.StartsWith(HairPrefix))
+                {
+                    foreach (Transform child in transform)
+                    {
+                        if (child.name.StartsWith(HairPrefix))
+                        {
+                            Destroy(child.gameObject);
+                        }
+                    }
                 }
                 CCTool.AddChild(gameObject, Resources.Load<GameObject>(ClothPath + cloth));
             }

@@ -115,6 +115,24 @@ namespace TabTale.Zenmenia
             injectionBinder.Bind<CloseOrOpenDoor>().ToSingleton();
             injectionBinder.Bind<ProgressBarSignal>().ToSingleton();
             commandBinder.Bind<GameLoadMyStatusSignal, GameLoadMyStatusCommand>();
+
+            // Hair salon and activity completion
+            injectionBinder.Bind<PayItemAnimationSignal>().ToSingleton();
+            injectionBinder.Bind<GenerateStarSingal>().ToSingleton();
+            injectionBinder.Bind<ChangeHairColorSignal>().ToSingleton();
+            injectionBinder.Bind<PlayIdleAniSignal>().ToSingleton();
+            injectionBinder.Bind<ChangeMaterialColorSignal>().ToSingleton();
+            injectionBinder.Bind<ChangeNextItemSignal>().ToSingleton();
+            injectionBinder.Bind<ChangePreviousItemSignal>().ToSingleton();
+            injectionBinder.Bind<ChangeHairTypeSignal>().ToSingleton();
+            injectionBinder.Bind<ChangeButtonSelectSignal>().ToSingleton();
+            injectionBinder.Bind<RequestAssetIconSignal>().ToSingleton();
+            injectionBinder.Bind<ResultAssetIconSignal>().ToSingleton();
+            injectionBinder.Bind<GoldMoveFinishSignal>().ToSingleton();
+            injectionBinder.Bind<GiftGoldMoveFinishSignal>().ToSingleton();
+            injectionBinder.Bind<ProgressBarScoreSignal>().ToSingleton();
+            injectionBinder.Bind<CloseBubbleTipSignal>().ToSingleton();
+            commandBinder.Bind<GameRequestGiftSignal, GameRequestGiftCommand>();
         }
     }
 }

@@ -552,5 +552,144 @@ namespace TabTale.Zenmenia
         public Signal<int> feedTipHandFinishedSignal = new Signal<int>();
 
         #endregion
+
+        #region Hair salon and activity completion
+
+        /// <summary>The points that each activity scene has earned on this visit (0 to 100; the
+        /// score bar keeps them there).</summary>
+        Dictionary<GameSceneID, float> m_SceneValues = new Dictionary<GameSceneID, float>();
+
+        public float GetSceneValue(GameSceneID pSceneId)
+        {
+            float pValue;
+            return m_SceneValues.TryGetValue(pSceneId, out pValue) ? pValue : 0f;
+        }
+
+        public void SetSceneValue(GameSceneID pSceneId, float pValue)
+        {
+            m_SceneValues[pSceneId] = pValue;
+        }
+
+        public void AddSceneValue(GameSceneID pSceneId, float pValue)
+        {
+            SetSceneValue(pSceneId, GetSceneValue(pSceneId) + pValue);
+        }
+
+        /// <summary>Dispatched when a scene's star and skill popup has closed: the scene shows its
+        /// next button and its thought bubble.</summary>
+        public Signal OpenBubbleAni = new Signal();
+        public Signal HideBubbleSignal = new Signal();
+        public Signal ReshowBubbleSignal = new Signal();
+
+        /// <summary>The difficulty chosen for the training room and the clinic.</summary>
+        public Degree mcurSlectDegree;
+
+        /// <summary>Where the guide's hand starts for the salon's first four steps (on the
+        /// salon's canvas, from the step's tool to the hair).</summary>
+        public Vector3[] mGuidePosData =
+        {
+            new Vector3(380, -220, 0), new Vector3(380, -220, 0), new Vector3(380, -220, 0), new Vector3(380, -220, 0)
+        };
+
+        /// <summary>Dispatched when a salon item is chosen (the choice is in mCurColorSelectData or
+        /// mCurHairTypeSelectdata).</summary>
+        public Signal mSelectItemSignal = new Signal();
+
+        /// <summary>Carries the colour chosen, so the hairstyle buttons show it.</summary>
+        public Signal<SalonItemData> mChangeHairTypeColorSignal = new Signal<SalonItemData>();
+
+        /// <summary>Shows (true) or hides (false) the character's hair.</summary>
+        public Signal<bool> SetHairState = new Signal<bool>();
+
+        /// <summary>The hairstyles picked on this salon visit, each once.</summary>
+        public List<string> usedSalonItems = new List<string>();
+
+        public SalonItemData mCurHairTypeSelectdata;
+
+        SalonItemData m_CurColorSelectData;
+
+        /// <summary>The hair colour chosen in the salon; the hair's own colour (index 0) until one
+        /// is picked.</summary>
+        public SalonItemData mCurColorSelectData
+        {
+            get
+            {
+                if (m_CurColorSelectData == null)
+                {
+                    m_CurColorSelectData = GetSalonItemdataByColorIndex(0);
+                }
+                return m_CurColorSelectData;
+            }
+            set { m_CurColorSelectData = value; }
+        }
+
+        Dictionary<HairType, Dictionary<AssetColorType, string>> m_HairTypeID;
+
+        /// <summary>The hair's id for each style in the hair's own colour (light brown, index 0).</summary>
+        public Dictionary<HairType, Dictionary<AssetColorType, string>> HairTypeID
+        {
+            get
+            {
+                if (m_HairTypeID == null)
+                {
+                    m_HairTypeID = new Dictionary<HairType, Dictionary<AssetColorType, string>>();
+                    foreach (HairType pType in System.Enum.GetValues(typeof(HairType)))
+                    {
+                        string pModel = "hair_00" + ((int)pType + 1);
+                        m_HairTypeID[pType] = new Dictionary<AssetColorType, string> { { AssetColorType.Color_LightBrown, pModel + "_0" } };
+                    }
+                }
+                return m_HairTypeID;
+            }
+        }
+
+        List<SalonItemData> m_SalonItems;
+
+        /// <summary>The salon's hairstyles or colours, in the order of DB/SalonItemConfig.</summary>
+        public List<SalonItemData> GetSalonItemDatas(SalonItemType pType)
+        {
+            if (m_SalonItems == null)
+            {
+                m_SalonItems = new List<SalonItemData>();
+                LitJson.JsonData config = LitJson.JsonMapper.ToObject(Resources.Load<TextAsset>("DB/SalonItemConfig").text);
+                foreach (LitJson.JsonData item in config["items"])
+                {
+                    m_SalonItems.Add(ReadSalonItem(item));
+                }
+            }
+            return m_SalonItems.FindAll(d => d.type == pType);
+        }
+
+        /// <summary>The colour whose index is given, or null.</summary>
+        public SalonItemData GetSalonItemdataByColorIndex(int pColorIndex)
+        {
+            return GetSalonItemDatas(SalonItemType.Color).Find(d => d.colorIndex == pColorIndex.ToString());
+        }
+
+        static SalonItemData ReadSalonItem(LitJson.JsonData pItem)
+        {
+            var pData = new SalonItemData();
+            pData.type = (SalonItemType)System.Enum.Parse(typeof(SalonItemType), (string)pItem["type"]);
+            pData.iconName = (string)pItem["iconName"];
+            pData.subIconName = pItem.ContainsKey("subIconName") ? (string)pItem["subIconName"] : string.Empty;
+            pData.prefabsName = string.Empty;
+            pData.modelName = pItem.ContainsKey("modelName") ? (string)pItem["modelName"] : string.Empty;
+            pData.colorIndex = pItem.ContainsKey("colorIndex") ? (string)pItem["colorIndex"] : string.Empty;
+            if (pItem.ContainsKey("color"))
+            {
+                string[] pRGB = ((string)pItem["color"]).Split(',');
+                pData.color = new Color(float.Parse(pRGB[0], System.Globalization.CultureInfo.InvariantCulture),
+                    float.Parse(pRGB[1], System.Globalization.CultureInfo.InvariantCulture),
+                    float.Parse(pRGB[2], System.Globalization.CultureInfo.InvariantCulture));
+            }
+            pData.ChangeColorSpecial = pItem.ContainsKey("ChangeColorSpecial") && (bool)pItem["ChangeColorSpecial"];
+            pData.Islock = pItem.ContainsKey("Islock") && (bool)pItem["Islock"];
+            pData.useRvLock = pItem.ContainsKey("useRvLock") && (bool)pItem["useRvLock"];
+            pData.useRankLock = pItem.ContainsKey("useRankLock") && (bool)pItem["useRankLock"];
+            pData.rankLevel = pItem.ContainsKey("rankLevel") ? (int)pItem["rankLevel"] : 0;
+            return pData;
+        }
+
+        #endregion
     }
 }

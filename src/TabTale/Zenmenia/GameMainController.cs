@@ -180,5 +180,41 @@ namespace TabTale.Zenmenia
         public strange.extensions.signal.impl.Signal<string, int> showOrHideTipDialogSignal = new strange.extensions.signal.impl.Signal<string, int>();
 
         #endregion
+
+        #region Hair salon and activity completion
+
+        const string GymAchievementsKey = "GymAchievements";
+
+        /// <summary>Counts the training sessions completed, toward the gym achievement (kept in
+        /// the record).</summary>
+        public void SetGymAchievements(int pCount)
+        {
+            recordStateModel.SetData(GymAchievementsKey, recordStateModel.GetInt(GymAchievementsKey) + pCount);
+        }
+
+        GameTipDialogUIView m_TipDialog;
+
+        /// <summary>Has the scene's tip bubble show the text on a side (0 left, 1 right).</summary>
+        public void ShowTipDialogUI(string pText, int pIndex)
+        {
+            GameTipDialogUIView[] pTips = FindObjectsOfType<GameTipDialogUIView>();
+            m_TipDialog = pTips.Length > 0 ? pTips[0] : null;
+            showOrHideTipDialogSignal.Dispatch(pText, pIndex);
+        }
+
+        /// <summary>Closes the tip bubble that shows.</summary>
+        public void HideTipDialogUI()
+        {
+            showOrHideTipDialogSignal.Dispatch(string.Empty, 0);
+        }
+
+        /// <summary>True from ShowTipDialogUI until the tip bubble that showed the text is gone
+        /// (a bubble removes itself once it has closed).</summary>
+        public bool TipDialogIsShow
+        {
+            get { return m_TipDialog != null; }
+        }
+
+        #endregion
     }
 }

@@ -88,6 +88,29 @@ namespace TabTale.Zenmenia
             }
         }
 
+        /// <summary>The character known by that name, or null.</summary>
+        public GameCharacterController GetCharacterControllerByName(string pName)
+        {
+            m_Characters.RemoveAll(c => c == null);
+            return m_Characters.Find(c => c.selfCharacterName == pName);
+        }
+
+        private LitJson.JsonData m_DyeColors;
+
+        /// <summary>The hair colour that a dye tool of that colour gives (DB/SalonItemConfig,
+        /// "dyeColors").</summary>
+        public Color GetTargetColorByColorType(AssetColorType pColorType)
+        {
+            if (m_DyeColors == null)
+            {
+                m_DyeColors = LitJson.JsonMapper.ToObject(Resources.Load<TextAsset>("DB/SalonItemConfig").text)["dyeColors"];
+            }
+            string[] pRGB = ((string)m_DyeColors[pColorType.ToString()]).Split(',');
+            return new Color(float.Parse(pRGB[0], System.Globalization.CultureInfo.InvariantCulture),
+                float.Parse(pRGB[1], System.Globalization.CultureInfo.InvariantCulture),
+                float.Parse(pRGB[2], System.Globalization.CultureInfo.InvariantCulture));
+        }
+
         private GameCharacterController CreateCharacter(string pName, DressPersonType pType)
         {
             m_Characters.RemoveAll(c => c == null);

@@ -35,7 +35,19 @@ namespace UnityEngine.UI
 
         float m_FillAmount = 1f;
 
-        public override Texture mainTexture { get { return sprite == null ? null : sprite.texture; } }
+        /// <summary>As Unity's: the sprite's texture; without a sprite, the material's texture, or
+        /// a white one.</summary>
+        public override Texture mainTexture
+        {
+            get
+            {
+                if (sprite != null) return sprite.texture;
+                if (material != null && material.mainTexture != null) return material.mainTexture;
+                return s_WhiteTexture;
+            }
+        }
+
+        static readonly Texture2D s_WhiteTexture = new Texture2D(4, 4, TextureFormat.ARGB32, false) { name = "UnityWhite" };
     }
 
     public class RawImage : MaskableGraphic

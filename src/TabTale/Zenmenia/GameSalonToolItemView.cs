@@ -1,0 +1,75 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace TabTale.Zenmenia
+{
+    /// <summary>
+    /// A salon tool that works by rubbing (shampoo, shower, drier, comb): dragged over the hair's
+    /// collider it fills its progress bar; once it has worked workTime seconds the step is done
+    /// (PayItemAnimationSignal with true, so the salon goes on after the character's reaction).
+    /// The tool goes back home at the end of each stroke.
+    /// </summary>
+    public class GameSalonToolItemView : GameView, IBeginDragHandler, IDragHandler, IEndDragHandler
+    {
+        public GameObject mCollider;
+        public GameObject progressBarImg;
+        public float workTime = 0.5f;
+        public float targetScale = 1.2f;
+
+        [Inject]
+        public PayItemAnimationSignal mPayItemAnimationSignal { get; set; }
+
+        [Inject]
+        public PlayIdleAniSignal mPlayIdleAniSignal { get; set; }
+
+        [Inject]
+        public GameData gameData { get; set; }
+
+        private Camera UICamera;
+        private Vector3 initPosition;
+        private float m_WorkedTime;
+
+        protected override void OnRegister()
+        {
+            base.OnRegister();
+            initPosition = transform.localPosition;
+            UICamera = GameObject.Find("Camera_UI").GetComponent<Camera>();
+            progressBarImg.SetActive(false);
+        }
+
+        public void OnBeginDrag(PointerEventData eventData)
+        {
+            gameData.hideFeedTipHandSignal.Dispatch(1);
+            mPlayIdleAniSignal.Dispatch(false);
+            transform.localScale = Vector3.one * targetScale;
+        }
+
+        public void OnDrag(PointerEventData eventData)
+        {
+            transform.position = UICamera.ScreenToWorldPoint(eventData.position);
+            Vector3 pUp = new Vector3(transform.position.x, transform.position.y, -50);
+            Vector3 pDown = new Vector3(transform.position.x, transform.position.y, 50);
+            RaycastHit pHit;
+            if (!Physics.Linecast(pUp, pDown, out pHit) || pHit.transform.gameObject != mCollider)
+            {
+                return;
+            }
+            m_WorkedTime += Time.deltaTime;
+            progressBarImg.SetActive(true);
+            progressBarImg.GetComponent<Image>().fillAmount = Mathf.Clamp01(m_WorkedTime / workTime);
+            if (m_WorkedTime >= workTime)
+            {
+                m_WorkedTime = 0f;
+                progressBarImg.SetActive(false);
+                mPayItemAnimationSignal.Dispatch(true);
+            }
+        }
+
+        public void OnEndDrag(PointerEventData eventData)
+        {
+            transform.localScale = Vector3.one;
+            transform.localPosition = initPosition;
+        }
+    }
+}
