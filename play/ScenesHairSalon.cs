@@ -69,7 +69,6 @@ namespace Play
                 tool.CombIsCompleteValue = Make("CombIsComplete", toolGo.transform).AddComponent<Text>();
                 tool.CombIsCompleteValue.text = "0";
                 tool.IsChangeValue = Make("IsChange", toolGo.transform).AddComponent<Text>();
-                tool.getFreeEffect = null;
             }
             stepObjects[4] = dye;
             stepObjects[5] = SalonTool("Comb", tools.transform, hair, false);

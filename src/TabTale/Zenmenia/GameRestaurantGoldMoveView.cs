@@ -12,8 +12,8 @@ namespace TabTale.Zenmenia
     {
         public bool isLeft;
         public int value;
-        public float hopDistance = 100f;
-        public float flyTime = 0.5f;
+        private const float HopDistance = 100f;
+        private const float FlyTime = 0.5f;
 
         [Inject]
         public GoldMoveFinishSignal mGoldMoveFinishSignal { get; set; }
@@ -31,7 +31,7 @@ namespace TabTale.Zenmenia
 
         private IEnumerator HopAndFly()
         {
-            Vector3 pLandPos = transform.position + (isLeft ? Vector3.left : Vector3.right) * hopDistance;
+            Vector3 pLandPos = transform.position + (isLeft ? Vector3.left : Vector3.right) * HopDistance;
             LeanTween.move(gameObject, pLandPos, 0.5f).setEase(LeanTweenType.easeOutBounce);
             yield return new WaitForSeconds(0.5f);
             soundManager.PlaySound(CustomSoundMapping.Map.GoldDown, SoundLayer.Main);
@@ -52,7 +52,7 @@ namespace TabTale.Zenmenia
             GameObject pTarget = GameObject.Find("statesIcon");
             Vector3 pTargetPos = pTarget != null ? pTarget.transform.position : transform.position;
             soundManager.PlaySound(CustomSoundMapping.Map.GoldFly, SoundLayer.Main);
-            LeanTween.move(gameObject, pTargetPos, flyTime).setOnComplete(OnArrive);
+            LeanTween.move(gameObject, pTargetPos, FlyTime).setOnComplete(OnArrive);
         }
 
         private void OnArrive()

@@ -6,7 +6,7 @@ namespace TabTale.Zenmenia
 {
     /// <summary>
     /// A salon tool that works by rubbing (shampoo, shower, drier, comb): dragged over the hair's
-    /// collider it fills its progress bar; once it has worked workTime seconds the step is done
+    /// collider it fills its progress bar; once it has worked half a second the step is done
     /// (PayItemAnimationSignal with true, so the salon goes on after the character's reaction).
     /// The tool goes back home at the end of each stroke.
     /// </summary>
@@ -14,8 +14,8 @@ namespace TabTale.Zenmenia
     {
         public GameObject mCollider;
         public GameObject progressBarImg;
-        public float workTime = 0.5f;
-        public float targetScale = 1.2f;
+        private const float WorkTime = 0.5f;
+        private const float TargetScale = 1.2f;
 
         [Inject]
         public PayItemAnimationSignal mPayItemAnimationSignal { get; set; }
@@ -42,7 +42,7 @@ namespace TabTale.Zenmenia
         {
             gameData.hideFeedTipHandSignal.Dispatch(1);
             mPlayIdleAniSignal.Dispatch(false);
-            transform.localScale = Vector3.one * targetScale;
+            transform.localScale = Vector3.one * TargetScale;
         }
 
         public void OnDrag(PointerEventData eventData)
@@ -57,8 +57,8 @@ namespace TabTale.Zenmenia
             }
             m_WorkedTime += Time.deltaTime;
             progressBarImg.SetActive(true);
-            progressBarImg.GetComponent<Image>().fillAmount = Mathf.Clamp01(m_WorkedTime / workTime);
-            if (m_WorkedTime >= workTime)
+            progressBarImg.GetComponent<Image>().fillAmount = Mathf.Clamp01(m_WorkedTime / WorkTime);
+            if (m_WorkedTime >= WorkTime)
             {
                 m_WorkedTime = 0f;
                 progressBarImg.SetActive(false);
