@@ -12,7 +12,9 @@ public class TallenorAssetData
     public string targetAssetId = string.Empty;
     public AssetCategoryType targetCategoryType;
     public int targetIndex;
+    public AssetColorType targetColorType;
     public List<SkinnedMeshRenderer> targetSMRs = new List<SkinnedMeshRenderer>();
+    public List<Material> targetMats = new List<Material>();
 
     /// <summary>
     /// Takes the catalogue item's id, category and place.

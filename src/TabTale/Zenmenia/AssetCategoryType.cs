@@ -16,6 +16,7 @@ namespace TabTale.Zenmenia
         Makeup_Eyelash,
         Makeup_EyeShadow,
         Dressup_Glasses,
-        Dressup_Hairdeco
+        Dressup_Hairdeco,
+        HairSalon_Hair
     }
 }

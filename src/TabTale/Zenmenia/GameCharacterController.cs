@@ -6,13 +6,15 @@ namespace TabTale.Zenmenia
     /// <summary>
     /// One character's body, under its root object (which scenes place and turn): it puts on the
     /// clothes asked for by their design names. Each cloth loads from "Cloths/" + name and is worn
-    /// from the next frame on; a cloth worn again is replaced, not doubled. What it wears in each
-    /// asset category (its dressup status) starts with the body's own parts.
+    /// from the next frame on; a cloth worn again is replaced, not doubled, and a hair ("hair_...")
+    /// replaces the hair worn. What it wears in each asset category (its dressup status) starts
+    /// with the body's own parts.
     /// </summary>
     public class GameCharacterController : MonoBehaviour
     {
         private const string ClothPath = "Cloths/";
         private const float FaceTurnTime = 0.2f;
+        private const string HairPrefix = "hair_";
 
         /// <summary>The body's own parts (head, body, eyes...) and, in the same order, the asset
         /// category of each: what the character wears in those categories.</summary>
@@ -62,6 +64,21 @@ namespace TabTale.Zenmenia
             {
                 m_RequestedCloths.Add(pClothName);
             }
+        }
+
+        /// <summary>The salon shows a hair of its own (pTempHairId, empty for none) in place of the
+        /// player's (pHairId): her record keeps her hair, or the one shown when she had none.</summary>
+        public void SaveHairRecord(string pTempHairId, string pHairId)
+        {
+            string pKeptHairId = string.IsNullOrEmpty(pHairId) ? pTempHairId : pHairId;
+            GameRecordStateModel pRecord = GameMainController.Instance.recordStateModel;
+            List<string> pCloths = new List<string>(pRecord.GetCharacterRecordDataList);
+            pCloths.RemoveAll(c => c.StartsWith(HairPrefix));
+            if (!string.IsNullOrEmpty(pKeptHairId))
+            {
+                pCloths.Add(pKeptHairId);
+            }
+            pRecord.GetCharacterRecordDataList = pCloths;
         }
 
         /// <summary>Turns the character about its vertical axis to look at the camera, over a
@@ -163,7 +180,27 @@ namespace TabTale.Zenmenia
                 {
                     Destroy(worn.gameObject);
                 }
-                CCTool.AddChild(gameObject, Resources.Load<GameObject>(ClothPath + cloth));
+                if (cloth.StartsWith(HairPrefix))
+                {
+                    foreach (Transform child in transform)
+                    {
+                        if (child.name.StartsWith(HairPrefix))
+                        {
+                            Destroy(child.gameObject);
+                        }
+                    }
+                    m_WornCloths.RemoveAll(c => c.StartsWith(HairPrefix));
+                }
+                GameObject pCloth = CCTool.AddChild(gameObject, Resources.Load<GameObject>(ClothPath + cloth));
+                if (cloth.StartsWith(HairPrefix))
+                {
+                    var pHair = new TallenorAssetData();
+                    pHair.targetAssetId = cloth;
+                    pHair.targetCategoryType = AssetCategoryType.HairSalon_Hair;
+                    pHair.targetSMRs.AddRange(pCloth.GetComponentsInChildren<SkinnedMeshRenderer>(true));
+                    pHair.targetSMRs.ForEach(r => pHair.targetMats.Add(r.material));
+                    DressupStatus[AssetCategoryType.HairSalon_Hair] = pHair;
+                }
                 if (!m_WornCloths.Contains(cloth))
                 {
                     m_WornCloths.Add(cloth);
