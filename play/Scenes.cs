@@ -25,6 +25,7 @@ namespace Play
             Engine.Scenes["Dance"] = Dance;
             Engine.Scenes["Home"] = Home;
             Engine.Scenes["SelectCrew"] = SelectCrew;
+            Engine.Scenes["Theatre"] = Theatre;
         }
 
         /// <summary>The first scene: the game's root, which makes the context and stays, with the

@@ -117,7 +117,7 @@ public class GameProfilePopupView : GameView {
         }
 
         pluginManager.ShowSceneStartDurationFlurry("Profile");
-        pluginManager.SceneEntryRecord("Profile");
+        pluginManager.SceneEntryRecord("Profile", false);
         pluginManager.StartSceneEntryFlurry(EnteySceneClickType.From_Other,false,"Profile");
      }
 

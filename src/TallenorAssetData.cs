@@ -4,7 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// An asset in use: a catalogue item as its button offers it, or a part that a character wears,
-/// with the renderers that show it (the first one carries the part's blend shapes).
+/// with the renderers that show it (the first one carries the part's blend shapes) and the
+/// materials made for it.
 /// </summary>
 public class TallenorAssetData
 {
@@ -13,6 +14,7 @@ public class TallenorAssetData
     public AssetCategoryType targetCategoryType;
     public int targetIndex;
     public List<SkinnedMeshRenderer> targetSMRs = new List<SkinnedMeshRenderer>();
+    public List<Material> targetMats = new List<Material>();
 
     /// <summary>
     /// Takes the catalogue item's id, category and place.
@@ -23,5 +25,21 @@ public class TallenorAssetData
         targetAssetId = pHolder.id;
         targetCategoryType = pHolder.categoryType;
         targetIndex = pHolder.index;
+    }
+
+    /// <summary>
+    /// Lets go of the asset: the materials made for it are destroyed, and it shows on no renderer.
+    /// </summary>
+    public void CleanAll()
+    {
+        foreach (Material pMat in targetMats)
+        {
+            if (pMat != null)
+            {
+                Object.Destroy(pMat);
+            }
+        }
+        targetMats.Clear();
+        targetSMRs.Clear();
     }
 }

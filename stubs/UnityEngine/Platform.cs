@@ -266,6 +266,8 @@ namespace UnityEngine
 
         public static void ShowLeaderboardUI() { Debug.Log("Social: leaderboard UI"); }
 
+        public static void ShowAchievementsUI() { Debug.Log("Social: achievements UI"); }
+
         sealed class LocalUser : SocialPlatforms.ILocalUser
         {
             public bool authenticated { get; private set; }

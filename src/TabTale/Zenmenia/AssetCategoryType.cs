@@ -16,6 +16,11 @@ namespace TabTale.Zenmenia
         Makeup_Eyelash,
         Makeup_EyeShadow,
         Dressup_Glasses,
-        Dressup_Hairdeco
+        Dressup_Hairdeco,
+        Makeup_Lipstick,
+        Makeup_Lipgloss,
+        Makeup_Cheek,
+        Makeup_Painting,
+        Makeup_Eyeline
     }
 }

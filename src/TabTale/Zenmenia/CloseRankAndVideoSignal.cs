@@ -3,7 +3,7 @@ using strange.extensions.signal.impl;
 namespace TabTale.Zenmenia
 {
     /// <summary>
-    /// Asks the open rank list or videos popup to close.
+    /// Dispatched when the rank list or the rank-up popup has closed.
     /// </summary>
     public class CloseRankAndVideoSignal : Signal { }
 }

@@ -125,6 +125,9 @@ namespace TabTale.Zenmenia
             injectionBinder.Bind<CCPopupViewCloseSignal>().ToSingleton();
             injectionBinder.Bind<SelectCrewSignal>().ToSingleton();
             injectionBinder.Bind<SelectCrewColorSignal>().ToSingleton();
+
+            // Saved videos and rank
+            injectionBinder.Bind<MusicSongIsPreparedToPlaySignal>().ToSingleton();
         }
     }
 }

@@ -698,5 +698,127 @@ namespace TabTale.Zenmenia
         }
 
         #endregion
+    
+
+        #region Saved videos and rank
+
+        /// <summary>Carries a saved video to the list item just made for it in the videos popup.</summary>
+        public Signal<RecordVideoData> initRecordVideoItemSignal = new Signal<RecordVideoData>();
+
+        /// <summary>Carries the name of the saved video to replay, or true for a random video.</summary>
+        public Signal<string, bool> playRecordVideoSignal = new Signal<string, bool>();
+
+        /// <summary>Carries the video that the voting popup shows (null: a random one).</summary>
+        public Signal<RecordVideoData> showVideoPopupSignal = new Signal<RecordVideoData>();
+
+        /// <summary>Asks the voting popup to play its video (again).</summary>
+        public Signal<RecordVideoData> playPopupVideoSignal = new Signal<RecordVideoData>();
+
+        /// <summary>Dispatched when the voting popup's video has played to its end.</summary>
+        public Signal popupVideoPlayEndSignal = new Signal();
+
+        /// <summary>Carries true while a replayed show takes the stage, false when it has gone.</summary>
+        public Signal<bool> processRecordVideoSignal = new Signal<bool>();
+
+        /// <summary>Dispatched when the player's name changed, for the rank views to show it.</summary>
+        public Signal refreshRankUISignal = new Signal();
+
+        /// <summary>The random video made for this popup's showing, kept until the popup closes so
+        /// that a replay shows the same show.</summary>
+        public RecordVideoData curRandomVideoData;
+
+        /// <summary>The name of the rank row whose video the voting popup shows.</summary>
+        public string curVideoName = string.Empty;
+
+        /// <summary>Set while a recorded show plays (one at a time).</summary>
+        public bool isPlayingRecord;
+
+        /// <summary>Set while the voting popup shows a video.</summary>
+        public bool videoPopupIsShow;
+
+        /// <summary>Set once the voting popup's dancers stand ready to dance.</summary>
+        public bool videoIsReady;
+
+        /// <summary>Set while a show's dance effects may play.</summary>
+        public bool canPlayDanceEffect;
+
+        static LitJson.JsonData s_RankPlayers;
+        static LitJson.JsonData s_RankUnlockItems;
+
+        /// <summary>The name of the dancer at that place of the rank table (DB/RankVideoConfig,
+        /// "players", the fewest fans first).</summary>
+        public string getPlayerName(int pIndex)
+        {
+            return (string)RankPlayers[pIndex]["name"];
+        }
+
+        /// <summary>The leagues' names from the lowest (index 0, league 5) to the top (index 4,
+        /// league 1).</summary>
+        public string[] GetRankName
+        {
+            get
+            {
+                string[] pNames = new string[5];
+                for (int i = 0; i < pNames.Length; i++)
+                {
+                    pNames[i] = GameLocalization.Get("txt_league_" + (5 - i));
+                }
+                return pNames;
+            }
+        }
+
+        /// <summary>The items that reaching the league unlocks (DB/RankUnlockItems, by league
+        /// number); none for a league that unlocks nothing.</summary>
+        public List<RankUnlockItem> GetRankUnlockItemsByRank(int pLeague)
+        {
+            if (s_RankUnlockItems == null)
+            {
+                s_RankUnlockItems = LitJson.JsonMapper.ToObject(Resources.Load<TextAsset>("DB/RankUnlockItems").text)["leagues"];
+            }
+            List<RankUnlockItem> pItems = new List<RankUnlockItem>();
+            string pKey = pLeague.ToString();
+            if (!CCTool.JSContainsKey(s_RankUnlockItems, pKey))
+            {
+                return pItems;
+            }
+            LitJson.JsonData pList = s_RankUnlockItems[pKey];
+            for (int i = 0; i < pList.Count; i++)
+            {
+                LitJson.JsonData pData = pList[i];
+                RankUnlockItem pItem = new RankUnlockItem();
+                pItem.iconPath = (string)pData["iconPath"];
+                pItem.isTallenorAssets = CCTool.JSContainsKey(pData, "isTallenorAssets") && (bool)pData["isTallenorAssets"];
+                pItem.isMatIcon = CCTool.JSContainsKey(pData, "isMatIcon") && (bool)pData["isMatIcon"];
+                if (CCTool.JSContainsKey(pData, "localScale"))
+                {
+                    pItem.localScale = ReadVector3(pData["localScale"]);
+                }
+                if (CCTool.JSContainsKey(pData, "localEulr"))
+                {
+                    pItem.localEulr = ReadVector3(pData["localEulr"]);
+                }
+                pItems.Add(pItem);
+            }
+            return pItems;
+        }
+
+        static LitJson.JsonData RankPlayers
+        {
+            get
+            {
+                if (s_RankPlayers == null)
+                {
+                    s_RankPlayers = LitJson.JsonMapper.ToObject(Resources.Load<TextAsset>("DB/RankVideoConfig").text)["players"];
+                }
+                return s_RankPlayers;
+            }
+        }
+
+        static Vector3 ReadVector3(LitJson.JsonData pData)
+        {
+            return new Vector3(ReadFloat(pData[0]), ReadFloat(pData[1]), ReadFloat(pData[2]));
+        }
+
+        #endregion
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using TabTale;
 using UnityEngine;
 
@@ -192,6 +193,139 @@ namespace TabTale.Zenmenia
                 UnityEngine.EventSystems.EventSystem pEventSystem = UnityEngine.EventSystems.EventSystem.current;
                 return pEventSystem != null && pEventSystem.IsPointerOverGameObject();
             }
+        }
+
+        #endregion
+    
+
+        #region Saved videos and rank
+
+        const string RankVideoConfigPath = "DB/RankVideoConfig";
+
+        static LitJson.JsonData s_RankVideoConfig;
+
+        /// <summary>The number of rivals in the rank table.</summary>
+        public int GetRankPlayerCount
+        {
+            get { return RankVideos.Count; }
+        }
+
+        /// <summary>The rival at that index of the rank table with its video (index 0 has the
+        /// fewest fans).</summary>
+        public RecordVideoData GetRecordVideoDataByIndex(int pIndex)
+        {
+            return LitJson.JsonMapper.ToObject<RecordVideoData>(RankVideos[pIndex]);
+        }
+
+        /// <summary>The player's league, 1 (the top) to 5, at the rank last recorded (the league
+        /// before the latest rank change); a player not ranked yet is in the last one.</summary>
+        public int lastRank
+        {
+            get
+            {
+                int pRank = recordStateModel.lastRank;
+                return pRank <= 0 ? 5 : Mathf.Clamp(pRank, 1, 99) / 20 + 1;
+            }
+        }
+
+        /// <summary>Shows the achievements, signing the player in first if needed.</summary>
+        public void ShowAchievements()
+        {
+            if (Social.localUser.authenticated)
+            {
+                Social.ShowAchievementsUI();
+                return;
+            }
+            Social.localUser.Authenticate(success =>
+            {
+                if (success)
+                {
+                    Social.ShowAchievementsUI();
+                }
+            });
+        }
+
+        /// <summary>A show made up from the parts of DB/RankVideoConfig: an outfit, make-up and
+        /// face, a crew (the last crew group dances alone) with skin colours, a stage, eight moves
+        /// and the effects and cheers of one of the recorded timings.</summary>
+        public RecordVideoData CreateRandomVideoData()
+        {
+            LitJson.JsonData pConfig = RankVideoConfig;
+            RecordVideoData pData = new RecordVideoData();
+            pData.allCloths = RandomStrings(pConfig["outfits"]);
+            pData.allMakeupTools = RandomStrings(pConfig["makeups"]);
+            pData.morphData = RandomStrings(pConfig["faces"]);
+            pData.sceneModels = RandomStrings(pConfig["stages"]);
+            pData.danceEffectData = RandomStrings(pConfig["effects"]);
+
+            int pSkinColorCount = (int)pConfig["skinColorCount"];
+            pData.crewIndex = Random.Range(0, gameData.crewGroupsList.Count);
+            pData.crewSkinIndex = new List<int> { Random.Range(0, pSkinColorCount), Random.Range(0, pSkinColorCount) };
+            pData.rolesPosIndex = pData.crewIndex < gameData.crewGroupsList.Count - 1 ? new List<int> { 0, 1, 2 } : new List<int> { 0 };
+
+            int pMoveCount = (int)pConfig["moveCount"];
+            for (int i = 0; i < (int)pConfig["danceLength"]; i++)
+            {
+                pData.animOrderIndex.Add(Random.Range(0, pMoveCount));
+            }
+
+            LitJson.JsonData pCheers = pConfig["cheers"];
+            LitJson.JsonData pTimes = pCheers[Random.Range(0, pCheers.Count)];
+            for (int i = 0; i < pTimes.Count; i++)
+            {
+                pData.cheerAudioList.Add((int)pTimes[i]);
+            }
+            return pData;
+        }
+
+        /// <summary>The rivals' videos as the record keeps them (JSON); a record that has none yet
+        /// gets the rank table's dancers (DB/RankVideoConfig, "players", the fewest fans first),
+        /// each with a show made up for it.</summary>
+        List<string> RankVideos
+        {
+            get
+            {
+                if (recordStateModel.RankVideoList.Count == 0)
+                {
+                    LitJson.JsonData pPlayers = RankVideoConfig["players"];
+                    List<string> pVideos = new List<string>();
+                    for (int i = 0; i < pPlayers.Count; i++)
+                    {
+                        RecordVideoData pData = CreateRandomVideoData();
+                        pData.showName = gameData.getPlayerName(i);
+                        pData.avatarImage = (string)pPlayers[i]["avatar"];
+                        pData.showTimesIndex = (int)pPlayers[i]["shows"];
+                        pData.fansNum = (int)pPlayers[i]["fans"];
+                        pVideos.Add(LitJson.JsonMapper.ToJson(pData));
+                    }
+                    recordStateModel.RankVideoList = pVideos;
+                }
+                return recordStateModel.RankVideoList;
+            }
+        }
+
+        static LitJson.JsonData RankVideoConfig
+        {
+            get
+            {
+                if (s_RankVideoConfig == null)
+                {
+                    s_RankVideoConfig = LitJson.JsonMapper.ToObject(Resources.Load<TextAsset>(RankVideoConfigPath).text);
+                }
+                return s_RankVideoConfig;
+            }
+        }
+
+        // One of the lists of strings, picked at random.
+        static List<string> RandomStrings(LitJson.JsonData pLists)
+        {
+            LitJson.JsonData pList = pLists[Random.Range(0, pLists.Count)];
+            List<string> pStrings = new List<string>();
+            for (int i = 0; i < pList.Count; i++)
+            {
+                pStrings.Add((string)pList[i]);
+            }
+            return pStrings;
         }
 
         #endregion

@@ -69,7 +69,7 @@ namespace TabTale.Zenmenia
 
             gameData.ClickEnteySceneType = EnteySceneClickType.From_Other;
             // Reset to 0 in OnUnRegister.
-            gameData.curMapPopupStatus = 2;
+            gameData.curMapPopupStatus = (PopupStatus)2;
 
             pluginManager.ShowVideoUIPopupFlurry("Number_of_Saved_Videos", recordStateModel.ShowRecordList.Count.ToString());
 
@@ -262,7 +262,7 @@ namespace TabTale.Zenmenia
                 return null;
             }
 
-            RecordVideoData pVideoData = LitJson.JsonMapper.ToObject<RecordVideoData>(pVideoJson, false);
+            RecordVideoData pVideoData = LitJson.JsonMapper.ToObject<RecordVideoData>(pVideoJson);
             return pVideoData;
         }
     }

@@ -1,8 +1,12 @@
+using System.Collections.Generic;
+
 namespace TabTale.Zenmenia
 {
     /// <summary>
     /// One item of the asset catalogue (DB/AssetsCatalogue), as its category lists it: its id
-    /// (unique), its place in the category and, for a face-design choice, what it changes.
+    /// (unique), its place in the category and, for a face-design choice, what it changes; its
+    /// icons and materials by their Resources paths (an icon drawn through a material when it
+    /// changes colour).
     /// </summary>
     public class TallenorAssetsHolder
     {
@@ -10,5 +14,8 @@ namespace TabTale.Zenmenia
         public int index;
         public AssetCategoryType categoryType;
         public DesignFaceStep designFaceStep;
+        public List<TallenorImageHolder> imageHolderList = new List<TallenorImageHolder>();
+        public List<TallenorMaterialHolder> materialHolderList = new List<TallenorMaterialHolder>();
+        public bool iconChangeColor;
     }
 }
