@@ -17,6 +17,11 @@ namespace TabTale.Zenmenia
         Makeup_EyeShadow,
         Dressup_Glasses,
         Dressup_Hairdeco,
-        HairSalon_Hair
+        HairSalon_Hair,
+        Makeup_Lipstick,
+        Makeup_Lipgloss,
+        Makeup_Cheek,
+        Makeup_Painting,
+        Makeup_Eyeline
     }
 }

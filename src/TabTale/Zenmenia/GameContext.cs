@@ -142,6 +142,9 @@ namespace TabTale.Zenmenia
             injectionBinder.Bind<ProgressBarScoreSignal>().ToSingleton();
             injectionBinder.Bind<CloseBubbleTipSignal>().ToSingleton();
             commandBinder.Bind<GameRequestGiftSignal, GameRequestGiftCommand>();
+
+            // Saved videos and rank
+            injectionBinder.Bind<MusicSongIsPreparedToPlaySignal>().ToSingleton();
         }
     }
 }
