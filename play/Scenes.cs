@@ -26,6 +26,7 @@ namespace Play
             Engine.Scenes["Home"] = Home;
             Engine.Scenes["SelectCrew"] = SelectCrew;
             Engine.Scenes["HairSalon"] = HairSalon;
+            Engine.Scenes["Dress"] = Dress;
         }
 
         /// <summary>The first scene: the game's root, which makes the context and stays, with the

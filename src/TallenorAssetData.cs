@@ -13,11 +13,13 @@ public class TallenorAssetData
     public AssetCategoryType targetCategoryType;
     public int targetIndex;
     public AssetColorType targetColorType;
+    /// <summary>Locked until bought (the catalogue item's isLock).</summary>
+    public bool lockDefault;
     public List<SkinnedMeshRenderer> targetSMRs = new List<SkinnedMeshRenderer>();
     public List<Material> targetMats = new List<Material>();
 
     /// <summary>
-    /// Takes the catalogue item's id, category and place.
+    /// Takes the catalogue item's id, category, place and lock.
     /// </summary>
     public void InitAssetData(TallenorAssetsHolder pHolder)
     {
@@ -25,5 +27,6 @@ public class TallenorAssetData
         targetAssetId = pHolder.id;
         targetCategoryType = pHolder.categoryType;
         targetIndex = pHolder.index;
+        lockDefault = pHolder.isLock;
     }
 }

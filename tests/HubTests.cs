@@ -59,6 +59,7 @@ namespace Tests
                 Record.maxStar = 3;
                 Record.currentStar = 1;
                 Host.Open("MainScene");
+                Record.SetFirstEnteredScene(GameSceneID.Dress, false); // a visit after the first
                 Host.Open("Dress"); // where the star is earned
                 Record.currentStar = 2;
                 data.AddCompleteScene(GameSceneID.Dress);

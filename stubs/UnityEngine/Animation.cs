@@ -136,7 +136,18 @@ namespace UnityEngine
         Dictionary<string, float> m_Floats = new Dictionary<string, float>();
         Dictionary<string, bool> m_Triggers = new Dictionary<string, bool>();
 
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        RuntimeAnimatorController m_Controller;
+
+        /// <summary>A controller given to an animator that has played nothing yet enters at Idle.</summary>
+        public RuntimeAnimatorController runtimeAnimatorController
+        {
+            get { return m_Controller; }
+            set
+            {
+                m_Controller = value;
+                if (value != null && m_State == null) Play(EntryState, -1, 0f);
+            }
+        }
 
         public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }
 

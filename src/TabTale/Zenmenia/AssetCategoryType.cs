@@ -17,6 +17,12 @@ namespace TabTale.Zenmenia
         Makeup_EyeShadow,
         Dressup_Glasses,
         Dressup_Hairdeco,
-        HairSalon_Hair
+        HairSalon_Hair,
+        Dressup_Leotards,
+        Dressup_Top,
+        Dressup_Bottom,
+        Dressup_Tights,
+        Dressup_Shoes,
+        Dressup_Earrings
     }
 }

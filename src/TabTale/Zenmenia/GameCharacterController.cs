@@ -8,7 +8,8 @@ namespace TabTale.Zenmenia
     /// clothes asked for by their design names. Each cloth loads from "Cloths/" + name and is worn
     /// from the next frame on; a cloth worn again is replaced, not doubled, and a hair ("hair_...")
     /// replaces the hair worn. What it wears in each asset category (its dressup status) starts
-    /// with the body's own parts.
+    /// with the body's own parts; a catalogue item put on takes the place of the one worn in its
+    /// category.
     /// </summary>
     public class GameCharacterController : MonoBehaviour
     {
@@ -64,6 +65,39 @@ namespace TabTale.Zenmenia
             {
                 m_RequestedCloths.Add(pClothName);
             }
+        }
+
+        /// <summary>Puts the catalogue item on in place of what the character wears in its
+        /// category; the player's outfit is saved (pSaveRecord) when her scene saves it.</summary>
+        public void RequestNewClothByClothAssetData(TallenorAssetData pAssetData, bool pSaveRecord)
+        {
+            TallenorAssetData pWorn = GetDressupStatusRef(pAssetData.targetCategoryType);
+            if (pWorn != null && pWorn.targetAssetId != pAssetData.targetAssetId)
+            {
+                TakeOffCloth(pWorn.targetAssetId);
+            }
+            var pData = new TallenorAssetData();
+            pData.InitAssetData(pAssetData.AssetsHolder);
+            DressupStatus[pAssetData.targetCategoryType] = pData;
+            RequestNewClothByDesign(pAssetData.targetAssetId, pSaveRecord);
+        }
+
+        /// <summary>Takes the catalogue item off if the character wears it.</summary>
+        public void RemoveClothByClothAssetData(TallenorAssetData pAssetData, bool pSaveRecord)
+        {
+            TallenorAssetData pWorn = GetDressupStatusRef(pAssetData.targetCategoryType);
+            if (pWorn != null && pWorn.targetAssetId == pAssetData.targetAssetId)
+            {
+                TakeOffCloth(pWorn.targetAssetId);
+                DressupStatus.Remove(pAssetData.targetCategoryType);
+            }
+        }
+
+        /// <summary>Saves the clothes that the character wears as the player's outfit in her
+        /// record.</summary>
+        public void SaveClothRecord()
+        {
+            GameMainController.Instance.recordStateModel.GetCharacterRecordDataList = new List<string>(m_WornCloths);
         }
 
         /// <summary>The salon shows a hair of its own (pTempHairId, empty for none) in place of the
@@ -141,6 +175,17 @@ namespace TabTale.Zenmenia
             m_HairForDeco = pForDeco;
         }
 
+        // Takes a cloth off, worn or still asked for.
+        private void TakeOffCloth(string pClothName)
+        {
+            m_RequestedCloths.Remove(pClothName);
+            Transform pWorn = transform.Find(pClothName);
+            if (m_WornCloths.Remove(pClothName) && pWorn != null)
+            {
+                Destroy(pWorn.gameObject);
+            }
+        }
+
         private Dictionary<AssetCategoryType, TallenorAssetData> DressupStatus
         {
             get
@@ -200,6 +245,14 @@ namespace TabTale.Zenmenia
                     pHair.targetSMRs.AddRange(pCloth.GetComponentsInChildren<SkinnedMeshRenderer>(true));
                     pHair.targetSMRs.ForEach(r => pHair.targetMats.Add(r.material));
                     DressupStatus[AssetCategoryType.HairSalon_Hair] = pHair;
+                }
+                foreach (TallenorAssetData pStatus in DressupStatus.Values)
+                {
+                    if (pStatus.targetAssetId == cloth && pStatus.AssetsHolder != null)
+                    {
+                        pStatus.targetSMRs.Clear();
+                        pStatus.targetSMRs.AddRange(pCloth.GetComponentsInChildren<SkinnedMeshRenderer>(true));
+                    }
                 }
                 if (!m_WornCloths.Contains(cloth))
                 {

@@ -142,6 +142,13 @@ namespace TabTale.Zenmenia
             injectionBinder.Bind<ProgressBarScoreSignal>().ToSingleton();
             injectionBinder.Bind<CloseBubbleTipSignal>().ToSingleton();
             commandBinder.Bind<GameRequestGiftSignal, GameRequestGiftCommand>();
+
+            // Dress up
+            injectionBinder.Bind<TallenorUICategoryData>();
+            injectionBinder.Bind<CreateUICategorySignal>().ToSingleton();
+            injectionBinder.Bind<RequestPlayAnimSignal>().ToSingleton();
+            injectionBinder.Bind<DressAniPlaySignal>().ToSingleton();
+            injectionBinder.Bind<UICategoryItemButtonSelectSignal>().ToSingleton();
         }
     }
 }

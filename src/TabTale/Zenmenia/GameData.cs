@@ -600,6 +600,13 @@ namespace TabTale.Zenmenia
             pCategory.itemGrideCellVec = new Vector2(ReadFloat(pData["itemGrideCellVec"][0]), ReadFloat(pData["itemGrideCellVec"][1]));
             pCategory.itemGrideSpace = new Vector2(ReadFloat(pData["itemGrideSpace"][0]), ReadFloat(pData["itemGrideSpace"][1]));
             pCategory.itemGrideX = ReadFloat(pData["itemGrideX"]);
+            if (pData.ContainsKey("categoryName"))
+            {
+                pCategory.categoryName = (string)pData["categoryName"];
+                pCategory.categoryPrefabName = (string)pData["categoryPrefabName"];
+                pCategory.cameraPos = ReadVector3(pData["cameraPos"]);
+                pCategory.characterPos = ReadVector3(pData["characterPos"]);
+            }
             return pCategory;
         }
 
@@ -827,6 +834,24 @@ namespace TabTale.Zenmenia
             pData.useRankLock = pItem.ContainsKey("useRankLock") && (bool)pItem["useRankLock"];
             pData.rankLevel = pItem.ContainsKey("rankLevel") ? (int)pItem["rankLevel"] : 0;
             return pData;
+        }
+
+        #endregion
+
+        #region Dress up
+
+        /// <summary>Whether the dress scene's character may be turned and lifted by a drag.</summary>
+        public bool dressCanDrag = true;
+
+        /// <summary>The UI category that the last scene showed.</summary>
+        public TallenorUICategoryData lastSceneUICategoryData;
+
+        /// <summary>Carries the animator state that the dress scene's character is to play.</summary>
+        public Signal<string> playAnimSignal = new Signal<string>();
+
+        static Vector3 ReadVector3(LitJson.JsonData pVector)
+        {
+            return new Vector3(ReadFloat(pVector[0]), ReadFloat(pVector[1]), ReadFloat(pVector[2]));
         }
 
         #endregion

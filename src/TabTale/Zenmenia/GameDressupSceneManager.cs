@@ -728,6 +728,8 @@ namespace TabTale.Zenmenia {
             }
         }
 
+        void ProcessTapGesture(TapGesture pTapGesture) { havetapSomething = true; }
+
         void ProcessDragGesture(DragGesture pDragGesture)
         {
             if (isResetCam)

@@ -5,9 +5,10 @@ namespace TabTale.Zenmenia
 {
     /// <summary>
     /// Makes and keeps the characters. The player's own is made once, wearing the clothes saved in
-    /// her record, and kept across the scenes; the extra characters (crew, mentor, stand-ins) that
-    /// a scene makes go with it or are removed again. Each character is a body ("Characters/Girl"
-    /// or "Characters/Boy") named after it, under a root object "name_Root" that scenes place.
+    /// her record (a catalogue item in its category), and kept across the scenes; the extra
+    /// characters (crew, mentor, stand-ins) that a scene makes go with it or are removed again.
+    /// Each character is a body ("Characters/Girl" or "Characters/Boy") named after it, under a
+    /// root object "name_Root" that scenes place.
     /// </summary>
     public class GamePlayerDressController
     {
@@ -19,6 +20,18 @@ namespace TabTale.Zenmenia
 
         [Inject]
         public GameRecordStateModel recordStateModel { get; set; }
+
+        [Inject]
+        public TallenorAssetsManager assetsManager { get; set; }
+
+        /// <summary>The categories changed on this dress-up visit.</summary>
+        public List<string> changedCategory { get; set; }
+
+        /// <summary>The items (by id) put on during this visit.</summary>
+        public List<string> changedDress { get; set; }
+
+        /// <summary>The category of the item that the dress scene put on last.</summary>
+        public string currentCategory { get; set; }
 
         /// <summary>The player's character.</summary>
         public GameCharacterController mCharacterController { get; private set; }
@@ -46,7 +59,17 @@ namespace TabTale.Zenmenia
                 Object.DontDestroyOnLoad(mCharacterController.mCharacterRootTrans.gameObject);
                 foreach (string cloth in recordStateModel.GetCharacterRecordDataList)
                 {
-                    mCharacterController.RequestNewClothByDesign(cloth);
+                    TallenorAssetsHolder pHolder = assetsManager.GetTallenorAssetsHolderById(cloth);
+                    if (pHolder != null)
+                    {
+                        var pData = new TallenorAssetData();
+                        pData.InitAssetData(pHolder);
+                        mCharacterController.RequestNewClothByClothAssetData(pData, false);
+                    }
+                    else
+                    {
+                        mCharacterController.RequestNewClothByDesign(cloth);
+                    }
                 }
                 mCurCharacterController = mCharacterController;
             }

@@ -2,7 +2,8 @@ namespace TabTale.Zenmenia
 {
     /// <summary>
     /// One item of the asset catalogue (DB/AssetsCatalogue), as its category lists it: its id
-    /// (unique), its place in the category and, for a face-design choice, what it changes.
+    /// (unique), its place in the category, for a face-design choice what it changes, the scene
+    /// that offers it (a GameSceneID name) and whether it is locked until bought.
     /// </summary>
     public class TallenorAssetsHolder
     {
@@ -10,5 +11,7 @@ namespace TabTale.Zenmenia
         public int index;
         public AssetCategoryType categoryType;
         public DesignFaceStep designFaceStep;
+        public string scene = string.Empty;
+        public bool isLock;
     }
 }

@@ -33,6 +33,21 @@ namespace TabTale.Zenmenia
             return m_CategoryHolders.TryGetValue(pType, out pHolder) ? pHolder : null;
         }
 
+        /// <summary>The catalogue item with that id, or null.</summary>
+        public TallenorAssetsHolder GetTallenorAssetsHolderById(string pId)
+        {
+            LoadCatalogue();
+            foreach (TallenorDressCategoryConfigHolder pHolder in m_CategoryHolders.Values)
+            {
+                TallenorAssetsHolder pItem = pHolder.assetsHolderList.Find(h => h.id == pId);
+                if (pItem != null)
+                {
+                    return pItem;
+                }
+            }
+            return null;
+        }
+
         private void LoadCatalogue()
         {
             if (m_CategoryHolders != null)
