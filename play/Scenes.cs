@@ -27,6 +27,7 @@ namespace Play
             Engine.Scenes["SelectCrew"] = SelectCrew;
             Engine.Scenes["HairSalon"] = HairSalon;
             Engine.Scenes["Theatre"] = Theatre;
+            Engine.Scenes["Dress"] = Dress;
         }
 
         /// <summary>The first scene: the game's root, which makes the context and stays, with the

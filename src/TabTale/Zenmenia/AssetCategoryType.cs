@@ -22,6 +22,12 @@ namespace TabTale.Zenmenia
         Makeup_Lipgloss,
         Makeup_Cheek,
         Makeup_Painting,
-        Makeup_Eyeline
+        Makeup_Eyeline,
+        Dressup_Leotards,
+        Dressup_Top,
+        Dressup_Bottom,
+        Dressup_Tights,
+        Dressup_Shoes,
+        Dressup_Earrings
     }
 }

@@ -145,6 +145,13 @@ namespace TabTale.Zenmenia
 
             // Saved videos and rank
             injectionBinder.Bind<MusicSongIsPreparedToPlaySignal>().ToSingleton();
+
+            // Dress up
+            injectionBinder.Bind<TallenorUICategoryData>();
+            injectionBinder.Bind<CreateUICategorySignal>().ToSingleton();
+            injectionBinder.Bind<RequestPlayAnimSignal>().ToSingleton();
+            injectionBinder.Bind<DressAniPlaySignal>().ToSingleton();
+            injectionBinder.Bind<UICategoryItemButtonSelectSignal>().ToSingleton();
         }
     }
 }

@@ -4,9 +4,10 @@ namespace TabTale.Zenmenia
 {
     /// <summary>
     /// One item of the asset catalogue (DB/AssetsCatalogue), as its category lists it: its id
-    /// (unique), its place in the category and, for a face-design choice, what it changes; its
-    /// icons and materials by their Resources paths (an icon drawn through a material when it
-    /// changes colour).
+    /// (unique), its place in the category, for a face-design choice what it changes, the scene
+    /// that offers it (a GameSceneID name) and whether it is locked until bought; its icons and
+    /// materials by their Resources paths (an icon drawn through a material when it changes
+    /// colour).
     /// </summary>
     public class TallenorAssetsHolder
     {
@@ -17,5 +18,7 @@ namespace TabTale.Zenmenia
         public List<TallenorImageHolder> imageHolderList = new List<TallenorImageHolder>();
         public List<TallenorMaterialHolder> materialHolderList = new List<TallenorMaterialHolder>();
         public bool iconChangeColor;
+        public string scene = string.Empty;
+        public bool isLock;
     }
 }
