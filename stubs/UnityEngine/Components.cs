@@ -189,6 +189,10 @@ namespace UnityEngine
     public class Light : Behaviour { }
 
     /// <summary>There is no physics: a collider has no shape to hit, so its Raycast finds nothing.</summary>
+    /// <summary>What a ray hits. A box collider is a box about its object's position (centre and
+    /// size in world units, neither turned nor scaled); a capsule, a ball of its radius there; a
+    /// mesh collider, the unit box scaled by its object's scale. The texture coordinate of a hit is
+    /// where on the box's front (x, y) it lands, 0 to 1.</summary>
     public class Collider : Component
     {
         bool m_Enabled = true;
@@ -197,8 +201,25 @@ namespace UnityEngine
 
         public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
+            float distance;
             hitInfo = default(RaycastHit);
-            return false;
+            if (!m_Enabled || !Hit(ray, maxDistance, out distance)) return false;
+            hitInfo = new RaycastHit(this, ray.GetPoint(distance));
+            return true;
+        }
+
+        internal virtual void Bounds(out Vector3 min, out Vector3 max)
+        {
+            Vector3 half = transform.localScale * 0.5f;
+            min = transform.position - half;
+            max = transform.position + half;
+        }
+
+        internal virtual bool Hit(Ray ray, float maxDistance, out float distance)
+        {
+            Vector3 min, max;
+            Bounds(out min, out max);
+            return Physics.RayEntersBox(ray, maxDistance, min, max, out distance);
         }
     }
 
@@ -207,12 +228,25 @@ namespace UnityEngine
         float m_Radius = 0.5f;
 
         public float radius { get { return m_Radius; } set { m_Radius = System.Math.Max(0f, value); } }
+
+        internal override void Bounds(out Vector3 min, out Vector3 max)
+        {
+            min = transform.position - Vector3.one * m_Radius;
+            max = transform.position + Vector3.one * m_Radius;
+        }
+
+        internal override bool Hit(Ray ray, float maxDistance, out float distance)
+        {
+            Vector3 toCentre = transform.position - ray.origin;
+            float along = Vector3.Dot(toCentre, ray.direction);
+            float miss = toCentre.sqrMagnitude - along * along;
+            distance = along - Mathf.Sqrt(System.Math.Max(0f, m_Radius * m_Radius - miss));
+            return miss <= m_Radius * m_Radius && along >= 0f && distance <= maxDistance;
+        }
     }
 
     public class MeshCollider : Collider { }
 
-    /// <summary>A box about its object's position (centre and size in world units; the box is
-    /// neither turned nor scaled): <see cref="Physics.Linecast"/> hits it.</summary>
     public class BoxCollider : Collider
     {
         Vector3 m_Center;
@@ -221,6 +255,12 @@ namespace UnityEngine
         public Vector3 center { get { return m_Center; } set { m_Center = value; } }
 
         public Vector3 size { get { return m_Size; } set { m_Size = value; } }
+
+        internal override void Bounds(out Vector3 min, out Vector3 max)
+        {
+            min = transform.position + m_Center - m_Size * 0.5f;
+            max = min + m_Size;
+        }
     }
 
     /// <summary>Keeps its materials as Unity does: the shared ones until a script asks for

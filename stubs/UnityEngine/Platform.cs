@@ -211,70 +211,78 @@ namespace UnityEngine
     public struct RaycastHit
     {
         Collider m_Collider;
-        Vector2 m_TextureCoord;
+        Vector3 m_Point;
 
-        internal RaycastHit(Collider collider) { m_Collider = collider; m_TextureCoord = Vector2.zero; }
+        internal RaycastHit(Collider collider, Vector3 point) { m_Collider = collider; m_Point = point; }
 
         public Collider collider { get { return m_Collider; } }
 
         public Transform transform { get { return m_Collider == null ? null : m_Collider.transform; } }
 
-        public Vector2 textureCoord { get { return m_TextureCoord; } }
+        public Vector2 textureCoord
+        {
+            get
+            {
+                if (m_Collider == null) return Vector2.zero;
+                Vector3 min, max;
+                m_Collider.Bounds(out min, out max);
+                return new Vector2(Fraction(m_Point.x, min.x, max.x), Fraction(m_Point.y, min.y, max.y));
+            }
+        }
+
+        static float Fraction(float v, float low, float high) { return high > low ? Mathf.Clamp01((v - low) / (high - low)) : 0f; }
     }
 
-    /// <summary>No physics world: rays hit nothing; a line hits the box colliders that it
-    /// crosses (the nearest to its start).</summary>
+    /// <summary>Rays and lines hit the enabled colliders of active objects (see Collider for their
+    /// shapes), the nearest first.</summary>
     public static class Physics
     {
         public static bool Raycast(Ray ray, out RaycastHit hitInfo)
         {
-            hitInfo = default(RaycastHit);
-            return false;
+            return Raycast(ray, out hitInfo, float.PositiveInfinity, ~0);
         }
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             hitInfo = default(RaycastHit);
-            return false;
-        }
-
-        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo)
-        {
-            hitInfo = default(RaycastHit);
             float nearest = float.MaxValue;
-            foreach (BoxCollider box in Object.FindObjectsOfType<BoxCollider>())
+            foreach (Collider collider in Object.FindObjectsOfType<Collider>())
             {
-                if (!box.enabled) continue;
-                Vector3 min = box.transform.position + box.center - box.size * 0.5f;
-                Vector3 max = min + box.size;
-                float enter;
-                if (SegmentEntersBox(start, end, min, max, out enter) && enter < nearest)
+                float distance;
+                if (!collider.enabled || (layerMask & (1 << collider.gameObject.layer)) == 0) continue;
+                if (collider.Hit(ray, maxDistance, out distance) && distance < nearest)
                 {
-                    nearest = enter;
-                    hitInfo = new RaycastHit(box);
+                    nearest = distance;
+                    hitInfo = new RaycastHit(collider, ray.GetPoint(distance));
                 }
             }
             return nearest != float.MaxValue;
         }
 
-        // The slab test: where (0..1 along the segment) the segment first is inside the box.
-        static bool SegmentEntersBox(Vector3 start, Vector3 end, Vector3 min, Vector3 max, out float enter)
+        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo)
+        {
+            Vector3 dir = end - start;
+            return Raycast(new Ray(start, dir), out hitInfo, dir.magnitude, ~0);
+        }
+
+        // The slab test: how far along the ray (within maxDistance) it first is inside the box.
+        internal static bool RayEntersBox(Ray ray, float maxDistance, Vector3 min, Vector3 max, out float enter)
         {
             enter = 0f;
-            float leave = 1f;
-            float[] from = { start.x, start.y, start.z }, to = { end.x, end.y, end.z };
+            float leave = maxDistance;
+            float[] from = { ray.origin.x, ray.origin.y, ray.origin.z }, dir = { ray.direction.x, ray.direction.y, ray.direction.z };
             float[] low = { min.x, min.y, min.z }, high = { max.x, max.y, max.z };
             for (int axis = 0; axis < 3; axis++)
             {
-                float delta = to[axis] - from[axis];
-                if (Mathf.Abs(delta) < 1e-6f)
+                if (Mathf.Abs(dir[axis]) < 1e-7f)
                 {
                     if (from[axis] < low[axis] || from[axis] > high[axis]) return false;
                     continue;
                 }
-                float t1 = (low[axis] - from[axis]) / delta, t2 = (high[axis] - from[axis]) / delta;
-                enter = Math.Max(enter, Math.Min(t1, t2));
-                leave = Math.Min(leave, Math.Max(t1, t2));
+                float t1 = (low[axis] - from[axis]) / dir[axis], t2 = (high[axis] - from[axis]) / dir[axis];
+                if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
+                enter = System.Math.Max(enter, t1);
+                leave = System.Math.Min(leave, t2);
                 if (enter > leave) return false;
             }
             return true;
