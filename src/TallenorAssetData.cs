@@ -16,11 +16,14 @@ public class TallenorAssetData
     public AssetColorType targetColorType;
     /// <summary>Locked until bought (the catalogue item's isLock).</summary>
     public bool lockDefault;
+    /// <summary>Where its images are: the catalogue item's icons (Resources paths), or the file of
+    /// an image picked from the photo album.</summary>
+    public string[] targetIconPaths = new string[0];
     public List<SkinnedMeshRenderer> targetSMRs = new List<SkinnedMeshRenderer>();
     public List<Material> targetMats = new List<Material>();
 
     /// <summary>
-    /// Takes the catalogue item's id, category, place and lock.
+    /// Takes the catalogue item's id, category, place, lock and icons.
     /// </summary>
     public void InitAssetData(TallenorAssetsHolder pHolder)
     {
@@ -29,6 +32,7 @@ public class TallenorAssetData
         targetCategoryType = pHolder.categoryType;
         targetIndex = pHolder.index;
         lockDefault = pHolder.isLock;
+        targetIconPaths = pHolder.imageHolderList.ConvertAll(item => item.imagePath).ToArray();
     }
 
     /// <summary>

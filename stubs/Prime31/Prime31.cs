@@ -1,8 +1,10 @@
 // Stand-in for Prime31's Android plug-ins (Etcetera and the Android permissions wrapper): a plain
-// device on which the app holds the permissions it asks for, whose photo album has no pictures,
-// and whose web view only logs the page it would show.
+// device on which the app holds the permissions it asks for, whose photo album is the folder DCIM
+// of its storage (the save folder; it has no pictures unless some are put there), and whose web
+// view only logs the page it would show.
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 public sealed class AndroidPermissionsWrapper
@@ -38,12 +40,24 @@ public sealed class AndroidPermissionsWrapper
 
 public static class EtceteraAndroid
 {
-    /// <summary>Opens the album chooser. The album is empty, so the chooser is closed without a
-    /// pick and the manager reports it cancelled.</summary>
+    /// <summary>Opens the album chooser: the newest picture of the album is picked and the
+    /// manager reports its file; an empty album closes the chooser without a pick, reported as
+    /// cancelled.</summary>
     public static void promptForPictureFromAlbum(string name)
     {
-        Debug.Log("EtceteraAndroid: album chooser for '" + name + "' -> no pictures, cancelled");
-        EtceteraAndroidManager.AlbumChooserCancelled();
+        string album = Path.Combine(Application.persistentDataPath, "DCIM");
+        string[] pictures = Directory.Exists(album)
+            ? Directory.GetFiles(album).Where(f => f.EndsWith(".png", StringComparison.OrdinalIgnoreCase) || f.EndsWith(".jpg", StringComparison.OrdinalIgnoreCase))
+                .OrderBy(File.GetLastWriteTimeUtc).ThenBy(f => f, StringComparer.Ordinal).ToArray()
+            : new string[0];
+        if (pictures.Length == 0)
+        {
+            Debug.Log("EtceteraAndroid: album chooser for '" + name + "' -> no pictures, cancelled");
+            EtceteraAndroidManager.AlbumChooserCancelled();
+            return;
+        }
+        Debug.Log("EtceteraAndroid: album chooser for '" + name + "' -> " + pictures[pictures.Length - 1]);
+        EtceteraAndroidManager.AlbumChooserSucceeded(pictures[pictures.Length - 1]);
     }
 
     /// <summary>Would show the page in an in-app web view; there is no network, so it is logged.</summary>
@@ -52,7 +66,8 @@ public static class EtceteraAndroid
         Debug.Log("EtceteraAndroid: web view " + url);
     }
 
-    /// <summary>A texture named after the image file, or null if there is no such file.</summary>
+    /// <summary>The image file as a texture named after it (a file that is no readable PNG gives
+    /// a small blank one), or null if there is no such file.</summary>
     public static Texture2D textureFromFileAtPath(string filePath)
     {
         if (string.IsNullOrEmpty(filePath) || !File.Exists(filePath))
@@ -60,7 +75,9 @@ public static class EtceteraAndroid
             Debug.LogError("EtceteraAndroid: textureFromFileAtPath: no file at " + filePath);
             return null;
         }
-        return new Texture2D { name = Path.GetFileNameWithoutExtension(filePath) };
+        Texture2D texture = Texture2D.FromImage(File.ReadAllBytes(filePath));
+        texture.name = Path.GetFileNameWithoutExtension(filePath);
+        return texture;
     }
 }
 
@@ -69,6 +86,11 @@ public static class EtceteraAndroidManager
     public static event Action<string> albumChooserSucceededEvent;
 
     public static event Action albumChooserCancelledEvent;
+
+    internal static void AlbumChooserSucceeded(string imagePath)
+    {
+        if (albumChooserSucceededEvent != null) albumChooserSucceededEvent(imagePath);
+    }
 
     internal static void AlbumChooserCancelled()
     {

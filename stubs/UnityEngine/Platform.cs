@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine: the device and its services as a plain Android device answers
 // them (screen, input, system info, cache, file loading with WWW, the Java bridge, immediate-mode
-// GUI, physics queries, the game service's local user). No keys or mouse from the host, no
-// network, no physics world.
+// GUI, physics queries, the game service's local user, the cameras). No keys or mouse from the
+// host, no network, no physics world.
 using System;
 using System.IO;
 using System.Text;
@@ -35,6 +35,36 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static string deviceModel { get { return "Google Pixel 4a"; } }
+    }
+
+    public struct WebCamDevice
+    {
+        public string name { get; internal set; }
+
+        public bool isFrontFacing { get; internal set; }
+    }
+
+    /// <summary>A device camera's picture. The device has a back and a front camera; nothing is
+    /// captured, so the picture is a blank texture.</summary>
+    public class WebCamTexture : Texture
+    {
+        public static WebCamDevice[] devices
+        {
+            get
+            {
+                return new[] { new WebCamDevice { name = "Camera 0" }, new WebCamDevice { name = "Camera 1", isFrontFacing = true } };
+            }
+        }
+
+        public WebCamTexture(string deviceName) { this.deviceName = deviceName; }
+
+        public string deviceName { get; private set; }
+
+        public bool isPlaying { get; private set; }
+
+        public void Play() { isPlaying = true; }
+
+        public void Stop() { isPlaying = false; }
     }
 
     public static class Caching

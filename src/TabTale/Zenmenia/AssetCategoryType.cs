@@ -2,7 +2,8 @@ namespace TabTale.Zenmenia
 {
     /// <summary>
     /// The category of an asset: a part of the body (head, body, eyes...), a piece of make-up or of
-    /// dress. The asset catalogue lists its items by these names, and a character wears at most one
+    /// dress, or a background of the photo studio (from the catalogue, or picked from the photo
+    /// album). The asset catalogue lists its items by these names, and a character wears at most one
     /// asset of each.
     /// </summary>
     public enum AssetCategoryType
@@ -28,6 +29,8 @@ namespace TabTale.Zenmenia
         Dressup_Bottom,
         Dressup_Tights,
         Dressup_Shoes,
-        Dressup_Earrings
+        Dressup_Earrings,
+        Photo_BgTxture,
+        Photo_AlbumImage
     }
 }

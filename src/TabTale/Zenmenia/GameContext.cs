@@ -152,6 +152,18 @@ namespace TabTale.Zenmenia
             injectionBinder.Bind<RequestPlayAnimSignal>().ToSingleton();
             injectionBinder.Bind<DressAniPlaySignal>().ToSingleton();
             injectionBinder.Bind<UICategoryItemButtonSelectSignal>().ToSingleton();
+
+            // Photo studio
+            injectionBinder.Bind<TallenorAssetData>();
+            injectionBinder.Bind<GameCommonIdButtonSignal>().ToSingleton();
+            injectionBinder.Bind<PhotoInitBgImageByTypeSignal>().ToSingleton();
+            injectionBinder.Bind<PhotoStudioBgImageMoveSignal>().ToSingleton();
+            injectionBinder.Bind<RequestPickImageByAlbumSignal>().ToSingleton();
+            injectionBinder.Bind<ResultPickImageByAlbumSignal>().ToSingleton();
+            injectionBinder.Bind<PhotoAlbumSaveImageSignal>().ToSingleton();
+            injectionBinder.Bind<SelectCoverChangeSignal>().ToSingleton();
+            injectionBinder.Bind<CameraResetSignal>().ToSingleton();
+            commandBinder.Bind<RequestPickImageByAlbumSignal, RequestPickImageByAlbumCommand>();
         }
     }
 }

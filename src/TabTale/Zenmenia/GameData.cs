@@ -972,5 +972,37 @@ namespace TabTale.Zenmenia
         }
 
         #endregion
+
+        #region Photo studio
+
+        /// <summary>The photo studio's background images in order (the catalogue's, with the album
+        /// pictures put in); empty outside the studio.</summary>
+        public List<TallenorAssetData> listPhotoImageData;
+
+        /// <summary>The index in listPhotoImageData of the background image in the middle of the
+        /// studio's screen.</summary>
+        public int PhotoStudioCenterImageIndex;
+
+        private CoverIndex mCurSelectCoverIndex;
+
+        /// <summary>The cover chosen in the cover shoot; setting it has SelectCoverChangeSignal tell
+        /// the cover tiles.</summary>
+        public CoverIndex CurSelectCoverIndex
+        {
+            get { return mCurSelectCoverIndex; }
+            set
+            {
+                mCurSelectCoverIndex = value;
+                GameMainController.Instance.selectCoverChangeSignal.Dispatch(value);
+            }
+        }
+
+        /// <summary>The chosen cover's name for the analytics.</summary>
+        public string getCurSelectCoverFlurryName()
+        {
+            return mCurSelectCoverIndex.ToString();
+        }
+
+        #endregion
     }
 }

@@ -364,5 +364,14 @@ namespace TabTale.Zenmenia
         }
 
         #endregion
+
+        #region Photo studio
+
+        /// <summary>Tells the cover tiles which cover is chosen (GameData.CurSelectCoverIndex
+        /// sends it).</summary>
+        [Inject]
+        public SelectCoverChangeSignal selectCoverChangeSignal { get; set; }
+
+        #endregion
     }
 }
