@@ -28,6 +28,7 @@ namespace Play
             Engine.Scenes["HairSalon"] = HairSalon;
             Engine.Scenes["Theatre"] = Theatre;
             Engine.Scenes["Dress"] = Dress;
+            Engine.Scenes["TrainingRoom"] = TrainingRoom;
         }
 
         /// <summary>The first scene: the game's root, which makes the context and stays, with the

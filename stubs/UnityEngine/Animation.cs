@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine: the Animation and Animator components. Nothing moves: each keeps
-// the clip or state last played and its time on the game clock (Time.time), and its parameters.
+// Stand-in for the Unity engine: the Animation and Animator components. Nothing moves but what a
+// written clip moves: each keeps the clip or state last played and its time on the game clock
+// (Time.time), and its parameters.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,7 +10,8 @@ namespace UnityEngine
     /// <summary>Plays named clips. A clip name it does not have yet gets a blank one-second clip
     /// (the clips are art, not written), so every name can be played. With a default clip it plays
     /// that clip by itself, as Unity's "play automatically" does, from the first time its playing
-    /// state is read while its object is active.</summary>
+    /// state is read while its object is active (a written clip, from its first frame active).
+    /// A written clip moves its objects and calls its events as it plays.</summary>
     public class Animation : Behaviour, IEnumerable
     {
         AnimationClip m_Clip;
@@ -17,6 +19,8 @@ namespace UnityEngine
         List<float> m_Speeds = new List<float>();
         string m_Playing;          // the clip playing, null when stopped
         float m_PlayStart;
+        string m_Sampled;          // the written clip being sampled, null once it has ended
+        float m_SampledTime;       // its time at the last sample (-1 before the first)
         bool m_PlayAutomatically = true;
         bool m_AutoPlayDone;
 
@@ -47,6 +51,8 @@ namespace UnityEngine
             Index(animation);
             m_Playing = animation;
             m_PlayStart = Time.time;
+            m_Sampled = animation;
+            m_SampledTime = -1f;
             m_AutoPlayDone = true;
             return true;
         }
@@ -54,6 +60,7 @@ namespace UnityEngine
         public void Stop()
         {
             m_Playing = null;
+            m_Sampled = null;
             m_AutoPlayDone = true;
         }
 
@@ -76,6 +83,32 @@ namespace UnityEngine
         public IEnumerator GetEnumerator()
         {
             return Enumerable.Range(0, m_Clips.Count).Select(i => new AnimationState(this, i)).ToList().GetEnumerator();
+        }
+
+        /// <summary>Each frame, after the scripts' Update and coroutines: every active Animation
+        /// playing a written clip puts its curves' values on its objects and calls the events
+        /// that the clip has passed, as Unity samples animations.</summary>
+        internal static void SampleAll()
+        {
+            foreach (Animation a in Engine.LiveObjects().SelectMany(g => g.m_Components).OfType<Animation>().ToArray())
+                if (!a.m_Destroyed && a.isActiveAndEnabled) a.Sample();
+        }
+
+        void Sample()
+        {
+            if (m_Clip != null && m_Clip.HasContent) AutoPlay();
+            if (m_Sampled == null) return;
+            int i = IndexOf(m_Sampled);
+            AnimationClip clip = m_Clips[i];
+            if (!clip.HasContent) return;
+            float time = System.Math.Min((Time.time - m_PlayStart) * Mathf.Abs(m_Speeds[i]), clip.length);
+            clip.ApplyCurves(transform, time);
+            float from = m_SampledTime;
+            m_SampledTime = time;
+            if (time >= clip.length) m_Sampled = null;
+            foreach (string method in clip.EventsBetween(from, time).ToArray())
+                foreach (MonoBehaviour b in gameObject.GetComponents<MonoBehaviour>())
+                    if (!b.m_Destroyed) Engine.Send(b, method);
         }
 
         void AutoPlay()

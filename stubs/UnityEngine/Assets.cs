@@ -237,12 +237,54 @@ namespace UnityEngine
         public float length { get { return m_Length; } }
     }
 
+    /// <summary>A blank clip lasts one second and moves nothing. A written clip (an .asset) gives
+    /// its length, its curves ("Child/Path: localScale time=value time=value ...", a uniform scale
+    /// between its keys) and its events ("time Method": the method is called on the scripts of
+    /// the Animation's object when the clip passes that time).</summary>
     public class AnimationClip : Object
     {
         internal float m_Length = 1f;
+        internal List<string> m_Curves = new List<string>();
+        internal List<string> m_Events = new List<string>();
 
         /// <summary>Seconds; a blank clip lasts one second.</summary>
         public float length { get { return m_Length; } }
+
+        internal bool HasContent { get { return m_Curves.Count > 0 || m_Events.Count > 0; } }
+
+        /// <summary>Puts the curves' values at the clip's time on the objects under the root.</summary>
+        internal void ApplyCurves(Transform root, float time)
+        {
+            foreach (string curve in m_Curves)
+            {
+                int colon = curve.LastIndexOf(':');
+                string[] parts = curve.Substring(colon + 1).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                Transform target = root.Find(curve.Substring(0, colon).Trim());
+                if (target == null || parts[0] != "localScale") continue;
+                float[][] keys = parts.Skip(1).Select(k => k.Split('=').Select(n => float.Parse(n, System.Globalization.CultureInfo.InvariantCulture)).ToArray()).ToArray();
+                float value = keys[keys.Length - 1][1];
+                if (time <= keys[0][0]) value = keys[0][1];
+                else
+                    for (int i = 1; i < keys.Length; i++)
+                        if (time <= keys[i][0])
+                        {
+                            value = keys[i - 1][1] + (keys[i][1] - keys[i - 1][1]) * (time - keys[i - 1][0]) / (keys[i][0] - keys[i - 1][0]);
+                            break;
+                        }
+                target.localScale = new Vector3(value, value, value);
+            }
+        }
+
+        /// <summary>The methods of the events after the time from (not included) up to the time to.</summary>
+        internal IEnumerable<string> EventsBetween(float from, float to)
+        {
+            foreach (string evt in m_Events)
+            {
+                string[] parts = evt.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                float time = float.Parse(parts[0], System.Globalization.CultureInfo.InvariantCulture);
+                if (time > from && time <= to) yield return parts[1];
+            }
+        }
     }
 
     public class RuntimeAnimatorController : Object { }

@@ -92,6 +92,7 @@ namespace UnityEngine
                 s_Invokes.Remove(i);
                 if (i.owner != null) Send(i.owner, i.method);
             }
+            Animation.SampleAll();
             foreach (MonoBehaviour b in Live().Where(b => b.m_Started).ToArray())
                 if (b.m_Live) Send(b, "LateUpdate");
             foreach (MonoBehaviour b in Live().Where(b => b.m_Started).ToArray())
@@ -316,7 +317,7 @@ namespace UnityEngine
             return found;
         }
 
-        static void Send(MonoBehaviour b, string message, params object[] args)
+        internal static void Send(MonoBehaviour b, string message, params object[] args)
         {
             MethodInfo m = FindMethod(b.GetType(), message, args.Length);
             if (m == null) return;

@@ -28,6 +28,7 @@ namespace TabTale.Zenmenia
         Dressup_Bottom,
         Dressup_Tights,
         Dressup_Shoes,
-        Dressup_Earrings
+        Dressup_Earrings,
+        Training_Hat
     }
 }

@@ -152,6 +152,20 @@ namespace TabTale.Zenmenia
             injectionBinder.Bind<RequestPlayAnimSignal>().ToSingleton();
             injectionBinder.Bind<DressAniPlaySignal>().ToSingleton();
             injectionBinder.Bind<UICategoryItemButtonSelectSignal>().ToSingleton();
+
+            // Training room
+            injectionBinder.Bind<TShowSendScoreSignal>().ToSingleton();
+            injectionBinder.Bind<TShowCameraEffectSignal>().ToSingleton();
+            injectionBinder.Bind<ScoreValueResetSignal>().ToSingleton();
+            injectionBinder.Bind<ScoreBarFullSignal>().ToSingleton();
+            injectionBinder.Bind<TShowScoreChangeSignal>().ToSingleton();
+            injectionBinder.Bind<TimeOutSignal>().ToSingleton();
+            injectionBinder.Bind<PauseTimeSignal>().ToSingleton();
+            injectionBinder.Bind<SetTrainingTypeSignal>().ToSingleton();
+            injectionBinder.Bind<ScoreAddAnimationSignal>().ToSingleton();
+            injectionBinder.Bind<TrainingOpenGiftPanel>().ToSingleton();
+            injectionBinder.Bind<OnPopupClosedSingnal>().ToSingleton();
+            injectionBinder.Bind<GenerateTraningStarSignal>().ToSingleton();
         }
     }
 }

@@ -972,5 +972,100 @@ namespace TabTale.Zenmenia
         }
 
         #endregion
+
+        #region Training room
+
+        /// <summary>Where the training room's tap buttons go on their panel (local UI units).</summary>
+        private const float TrainButtonMinX = -420f;
+        private const float TrainButtonMaxX = 420f;
+        private const float TrainButtonMinY = -220f;
+        private const float TrainButtonMaxY = 180f;
+
+        /// <summary>How far apart (UI units) the two buttons of a double tap button are.</summary>
+        private const float TrainDoubleButtonMinGap = 220f;
+        private const float TrainDoubleButtonMaxGap = 380f;
+
+        /// <summary>The training taps of this visit: the running combo (a miss sets it back to 0),
+        /// the score and the perfect taps.</summary>
+        public int CombooNum;
+        public int ScoreNum;
+        public int PerfectNum;
+
+        /// <summary>Set while the balance game lets its prompts come (the rotate and jump games
+        /// clear it when they end).</summary>
+        public bool CanShowTrainButton;
+
+        /// <summary>Set while the balance game is the one played.</summary>
+        public bool isTrainingBalance;
+
+        /// <summary>The scenes that the training room may send to next (a random one each time,
+        /// taken off the list); the room refills it when it is empty.</summary>
+        public List<GameSceneID> readyToScenesList = new List<GameSceneID>();
+
+        /// <summary>Carries the mini-game that starts now.</summary>
+        public Signal<TrainGameType> mSelectGameSignal = new Signal<TrainGameType>();
+
+        /// <summary>Carries the difficulty once the count-down before the games is over: the music
+        /// and its buttons start.</summary>
+        public Signal<Degree> mTimeCountDownOver = new Signal<Degree>();
+
+        /// <summary>Carries the difficulty when a hit time of the music comes: a tap button is
+        /// wanted (single or double as the room draws).</summary>
+        public Signal<Degree> mGenerButtonRandom = new Signal<Degree>();
+
+        /// <summary>Carries the kind of tap button to put up and the speed of its ring.</summary>
+        public Signal<ButtonType, float> mGenerButtonSignal = new Signal<ButtonType, float>();
+
+        /// <summary>Carries a tap's score and where the tapped button was (world position).</summary>
+        public Signal<int, Vector3> mClickTrainButtonSignal = new Signal<int, Vector3>();
+
+        /// <summary>Dispatched for a tap at the perfect moment.</summary>
+        public Signal mClickPerfectSignal = new Signal();
+
+        /// <summary>Dispatched for a tap button that ran out untapped.</summary>
+        public Signal mTrainMissSignal = new Signal();
+
+        /// <summary>Carries the effect named by a tapped button that has one.</summary>
+        public Signal<string> mShowSceneMiniGameClickSignal = new Signal<string>();
+
+        /// <summary>A place for a single tap button, anywhere in the buttons' area.</summary>
+        public TallenorDanceOneButtonClickData getDanceOneButtonData()
+        {
+            Vector2 pPos = RandomTrainButtonPos();
+            TallenorDanceOneButtonClickData pData = new TallenorDanceOneButtonClickData();
+            pData.ButtonPosX = pPos.x;
+            pData.ButtonPosY = pPos.y;
+            return pData;
+        }
+
+        /// <summary>Places for the two buttons of a double tap button, anywhere in the area and
+        /// a gap apart (the last place drawn when twenty draws found no such gap).</summary>
+        public TallenorDanceTwoButtonClickData getDanceTwoButtonData()
+        {
+            Vector2 pFirst = RandomTrainButtonPos();
+            Vector2 pSecond = RandomTrainButtonPos();
+            for (int i = 0; i < 20; i++)
+            {
+                float pGap = (pFirst - pSecond).sqrMagnitude;
+                if (pGap >= TrainDoubleButtonMinGap * TrainDoubleButtonMinGap && pGap <= TrainDoubleButtonMaxGap * TrainDoubleButtonMaxGap)
+                {
+                    break;
+                }
+                pSecond = RandomTrainButtonPos();
+            }
+            TallenorDanceTwoButtonClickData pData = new TallenorDanceTwoButtonClickData();
+            pData.Button1PosX = pFirst.x;
+            pData.Button1PosY = pFirst.y;
+            pData.Button2PosX = pSecond.x;
+            pData.Button2PosY = pSecond.y;
+            return pData;
+        }
+
+        private static Vector2 RandomTrainButtonPos()
+        {
+            return new Vector2(Random.Range(TrainButtonMinX, TrainButtonMaxX), Random.Range(TrainButtonMinY, TrainButtonMaxY));
+        }
+
+        #endregion
     }
 }
