@@ -29,6 +29,7 @@ namespace Play
             Engine.Scenes["Theatre"] = Theatre;
             Engine.Scenes["Dress"] = Dress;
             Engine.Scenes["PhotoStudio"] = PhotoStudio;
+            Engine.Scenes["TrainingRoom"] = TrainingRoom;
         }
 
         /// <summary>The first scene: the game's root, which makes the context and stays, with the

@@ -112,6 +112,19 @@ namespace Tests
         }
 
         [Fact]
+        public void TheSameCompletionAskedTwiceWhileItsPopupShowsGivesOneGift()
+        {
+            using (var run = new GameRun())
+            {
+                // The training room's score bar and its game both ask in the same frame.
+                HairSalonTests.EnterSalon();
+                Host.Get<GameRequestGiftSignal>().Dispatch(GameSceneID.TrainingRoom);
+                Host.Get<GameRequestGiftSignal>().Dispatch(GameSceneID.TrainingRoom);
+                Assert.Equal(1, run.Log.Split('\n').Count(l => l.Contains("open UIPrefabs/FinishedStarPrefab")));
+            }
+        }
+
+        [Fact]
         public void ThePopupRaisesTheScenesSkillByItsLevelAndDifficultyAndCapsTheStars()
         {
             using (var run = new GameRun())

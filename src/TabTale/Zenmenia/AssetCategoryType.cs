@@ -31,6 +31,7 @@ namespace TabTale.Zenmenia
         Dressup_Shoes,
         Dressup_Earrings,
         Photo_BgTxture,
-        Photo_AlbumImage
+        Photo_AlbumImage,
+        Training_Hat
     }
 }

@@ -164,6 +164,20 @@ namespace TabTale.Zenmenia
             injectionBinder.Bind<SelectCoverChangeSignal>().ToSingleton();
             injectionBinder.Bind<CameraResetSignal>().ToSingleton();
             commandBinder.Bind<RequestPickImageByAlbumSignal, RequestPickImageByAlbumCommand>();
+
+            // Training room
+            injectionBinder.Bind<TShowSendScoreSignal>().ToSingleton();
+            injectionBinder.Bind<TShowCameraEffectSignal>().ToSingleton();
+            injectionBinder.Bind<ScoreValueResetSignal>().ToSingleton();
+            injectionBinder.Bind<ScoreBarFullSignal>().ToSingleton();
+            injectionBinder.Bind<TShowScoreChangeSignal>().ToSingleton();
+            injectionBinder.Bind<TimeOutSignal>().ToSingleton();
+            injectionBinder.Bind<PauseTimeSignal>().ToSingleton();
+            injectionBinder.Bind<SetTrainingTypeSignal>().ToSingleton();
+            injectionBinder.Bind<ScoreAddAnimationSignal>().ToSingleton();
+            injectionBinder.Bind<TrainingOpenGiftPanel>().ToSingleton();
+            injectionBinder.Bind<OnPopupClosedSingnal>().ToSingleton();
+            injectionBinder.Bind<GenerateTraningStarSignal>().ToSingleton();
         }
     }
 }
