@@ -28,6 +28,8 @@ namespace Play
             Engine.Scenes["HairSalon"] = HairSalon;
             Engine.Scenes["Theatre"] = Theatre;
             Engine.Scenes["Dress"] = Dress;
+            Engine.Scenes["Spa"] = Spa;
+            Engine.Scenes["Clinic"] = Clinic;
         }
 
         /// <summary>The first scene: the game's root, which makes the context and stays, with the

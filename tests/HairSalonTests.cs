@@ -55,7 +55,8 @@ namespace Tests
 
         static string WornHair()
         {
-            return Host.Find("MainCharacter").transform.Cast<Transform>().Select(t => t.name).Single(n => n.StartsWith("hair_"));
+            // The player's character, also where a scene hides it (the spa shows its own).
+            return Host.Get<GamePlayerDressController>().mCharacterTrans.Cast<Transform>().Select(t => t.name).Single(n => n.StartsWith("hair_"));
         }
 
         [Fact]

@@ -123,7 +123,8 @@ namespace UnityEngine
     /// <summary>Keeps the state last played on it (every state lasts one second, the length of its
     /// clip, which is not known here) and its parameters. Only the base layer is kept. The game's
     /// controllers (art, not here) enter at their "Idle" state and go back to it: a state played
-    /// runs once, then the animator is at Idle again.</summary>
+    /// runs once, then the animator is at Idle again. At Idle, a bool parameter that is true starts
+    /// the state that the controller's transition for it names.</summary>
     public class Animator : Behaviour
     {
         const string BaseLayer = "Base Layer.";
@@ -168,11 +169,7 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             if (m_State == null) return new AnimatorStateInfo(null, 0, StateLength, 0f);
-            if (m_State != EntryState && Time.time - m_StateStart >= StateLength)
-            {
-                m_StateStart += StateLength;
-                m_State = EntryState;
-            }
+            Advance();
             return new AnimatorStateInfo(m_State, Crc32.Of(BaseLayer + m_State), StateLength, (Time.time - m_StateStart) / StateLength);
         }
 
@@ -180,9 +177,28 @@ namespace UnityEngine
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
         {
             if (m_State == null) return new AnimatorClipInfo[0];
+            Advance();
             var clip = new AnimationClip { name = m_State };
             clip.m_Length = StateLength;
             return new[] { new AnimatorClipInfo(clip) };
+        }
+
+        // A state that has run goes back to Idle; at Idle a transition whose bool is true starts.
+        void Advance()
+        {
+            if (m_State != EntryState && Time.time - m_StateStart >= StateLength)
+            {
+                m_StateStart += StateLength;
+                m_State = EntryState;
+            }
+            if (m_State != EntryState || m_Controller == null) return;
+            foreach (KeyValuePair<string, string> transition in m_Controller.m_BoolTransitions)
+            {
+                if (!GetBool(transition.Key)) continue;
+                m_State = transition.Value;
+                m_StateStart = Time.time;
+                return;
+            }
         }
 
         public void SetBool(string name, bool value) { m_Bools[name] = value; }

@@ -245,7 +245,16 @@ namespace UnityEngine
         public float length { get { return m_Length; } }
     }
 
-    public class RuntimeAnimatorController : Object { }
+    /// <summary>A controller's states and clips are art (not written): every state lasts one
+    /// second and goes back to "Idle" (see Animator). The host gives a scene's controller the
+    /// transitions from Idle that the scene's scripts start with a bool parameter.</summary>
+    public class RuntimeAnimatorController : Object
+    {
+        internal Dictionary<string, string> m_BoolTransitions = new Dictionary<string, string>();
+
+        /// <summary>At Idle, the bool parameter set true starts the state (for the host).</summary>
+        public void AddBoolTransition(string parameter, string state) { m_BoolTransitions[parameter] = state; }
+    }
 }
 
 namespace UnityEngine.Audio

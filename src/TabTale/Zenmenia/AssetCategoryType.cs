@@ -2,8 +2,8 @@ namespace TabTale.Zenmenia
 {
     /// <summary>
     /// The category of an asset: a part of the body (head, body, eyes...), a piece of make-up or of
-    /// dress. The asset catalogue lists its items by these names, and a character wears at most one
-    /// asset of each.
+    /// dress, a spa treatment. The asset catalogue lists its items by these names, and a character
+    /// wears at most one asset of each.
     /// </summary>
     public enum AssetCategoryType
     {
@@ -28,6 +28,15 @@ namespace TabTale.Zenmenia
         Dressup_Bottom,
         Dressup_Tights,
         Dressup_Shoes,
-        Dressup_Earrings
+        Dressup_Earrings,
+        Spa_Steam,
+        Spa_Cleanser,
+        Spa_Pimple,
+        Spa_PimpleSwab,
+        Spa_Nosestrip,
+        Spa_Mask,
+        Spa_Pouch,
+        Spa_Concealer,
+        Spa_Hair
     }
 }

@@ -115,6 +115,12 @@ namespace TabTale.Zenmenia
             pRecord.GetCharacterRecordDataList = pCloths;
         }
 
+        /// <summary>Turns the character to look at the main camera, over a short moment.</summary>
+        public void MakeCharacterFaceToCamera()
+        {
+            MakeCharacterFaceToCamera(null, null);
+        }
+
         /// <summary>Turns the character about its vertical axis to look at the camera, over a
         /// short moment.</summary>
         public void MakeCharacterFaceToCamera(Transform pCameraTrans)

@@ -200,7 +200,7 @@ namespace TabTale.Zenmenia
 			// is shown. OnUnRegister restores its earlier active state.
 			if (dressController.mCharacterTrans != null) {
 				TallenorAssetData assData = dressController.mCharacterController.GetDressupStatusRef (AssetCategoryType.HairSalon_Hair);
-				hairId = assData.targetAssetId;
+				hairId = assData?.targetAssetId ?? hairId;
 				characterActiveStatus = dressController.mCharacterTrans.gameObject.activeSelf;
 				dressController.mCharacterTrans.gameObject.SetActive (false);
 			}

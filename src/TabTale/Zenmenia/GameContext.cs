@@ -152,6 +152,28 @@ namespace TabTale.Zenmenia
             injectionBinder.Bind<RequestPlayAnimSignal>().ToSingleton();
             injectionBinder.Bind<DressAniPlaySignal>().ToSingleton();
             injectionBinder.Bind<UICategoryItemButtonSelectSignal>().ToSingleton();
+
+            // Spa and clinic
+            injectionBinder.Bind<GameMakeupController>().ToSingleton();
+            injectionBinder.Bind<TallenorMakeupPaintKit>().ToValue(new TallenorMakeupPaintKit(null, null));
+            injectionBinder.Bind<GameSpaSetupSignal>().ToSingleton();
+            injectionBinder.Bind<SpaCleanMainPaintSignal>().ToSingleton();
+            injectionBinder.Bind<SpaCategoryOverSignal>().ToSingleton();
+            injectionBinder.Bind<SpaNozzleStatusSignal>().ToSingleton();
+            injectionBinder.Bind<ShowOrHideSpaPlateSignal>().ToSingleton();
+            injectionBinder.Bind<MoveModelByPosSignal>().ToSingleton();
+            injectionBinder.Bind<ShowOrHideToolTipSignal>().ToSingleton();
+            injectionBinder.Bind<CreateUICategoryItemsSignal>().ToSingleton();
+            injectionBinder.Bind<UICategoryButtonSelectByNameSignal>().ToSingleton();
+            injectionBinder.Bind<GameDesignSkinColorByTextureSignal>().ToSingleton();
+            injectionBinder.Bind<IsClinicCanDragSignal>().ToSingleton();
+            injectionBinder.Bind<ClinicPlayAniSignal>().ToSingleton();
+            injectionBinder.Bind<ClinicItemUpDownStateSignal>().ToSingleton();
+            injectionBinder.Bind<PlayStandLoopSignal>().ToSingleton();
+            injectionBinder.Bind<StopPlayStandLoopSignal>().ToSingleton();
+            injectionBinder.Bind<PlaySparyAnimSingal>().ToSingleton();
+            commandBinder.Bind<GameSpaSetupSignal, GameSpaSetupCommand>();
+            commandBinder.Bind<SpaCleanMainPaintSignal, SpaCleanMainPaintCommand>();
         }
     }
 }

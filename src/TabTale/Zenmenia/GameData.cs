@@ -972,5 +972,77 @@ namespace TabTale.Zenmenia
         }
 
         #endregion
+
+        #region Spa and clinic
+
+        private const int SpaPimpleCount = 5;
+
+        /// <summary>Where the spa's pimples are on the face (texture coordinates), drawn anew for
+        /// each visit.</summary>
+        public Vector2[] mRandPimplePos = new Vector2[0];
+
+        /// <summary>The spa's score: 300 for each treatment finished, 2400 at most.</summary>
+        public int SPAScore;
+
+        /// <summary>The spa's treatments finished on this visit.</summary>
+        public List<AssetCategoryType> listSpaOverCategory = new List<AssetCategoryType>();
+
+        /// <summary>The points of the face (texture coordinates) that the spa's cleanser or mask
+        /// has still to cover before the nozzle rinses it off.</summary>
+        public List<Vector2> listSpaPaintPos = new List<Vector2>();
+
+        /// <summary>The points of the face that the nozzle has still to rinse.</summary>
+        public List<Vector2> listSpaNozzlePos = new List<Vector2>();
+
+        /// <summary>True while a spa tool is held over the character.</summary>
+        public bool spaDropItemInUse;
+
+        /// <summary>The clinic's tools used on this visit, in the order of use.</summary>
+        public List<GameClinicItemId> listClinicUsedItems = new List<GameClinicItemId>();
+
+        /// <summary>A new spa visit: no treatment done, no tool held, the pimples in new
+        /// places.</summary>
+        public void InitSpaToolsData()
+        {
+            listSpaOverCategory = new List<AssetCategoryType>();
+            listSpaPaintPos = new List<Vector2>();
+            listSpaNozzlePos = new List<Vector2>();
+            spaDropItemInUse = false;
+            mRandPimplePos = new Vector2[SpaPimpleCount];
+            for (int i = 0; i < SpaPimpleCount; i++)
+            {
+                mRandPimplePos[i] = new Vector2(UnityEngine.Random.Range(0.38f, 0.74f), UnityEngine.Random.Range(0.18f, 0.58f));
+            }
+        }
+
+        /// <summary>The name of the spa's category button after the one that holds the treatment,
+        /// in the catalogue's order; empty after the last.</summary>
+        public string GetNextSpaCategoryName(AssetCategoryType pType)
+        {
+            List<TallenorUICategoryData> pSpaCategories = SceneUIBigCategoryGroup.FindAll(c => c.targetSceneId == GameSceneID.Spa);
+            int pIndex = pSpaCategories.FindIndex(c => System.Array.IndexOf(c.assetCategoryTypes, pType) >= 0);
+            return pIndex >= 0 && pIndex + 1 < pSpaCategories.Count ? pSpaCategories[pIndex + 1].categoryName : string.Empty;
+        }
+
+        /// <summary>A new clinic visit: no tool used.</summary>
+        public void InitClinicData()
+        {
+            listClinicUsedItems = new List<GameClinicItemId>();
+        }
+
+        /// <summary>The clothes saved for the player's character (the record keeps one outfit,
+        /// whichever character she plays).</summary>
+        public List<string> GetCharacterDressRecord(GameCharacterTypes pRole)
+        {
+            return GameMainController.Instance.recordStateModel.GetCharacterRecordDataList;
+        }
+
+        /// <summary>The item ids of the character's outfit.</summary>
+        public string[] GameDesignDressInfos(GameCharacterTypes pRole)
+        {
+            return GetCharacterDressRecord(pRole).ToArray();
+        }
+
+        #endregion
     }
 }

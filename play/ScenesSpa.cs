@@ -1,0 +1,119 @@
+using TabTale;
+using TabTale.Zenmenia;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Play
+{
+    public static partial class Scenes
+    {
+        // Where the spa's manager puts the main camera.
+        static readonly Vector3 SpaCameraPos = new Vector3(0.026f, 1.1f, -0.67f);
+        static readonly Vector3 SpaCameraAngles = new Vector3(5f, 0f, 0f);
+
+        /// <summary>The spa: the main camera (the manager places it), the UI camera; on its canvas
+        /// the treatments' category buttons (the grid makes them from the catalogue), the plate
+        /// that shows the chosen treatment's tools, the score bar with its star ("statesIcon") and
+        /// the coins' anchor, the next button and the thought bubble; the tools, in front of the
+        /// camera on the screen's right (the nozzle on its centre), each with its box for the
+        /// drags' rays; and the scene's manager.</summary>
+        static void Spa()
+        {
+            Make("Main Camera", null).AddComponent<Camera>();
+            GameObject canvas = SpaClinicCanvas();
+
+            GameObject categoryGrid = Make("Gride_SpaCategory", canvas.transform);
+            categoryGrid.transform.localPosition = new Vector3(-440f, 0f);
+            categoryGrid.AddComponent<GameUICategoryGroupView>().sceneId = GameSceneID.Spa;
+            Make("SpaPlate", canvas.transform).AddComponent<GameSpaPlateView>();
+            SpaClinicScoreBar(canvas, GameSceneID.Spa);
+
+            GameObject next = SpaClinicButton("Next", canvas.transform, new Vector3(520f, -280f), GameSceneID.TrainingRoom);
+            GameObject bubble = SpaClinicButton("BubbleBg", canvas.transform, new Vector3(400f, 200f), GameSceneID.TrainingRoom);
+            Image bubbleIcon = Make("BubbleIcon", bubble.transform).AddComponent<Image>();
+            SpaClinicBubble(canvas, next, bubble);
+
+            // The nozzle starts hidden; its box takes rays once its treatment shows it.
+            GameObject nozzle = Make("Nozzle", null);
+            nozzle.AddComponent<BoxCollider>().size = new Vector3(60f, 60f, 60f);
+            nozzle.GetComponent<BoxCollider>().enabled = false;
+            nozzle.AddComponent<GameSpaNozzleItemView>();
+            Quaternion cameraTurn = Quaternion.Euler(SpaCameraAngles.x, SpaCameraAngles.y, SpaCameraAngles.z);
+            Vector3 toolPos = SpaCameraPos + cameraTurn * new Vector3(880f - Screen.width / 2f, 300f - Screen.height / 2f, 0f);
+            foreach (AssetCategoryType type in new[] { AssetCategoryType.Spa_Steam, AssetCategoryType.Spa_Cleanser,
+                AssetCategoryType.Spa_Pimple, AssetCategoryType.Spa_PimpleSwab, AssetCategoryType.Spa_Nosestrip,
+                AssetCategoryType.Spa_Mask, AssetCategoryType.Spa_Pouch, AssetCategoryType.Spa_Concealer, AssetCategoryType.Spa_Hair })
+            {
+                GameObject tool = Make(type + "Tool", null);
+                tool.AddComponent<BoxCollider>().size = new Vector3(60f, 60f, 60f);
+                var view = tool.AddComponent<GameSpaToolItemView>();
+                view.targetCategoryType = type;
+                view.showPos = toolPos;
+            }
+
+            var manager = Make("GameSpaSceneManager", null).AddComponent<GameSpaSceneManager>();
+            manager.targetAnimController = Resources.Load<RuntimeAnimatorController>("Spa/SpaAnimController");
+            manager.targetCategoryGridObj = categoryGrid;
+            manager.nozzle = nozzle;
+            manager.nextButton = next;
+            manager.bubbleButton = bubble;
+            manager.bubbleIcon = bubbleIcon;
+            manager.sceneIcons = new[] { Resources.Load<Sprite>("Spa/bubble_show"), Resources.Load<Sprite>("Spa/bubble_training") };
+        }
+
+        // The UI camera on the screen's centre (so UI positions are screen pixels) and its canvas.
+        static GameObject SpaClinicCanvas()
+        {
+            GameObject uiCamera = Make("Camera_UI", null);
+            uiCamera.AddComponent<Camera>();
+            uiCamera.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+            GameObject canvas = Make("Canvas", uiCamera.transform);
+            ((RectTransform)canvas.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+            return canvas;
+        }
+
+        // The score bar (its star is the coins' target), the coins' anchor and their maker.
+        static void SpaClinicScoreBar(GameObject canvas, GameSceneID sceneId)
+        {
+            GameObject bar = Make("ProgressBar", canvas.transform);
+            bar.transform.localPosition = new Vector3(0f, 300f);
+            var addValue = bar.AddComponent<GameAddValueView>();
+            addValue.sceneId = sceneId;
+            addValue.BarImage = Make("Bar", bar.transform).AddComponent<Image>();
+            addValue.BarImage.fillAmount = 0f;
+            addValue.scoreText = Make("Score", bar.transform).AddComponent<Text>();
+            GameObject star = Make("statesIcon", bar.transform);
+            star.AddComponent<Image>();
+            addValue.starAnima = star.AddComponent<Animation>();
+            addValue.Effect = Make("FullEffect", bar.transform);
+            addValue.Effect.SetActive(false);
+            Make("AnchorBottom", canvas.transform).transform.localPosition = new Vector3(0f, -300f);
+            var generator = Make("StarGenerator", canvas.transform).AddComponent<GameGenerateStarView>();
+            generator.starRange = new[] { new Vector2(-100f, -60f), new Vector2(-40f, 0f), new Vector2(20f, 60f), new Vector2(80f, 120f), new Vector2(140f, 180f) };
+        }
+
+        static GameObject SpaClinicButton(string name, Transform parent, Vector3 position, GameSceneID target)
+        {
+            GameObject button = Make(name, parent);
+            button.transform.localPosition = position;
+            button.AddComponent<Image>();
+            button.AddComponent<GameLoadLevelButtonView>().targetSceneId = target;
+            return button;
+        }
+
+        // The view that pops the next button and the thought bubble in at the end (with the tip
+        // that stands for the bubble until the show has been entered).
+        static void SpaClinicBubble(GameObject canvas, GameObject next, GameObject bubble)
+        {
+            GameObject showTip = Make("BubbleShowTip", canvas.transform);
+            showTip.transform.localPosition = bubble.transform.localPosition;
+            showTip.AddComponent<Image>();
+            Make("gray", showTip.transform).AddComponent<Image>().enabled = false;
+            showTip.SetActive(false);
+            var bubbleView = Make("Bubble", canvas.transform).AddComponent<GameBubbleView>();
+            bubbleView.next = next;
+            bubbleView.bubbleTip = bubble;
+            bubbleView.bubbleShowTip = showTip;
+        }
+    }
+}
