@@ -136,7 +136,14 @@ namespace Play
             return true;
         }
 
-        static Vector2 ScreenPoint(GameObject go) { return go.transform.position; }
+        // A UI object stands at its position on the screen; a scene object (one with a renderer or
+        // a collider and no UI graphic) is where the main camera shows it.
+        static Vector2 ScreenPoint(GameObject go)
+        {
+            bool inScene = go.GetComponent<Renderer>() != null || go.GetComponent<Collider>() != null;
+            if (!inScene || go.GetComponentInParent<UnityEngine.UI.Graphic>() != null || Camera.main == null) return go.transform.position;
+            return Camera.main.WorldToScreenPoint(go.transform.position);
+        }
 
         // The event system hears whether the finger is on a UI object (one with a graphic) or on
         // the scene; null when the finger leaves.

@@ -30,6 +30,8 @@ namespace Play
             Engine.Scenes["Dress"] = Dress;
             Engine.Scenes["PhotoStudio"] = PhotoStudio;
             Engine.Scenes["TrainingRoom"] = TrainingRoom;
+            Engine.Scenes["Spa"] = Spa;
+            Engine.Scenes["Clinic"] = Clinic;
         }
 
         /// <summary>The first scene: the game's root, which makes the context and stays, with the

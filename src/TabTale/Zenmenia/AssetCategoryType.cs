@@ -2,9 +2,9 @@ namespace TabTale.Zenmenia
 {
     /// <summary>
     /// The category of an asset: a part of the body (head, body, eyes...), a piece of make-up or of
-    /// dress, or a background of the photo studio (from the catalogue, or picked from the photo
-    /// album). The asset catalogue lists its items by these names, and a character wears at most one
-    /// asset of each.
+    /// dress, a spa treatment, or a background of the photo studio (from the catalogue, or picked
+    /// from the photo album). The asset catalogue lists its items by these names, and a character
+    /// wears at most one asset of each.
     /// </summary>
     public enum AssetCategoryType
     {
@@ -32,6 +32,15 @@ namespace TabTale.Zenmenia
         Dressup_Earrings,
         Photo_BgTxture,
         Photo_AlbumImage,
-        Training_Hat
+        Training_Hat,
+        Spa_Steam,
+        Spa_Cleanser,
+        Spa_Pimple,
+        Spa_PimpleSwab,
+        Spa_Nosestrip,
+        Spa_Mask,
+        Spa_Pouch,
+        Spa_Concealer,
+        Spa_Hair
     }
 }
