@@ -32,6 +32,7 @@ namespace Play
             Engine.Scenes["TrainingRoom"] = TrainingRoom;
             Engine.Scenes["Spa"] = Spa;
             Engine.Scenes["Clinic"] = Clinic;
+            Engine.Scenes["MakeUp"] = MakeUp;
         }
 
         /// <summary>The first scene: the game's root, which makes the context and stays, with the

@@ -1,4 +1,5 @@
 // Stand-in for the libraries whose namespaces the game imports but never calls: these namespaces only exist so the game's imports resolve.
+namespace Assets.Scripts.Common.SignalBus { internal static class ImportMarker { } }
 namespace CCUtility { internal static class ImportMarker { } }
 namespace DG.Tweening { internal static class ImportMarker { } }
 namespace GameToyRepository { internal static class ImportMarker { } }
@@ -22,6 +23,7 @@ namespace TabTale.Plugins.Ads { internal static class ImportMarker { } }
 namespace TabTale.Plugins.Ads.Bi { internal static class ImportMarker { } }
 namespace TabTale.Plugins.CP { internal static class ImportMarker { } }
 namespace TabTale.Utilities { internal static class ImportMarker { } }
+namespace TabTale.Zenmenia.UnderscoreExtenstions { internal static class ImportMarker { } }
 namespace Tabtale.RestKit { internal static class ImportMarker { } }
 namespace UnityEngine.Analytics { internal static class ImportMarker { } }
 namespace UnityEngine.Purchasing { internal static class ImportMarker { } }

@@ -51,7 +51,7 @@ namespace Tests
                 Assert.Equal(1, Data.DesignFaceDataDic[DesignFaceStep.Nose]);
                 Assert.NotNull(Host.Find("nose_2/Selected"));
                 Assert.Null(Host.Find("nose_1/Selected"));
-                Assert.Equal(Data.GetColorByIndex(2), Host.Find("MainCharacter/Head").GetComponent<SkinnedMeshRenderer>().materials[0].color);
+                Assert.Equal(Data.GetColorByIndex(2), Host.Find("MainCharacter/head").GetComponent<SkinnedMeshRenderer>().materials[0].color);
                 Assert.Null(Host.Find("DesignFaceTip"));
                 Assert.True(Record.GetBool("HomeDesignFaceTip"));
 

@@ -4,7 +4,7 @@ namespace TabTale.Zenmenia
     /// The category of an asset: a part of the body (head, body, eyes...), a piece of make-up or of
     /// dress, a spa treatment, or a background of the photo studio (from the catalogue, or picked
     /// from the photo album). The asset catalogue lists its items by these names, and a character
-    /// wears at most one asset of each.
+    /// wears at most one asset of each. None: no category.
     /// </summary>
     public enum AssetCategoryType
     {
@@ -41,6 +41,8 @@ namespace TabTale.Zenmenia
         Spa_Mask,
         Spa_Pouch,
         Spa_Concealer,
-        Spa_Hair
+        Spa_Hair,
+        Makeup_Eyebrow,
+        None
     }
 }

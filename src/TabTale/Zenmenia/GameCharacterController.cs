@@ -37,6 +37,9 @@ namespace TabTale.Zenmenia
             get { return m_WornCloths; }
         }
 
+        /// <summary>The asset catalogue, which the dress controller gives the character.</summary>
+        internal TallenorAssetsManager AssetsManager { get; set; }
+
         /// <summary>The name the dress controller knows the character by.</summary>
         public string selfCharacterName { get; internal set; }
 
@@ -80,6 +83,38 @@ namespace TabTale.Zenmenia
             pData.InitAssetData(pAssetData.AssetsHolder);
             DressupStatus[pAssetData.targetCategoryType] = pData;
             RequestNewClothByDesign(pAssetData.targetAssetId, pSaveRecord);
+        }
+
+        /// <summary>Puts the catalogue item of that id on, as above (a cloth of that name when the
+        /// catalogue has no such item).</summary>
+        public void RequestNewClothByClothAssetData(string pAssetId, bool pSaveRecord)
+        {
+            TallenorAssetsHolder pHolder = AssetsManager != null ? AssetsManager.GetTallenorAssetsHolderById(pAssetId) : null;
+            if (pHolder == null)
+            {
+                RequestNewClothByDesign(pAssetId, pSaveRecord);
+                return;
+            }
+            var pData = new TallenorAssetData();
+            pData.InitAssetData(pHolder);
+            RequestNewClothByClothAssetData(pData, pSaveRecord);
+        }
+
+        /// <summary>True while clothes asked for are still to be put on.</summary>
+        public bool IsProcessCloth
+        {
+            get { return !IsAllClothReady; }
+        }
+
+        /// <summary>The paint of the eyelash was taken off (its make-up kit was reset): the make-up
+        /// eyelash that the character wears is put on again.</summary>
+        public void ForceInitEyelashPaint()
+        {
+            TallenorAssetData pEyelash = GetDressupStatusRef(AssetCategoryType.Makeup_Eyelash);
+            if (pEyelash != null)
+            {
+                RequestNewClothByDesign(pEyelash.targetAssetId);
+            }
         }
 
         /// <summary>Takes the catalogue item off if the character wears it.</summary>

@@ -200,6 +200,13 @@ namespace TabTale.Zenmenia
             injectionBinder.Bind<PlaySparyAnimSingal>().ToSingleton();
             commandBinder.Bind<GameSpaSetupSignal, GameSpaSetupCommand>();
             commandBinder.Bind<SpaCleanMainPaintSignal, SpaCleanMainPaintCommand>();
+
+            // Make-up
+            injectionBinder.Bind<InitMakeupDragToolViewSignal>().ToSingleton();
+            injectionBinder.Bind<HideMakeupDragToolViewSignal>().ToSingleton();
+            injectionBinder.Bind<GameMakeupSetupSignal>().ToSingleton();
+            injectionBinder.Bind<UIItemInitFinishedSignal>().ToSingleton();
+            commandBinder.Bind<GameMakeupSetupSignal, GameMakeupSetupCommand>();
         }
     }
 }

@@ -607,6 +607,10 @@ namespace TabTale.Zenmenia
                 pCategory.cameraPos = ReadVector3(pData["cameraPos"]);
                 pCategory.characterPos = ReadVector3(pData["characterPos"]);
             }
+            if (pData.ContainsKey("cameraView"))
+            {
+                pCategory.cameraView = ReadFloat(pData["cameraView"]);
+            }
             return pCategory;
         }
 
@@ -1168,6 +1172,83 @@ namespace TabTale.Zenmenia
         public string[] GameDesignDressInfos(GameCharacterTypes pRole)
         {
             return GetCharacterDressRecord(pRole).ToArray();
+        }
+
+        #endregion
+
+        #region Make-up
+
+        /// <summary>The items that characters have on from the start (the eyelash that the make-up
+        /// scene puts on, the eye colour and eyebrow that scenes fall back to): never locked.</summary>
+        static readonly string[] DefaultDresses = { "eyelash_001_1", "eyecolor_001_1", "eyebrow_001_1" };
+
+        /// <summary>The make-up categories finished on this visit, each once, in order.</summary>
+        public List<AssetCategoryType> listMakeupOverCategory = new List<AssetCategoryType>();
+
+        /// <summary>The item that finished each of those categories, at the same place (the show
+        /// checks whether they were locked).</summary>
+        public List<string> listMakupUsedItems = new List<string>();
+
+        /// <summary>The make-up on the face, one entry a category, the last used last: the
+        /// categories...</summary>
+        public List<AssetCategoryType> MakeupToolsRecordList = new List<AssetCategoryType>();
+
+        /// <summary>...and, at the same places, their items (the show records them).</summary>
+        public List<string> MakeupToolsRecordNameList = new List<string>();
+
+        /// <summary>The categories whose tool tip has shown on this visit.</summary>
+        public List<AssetCategoryType> listTipCategoryDatas = new List<AssetCategoryType>();
+
+        /// <summary>The item whose tool was last taken to the face (empty: none since its category
+        /// was chosen).</summary>
+        public string curItemId = string.Empty;
+
+        /// <summary>The face painting shown as a sticker (its item id; empty for none).</summary>
+        public string lastPaintingData = string.Empty;
+
+        /// <summary>Carries whether a make-up tool is held (a drag then turns no character).</summary>
+        public Signal<bool> isTouched = new Signal<bool>();
+
+        /// <summary>Dispatched when the clear tool is pressed.</summary>
+        public Signal CloseSelect = new Signal();
+
+        /// <summary>Dispatched when a make-up item is pressed (its hint goes).</summary>
+        public Signal destroyGes = new Signal();
+
+        /// <summary>Dispatched once the make-up scene's character is ready.</summary>
+        public Signal NewTransfer = new Signal();
+
+        /// <summary>Carries 0 when the clear tool is picked up (its hint shows) and 1 when it is
+        /// done or let go (the hint goes).</summary>
+        public Signal<int> makupClearItemDragSignal = new Signal<int>();
+
+        /// <summary>Carries whether the clear tool took paint off the face.</summary>
+        public Signal<bool> makeupClearItemFinihedSignal = new Signal<bool>();
+
+        /// <summary>Where the camera goes for the make-up category that holds the asset category
+        /// (DB/AssetsCatalogue); for any other, where it goes for the scene's first.</summary>
+        public Vector3 GetCategoryTypeCamPos(AssetCategoryType pType)
+        {
+            return GetMakeupCategory(pType).cameraPos;
+        }
+
+        /// <summary>The camera's field of view for that make-up category, as above.</summary>
+        public float GetCategoryTypeCamView(AssetCategoryType pType)
+        {
+            return GetMakeupCategory(pType).cameraView;
+        }
+
+        /// <summary>Whether the item is one that characters have on from the start.</summary>
+        public bool IsDefaultDress(string pId)
+        {
+            return System.Array.IndexOf(DefaultDresses, pId) >= 0;
+        }
+
+        private TallenorUICategoryData GetMakeupCategory(AssetCategoryType pType)
+        {
+            List<TallenorUICategoryData> pCategories = SceneUIBigCategoryGroup.FindAll(c => c.targetSceneId == GameSceneID.MakeUp);
+            TallenorUICategoryData pCategory = pCategories.Find(c => System.Array.IndexOf(c.assetCategoryTypes, pType) >= 0);
+            return pCategory ?? pCategories[0];
         }
 
         #endregion

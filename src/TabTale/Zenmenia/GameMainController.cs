@@ -373,5 +373,21 @@ namespace TabTale.Zenmenia
         public SelectCoverChangeSignal selectCoverChangeSignal { get; set; }
 
         #endregion
+
+        #region Make-up
+
+        /// <summary>Counts a make-up item toward the make-up achievement: the record keeps each
+        /// item put on the face once.</summary>
+        public void SetMakeupAchievements(string pAssetId)
+        {
+            List<string> pItems = recordStateModel.makeupAchievementsList;
+            if (!pItems.Contains(pAssetId))
+            {
+                pItems.Add(pAssetId);
+                recordStateModel.makeupAchievementsList = pItems;
+            }
+        }
+
+        #endregion
     }
 }

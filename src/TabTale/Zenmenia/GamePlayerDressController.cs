@@ -152,6 +152,7 @@ namespace TabTale.Zenmenia
             pBody.name = pName;
             var pController = pBody.GetComponent<GameCharacterController>();
             pController.selfCharacterName = pName;
+            pController.AssetsManager = assetsManager;
             m_Characters.Add(pController);
             return pController;
         }

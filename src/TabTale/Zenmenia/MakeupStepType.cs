@@ -14,6 +14,8 @@ namespace TabTale.Zenmenia
         EyeShadow,
         FacePainting,
         PimpleSwab,
-        EyeBrow
+        EyeBrow,
+        Eyelash,
+        painting
     }
 }

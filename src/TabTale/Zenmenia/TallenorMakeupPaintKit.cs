@@ -107,6 +107,35 @@ namespace TabTale.Zenmenia
             m_InStroke = false;
         }
 
+        /// <summary>True when the current layer holds paint.</summary>
+        public bool HavePaint
+        {
+            get
+            {
+                Color[] pLayer;
+                if (!m_Layers.TryGetValue(m_CurrentLayer, out pLayer))
+                {
+                    return false;
+                }
+                foreach (Color pColor in pLayer)
+                {
+                    if (pColor.a > 0f)
+                    {
+                        return true;
+                    }
+                }
+                return false;
+            }
+        }
+
+        /// <summary>Takes the paint off the current layer (the others keep theirs).</summary>
+        public void ResetCurrentLayer()
+        {
+            m_Layers.Remove(m_CurrentLayer);
+            PaintEnd();
+            Compose();
+        }
+
         /// <summary>Takes all paint off: the texture shows what it showed before the kit.</summary>
         public void Reset()
         {

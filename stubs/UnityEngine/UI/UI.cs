@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's UI: graphics keep their colour, sprite, text and fill; a Button
-// invokes onClick when clicked; layout and scroll components keep their settings.
+// invokes onClick when clicked; layout and scroll components keep their settings, and a scroll view
+// shows its content (see ScrollRect).
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -100,6 +101,22 @@ namespace UnityEngine.UI
         public Vector2 spacing { get; set; }
 
         public int constraintCount { get; set; } = 2;
+
+        // Puts the active children in the cells, constraintCount to a row, from the top left.
+        internal void LayOut()
+        {
+            Vector2 size = ((RectTransform)transform).sizeDelta;
+            int columns = System.Math.Max(1, constraintCount);
+            int i = 0;
+            foreach (Transform child in transform)
+            {
+                if (!child.gameObject.activeSelf) continue;
+                int column = i % columns, row = i / columns;
+                child.localPosition = new Vector3(-size.x / 2f + cellSize.x / 2f + column * (cellSize.x + spacing.x),
+                    size.y / 2f - cellSize.y / 2f - row * (cellSize.y + spacing.y), child.localPosition.z);
+                i++;
+            }
+        }
     }
 
     public class Selectable : UIBehaviour
@@ -122,6 +139,11 @@ namespace UnityEngine.UI
         }
     }
 
+    /// <summary>A vertical scroll view that shows its content as Unity's settles it after a
+    /// change: each frame it lays out the content's grid (if it has one) and, unless the movement
+    /// is unrestricted, brings the content (a child of the view) back within the view's height:
+    /// centred when it is shorter, its top or bottom at the view's edge when it is taller. It does
+    /// not scroll by itself.</summary>
     public class ScrollRect : UIBehaviour
     {
         public enum MovementType { Unrestricted, Elastic, Clamped }
@@ -149,5 +171,17 @@ namespace UnityEngine.UI
         }
 
         Vector2 m_Position;
+
+        void LateUpdate()
+        {
+            if (content == null) return;
+            GridLayoutGroup grid = content.GetComponent<GridLayoutGroup>();
+            if (grid != null) grid.LayOut();
+            if (movementType == MovementType.Unrestricted || content.parent != transform) return;
+            float excess = (content.sizeDelta.y - ((RectTransform)transform).sizeDelta.y) / 2f;
+            Vector3 position = content.localPosition;
+            position.y = excess <= 0f ? 0f : Mathf.Clamp(position.y, -excess, excess);
+            content.localPosition = position;
+        }
     }
 }
