@@ -33,6 +33,7 @@ namespace Play
             Engine.Scenes["Spa"] = Spa;
             Engine.Scenes["Clinic"] = Clinic;
             Engine.Scenes["MakeUp"] = MakeUp;
+            Engine.Scenes["Show"] = Show;
         }
 
         /// <summary>The first scene: the game's root, which makes the context and stays, with the

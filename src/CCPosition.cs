@@ -12,7 +12,7 @@ public static class CCPosition
         pTransform.localPosition = pPosition;
     }
 
-    public static void SetLocal_Y(Transform pTransform, float pY)
+    public static void SetLocal_Y(this Transform pTransform, float pY)
     {
         Vector3 pPosition = pTransform.localPosition;
         pPosition.y = pY;

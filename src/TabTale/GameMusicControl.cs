@@ -1,3 +1,4 @@
+using TabTale.Zenmenia;
 using UnityEngine;
 
 namespace TabTale
@@ -5,12 +6,25 @@ namespace TabTale
     /// <summary>
     /// The background music of a dance scene: the AudioSource of the music model under
     /// curMusicParent plays, pauses (with the scene's main sound layer) and stops, fading out
-    /// over a second unless stopped at once. Nothing plays while the music layer is muted.
+    /// over a second unless stopped at once. Nothing plays while the music layer is muted. A song
+    /// picked from the music library plays through the music player instead (the show's stage
+    /// then has its silent music model); the scene's music control is Instance.
     /// </summary>
     public class GameMusicControl : GameView
     {
+        public static GameMusicControl Instance { get; private set; }
+
         [Inject]
         public SoundManager soundManager { get; set; }
+
+        [Inject]
+        public MusicManager musicManager { get; set; }
+
+        [Inject]
+        public GameData gameData { get; set; }
+
+        [Inject]
+        public GamePluginManager pluginManager { get; set; }
 
         public GameObject curMusicParent;
 
@@ -18,6 +32,41 @@ namespace TabTale
         public bool MusicPluginIsAvailable
         {
             get { return Application.platform != RuntimePlatform.Android; }
+        }
+
+        protected override void Awake()
+        {
+            Instance = this;
+            base.Awake();
+        }
+
+        /// <summary>Plays the song picked from the music library for the show again, if one is.</summary>
+        public void PlayRecordMusic()
+        {
+            if (!gameData.havePickedSong || gameData.pickedSongInfo == null)
+            {
+                return;
+            }
+            musicManager.MusicSetLoop(true);
+            musicManager.MusicPlayBySongInfo(gameData.pickedSongInfo);
+        }
+
+        /// <summary>Logs an event of the music library's use in the current scene, with the step of
+        /// its funnel (none when empty).</summary>
+        public void FlurryLogMusicEvent_Scene(string pEvent, string pStep)
+        {
+            if (string.IsNullOrEmpty(pStep))
+            {
+                pluginManager.LogEvent(pEvent, "Scene", gameData.CurSceneID.ToString());
+                return;
+            }
+            pluginManager.LogEvent(pEvent, new[] { "Scene", "Step" }, new[] { gameData.CurSceneID.ToString(), pStep });
+        }
+
+        /// <summary>Logs a step of the music library's funnel as completed.</summary>
+        public void FlurryLogMusicEvent_StepCompleted(string pStep)
+        {
+            pluginManager.LogEvent("UM_Step_Completed", "Step", pStep);
         }
 
         public void PlayAnimBgMusic()

@@ -5,9 +5,19 @@ using UnityEngine;
 
 namespace TabTale.SongSelector
 {
+    /// <summary>A song of the device's music library or of its music store.</summary>
     public class SongInfo
     {
         public bool IsSongFromAppleMusic { get; set; }
+
+        /// <summary>The song's id in the music store.</summary>
+        public string StoreId { get; set; }
+
+        public string Title { get; set; }
+
+        public string Artist { get; set; }
+
+        public override string ToString() { return Artist + " - " + Title; }
     }
 }
 

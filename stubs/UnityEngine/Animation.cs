@@ -153,11 +153,12 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Keeps the state last played on it (every state lasts one second, the length of its
-    /// clip, which is not known here) and its parameters. Only the base layer is kept. The game's
-    /// controllers (art, not here) enter at their "Idle" state and go back to it: a state played
-    /// runs once, then the animator is at Idle again. At Idle, a bool parameter that is true starts
-    /// the state that the controller's transition for it names.</summary>
+    /// <summary>Keeps the state last played on it (a state lasts one second, the length of its
+    /// clip, which is not known here, unless the controller gives its length) and its parameters.
+    /// Only the base layer is kept. The game's controllers (art, not here) enter at their "Idle"
+    /// state and go back to it: a state played runs once, then the animator is at Idle again (or at
+    /// the state that the controller's exit transition names). At Idle, a bool parameter that is
+    /// true starts the state that the controller's transition for it names.</summary>
     public class Animator : Behaviour
     {
         const string BaseLayer = "Base Layer.";
@@ -196,14 +197,15 @@ namespace UnityEngine
                 normalizedTime = 0f;
             }
             m_State = name;
-            m_StateStart = Time.time - normalizedTime * StateLength;
+            m_StateStart = Time.time - normalizedTime * Length(name);
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             if (m_State == null) return new AnimatorStateInfo(null, 0, StateLength, 0f);
             Advance();
-            return new AnimatorStateInfo(m_State, Crc32.Of(BaseLayer + m_State), StateLength, (Time.time - m_StateStart) / StateLength);
+            float length = Length(m_State);
+            return new AnimatorStateInfo(m_State, Crc32.Of(BaseLayer + m_State), length, (Time.time - m_StateStart) / length);
         }
 
         /// <summary>One clip, named after the current state; none before any state was played.</summary>
@@ -212,17 +214,19 @@ namespace UnityEngine
             if (m_State == null) return new AnimatorClipInfo[0];
             Advance();
             var clip = new AnimationClip { name = m_State };
-            clip.m_Length = StateLength;
+            clip.m_Length = Length(m_State);
             return new[] { new AnimatorClipInfo(clip) };
         }
 
-        // A state that has run goes back to Idle; at Idle a transition whose bool is true starts.
+        // A state that has run goes back to Idle (or to the state its exit transition names); at
+        // Idle a transition whose bool is true starts.
         void Advance()
         {
-            if (m_State != EntryState && Time.time - m_StateStart >= StateLength)
+            if (m_State != EntryState && Time.time - m_StateStart >= Length(m_State))
             {
-                m_StateStart += StateLength;
-                m_State = EntryState;
+                m_StateStart += Length(m_State);
+                string next;
+                m_State = m_Controller != null && m_Controller.m_ExitTransitions.TryGetValue(m_State, out next) ? next : EntryState;
             }
             if (m_State != EntryState || m_Controller == null) return;
             foreach (KeyValuePair<string, string> transition in m_Controller.m_BoolTransitions)
@@ -232,6 +236,12 @@ namespace UnityEngine
                 m_StateStart = Time.time;
                 return;
             }
+        }
+
+        float Length(string state)
+        {
+            float length;
+            return m_Controller != null && m_Controller.m_StateLengths.TryGetValue(state, out length) ? length : StateLength;
         }
 
         public void SetBool(string name, bool value) { m_Bools[name] = value; }

@@ -289,13 +289,22 @@ namespace UnityEngine
 
     /// <summary>A controller's states and clips are art (not written): every state lasts one
     /// second and goes back to "Idle" (see Animator). The host gives a scene's controller the
-    /// transitions from Idle that the scene's scripts start with a bool parameter.</summary>
+    /// transitions from Idle that the scene's scripts start with a bool parameter, and the lengths
+    /// and the exit transitions of the states whose timing the scene's scripts wait on.</summary>
     public class RuntimeAnimatorController : Object
     {
         internal Dictionary<string, string> m_BoolTransitions = new Dictionary<string, string>();
+        internal Dictionary<string, string> m_ExitTransitions = new Dictionary<string, string>();
+        internal Dictionary<string, float> m_StateLengths = new Dictionary<string, float>();
 
         /// <summary>At Idle, the bool parameter set true starts the state (for the host).</summary>
         public void AddBoolTransition(string parameter, string state) { m_BoolTransitions[parameter] = state; }
+
+        /// <summary>Once the state has run, the next one starts in place of Idle (for the host).</summary>
+        public void AddExitTransition(string state, string next) { m_ExitTransitions[state] = next; }
+
+        /// <summary>The state lasts the given seconds in place of one (for the host).</summary>
+        public void SetStateLength(string state, float seconds) { m_StateLengths[state] = seconds; }
     }
 }
 

@@ -345,6 +345,13 @@ namespace UnityEngine
 
         public static void ShowAchievementsUI() { Debug.Log("Social: achievements UI"); }
 
+        /// <summary>Posts a score on a leaderboard (only logged: there is no network).</summary>
+        public static void ReportScore(long score, string board, Action<bool> callback)
+        {
+            Debug.Log("Social: score " + score + " on " + board);
+            if (callback != null) callback(localUser.authenticated);
+        }
+
         sealed class LocalUser : SocialPlatforms.ILocalUser
         {
             public bool authenticated { get; private set; }

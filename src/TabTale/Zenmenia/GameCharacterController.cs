@@ -203,6 +203,24 @@ namespace TabTale.Zenmenia
             return DressupStatus.TryGetValue(pType, out pData) ? pData : null;
         }
 
+        /// <summary>The catalogue items that the character wears, by their category (the body's
+        /// own parts and a salon hair are not catalogue items).</summary>
+        public Dictionary<AssetCategoryType, TallenorAssetData> GetDressupStatusDic
+        {
+            get
+            {
+                var pWorn = new Dictionary<AssetCategoryType, TallenorAssetData>();
+                foreach (KeyValuePair<AssetCategoryType, TallenorAssetData> pEntry in DressupStatus)
+                {
+                    if (pEntry.Value.AssetsHolder != null)
+                    {
+                        pWorn[pEntry.Key] = pEntry.Value;
+                    }
+                }
+                return pWorn;
+            }
+        }
+
         /// <summary>Forgets what the character wears (before it is removed).</summary>
         public void ClearDressupStatusRef()
         {

@@ -207,6 +207,9 @@ namespace TabTale.Zenmenia
             injectionBinder.Bind<GameMakeupSetupSignal>().ToSingleton();
             injectionBinder.Bind<UIItemInitFinishedSignal>().ToSingleton();
             commandBinder.Bind<GameMakeupSetupSignal, GameMakeupSetupCommand>();
+
+            // Show
+            injectionBinder.Bind<GameStateModel>().ToSingleton();
         }
     }
 }

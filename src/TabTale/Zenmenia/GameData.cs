@@ -1252,5 +1252,147 @@ namespace TabTale.Zenmenia
         }
 
         #endregion
+
+        #region Show
+
+        /// <summary>The effects of the show's dance by kind: 0 on the dancers, 1 on the stage, 2
+        /// sounds (Show/ShowPlayDanceEffects has a view of each name).</summary>
+        static readonly string[][] DanceEffectNames =
+        {
+            new[] { "Dancer_Effect_01", "Dancer_Effect_02", "Dancer_Effect_03" },
+            new[] { "Light_Effect_01", "Light_Effect_02", "Light_Effect_03", "Light_Effect_04" },
+            new[] { "Sound_Effect_01", "Sound_Effect_02", "Sound_Effect_03" }
+        };
+
+        /// <summary>The kinds of effect in each effect pack (by its index), as the show mixes
+        /// them.</summary>
+        static readonly int[][] EffectPackKinds =
+        {
+            new[] { 1, 2 },
+            new[] { 0, 2 },
+            new[] { 0, 1 },
+            new[] { 0, 1, 2 }
+        };
+
+        Dictionary<int, TapGameData> m_TapGameLevelInfo;
+
+        /// <summary>The show being recorded (the show's step PlayDance makes a new one).</summary>
+        public RecordVideoData curRecordVideoData = new RecordVideoData();
+
+        /// <summary>The stage's models and the stage items chosen, by name.</summary>
+        public List<string> listDesignStageData = new List<string>();
+
+        /// <summary>The stage categories that have scored (each once).</summary>
+        public List<string> listRecordDesignStage = new List<string>();
+
+        /// <summary>The stage categories whose old model is still fading away; their items wait.</summary>
+        public List<string> listModelInFading = new List<string>();
+
+        /// <summary>The locked stage items used on this show, opened by a video or bought.</summary>
+        public List<string> listUsedRvItems = new List<string>();
+        public List<string> listUsedIapItems = new List<string>();
+
+        /// <summary>The effects played on this show, by name, each time it played.</summary>
+        public List<string> listRecordDanceEffect = new List<string>();
+
+        /// <summary>The stage's score: 80 for each category designed, 400 at most.</summary>
+        public int StageScore;
+
+        /// <summary>The routine's score: 100 for each different move (400 for an advanced one).</summary>
+        public int DanceScore;
+
+        /// <summary>The effects' score: 40 for each different effect played.</summary>
+        public int EffectsScore;
+
+        /// <summary>The fans that the show won.</summary>
+        public int fansNum;
+
+        /// <summary>The effect pack chosen (0 to 3).</summary>
+        public int selectEffectPackIndex;
+
+        /// <summary>The show's clock while it dances, in ticks of 0.1 s.</summary>
+        public int curTimeIndex;
+
+        /// <summary>The stage background (1 to 5) that the voting video shows.</summary>
+        public int curRandomVideoIndex;
+
+        /// <summary>Set while a list of items is being made.</summary>
+        public bool processingCurDanceItems;
+
+        /// <summary>Set when the show scene was left after its dance began.</summary>
+        public bool showSceneFinished;
+
+        /// <summary>Set while a song of the music library is the show's music (pickedSongInfo).</summary>
+        public bool havePickedSong;
+        public TabTale.SongSelector.SongInfo pickedSongInfo;
+
+        /// <summary>Carries whether a stage category (true) or a stage item (false) was tapped.</summary>
+        public Signal<bool> designStageUIClickedSignal = new Signal<bool>();
+
+        /// <summary>Dispatched once the stage design is done (the Next button shows).</summary>
+        public Signal checkDesignStageOverSignal = new Signal();
+
+        /// <summary>Dispatched when an effect pack was chosen (its popup closes).</summary>
+        public Signal CloseSelectPackSignal = new Signal();
+
+        /// <summary>Dispatched once the effect pack popup has closed.</summary>
+        public Signal OnCloseSelectEffectSignal = new Signal();
+
+        /// <summary>Dispatched to show the effect buttons' tip while the dance teaches them.</summary>
+        public Signal showEffectUISingal = new Signal();
+
+        /// <summary>Stops the effects that play.</summary>
+        public Signal stopPlayDanceEffectSignal = new Signal();
+
+        /// <summary>The show's scores together: the stage, the routine and the effects.</summary>
+        public int TotalScore
+        {
+            get { return StageScore + DanceScore + EffectsScore; }
+        }
+
+        /// <summary>The tap game's levels, by the player's show count (1 to 11; DB/ShowTapGameConfig).</summary>
+        public Dictionary<int, TapGameData> tapGameLevelInfo
+        {
+            get
+            {
+                if (m_TapGameLevelInfo == null)
+                {
+                    m_TapGameLevelInfo = new Dictionary<int, TapGameData>();
+                    LitJson.JsonData pLevels = LitJson.JsonMapper.ToObject(Resources.Load<TextAsset>("DB/ShowTapGameConfig").text)["levels"];
+                    foreach (string pLevel in pLevels.Keys)
+                    {
+                        var pData = new TapGameData();
+                        pData.apperaInterval = ReadFloat(pLevels[pLevel]["apperaInterval"]);
+                        pData.doubleBtnRate = ReadFloat(pLevels[pLevel]["doubleBtnRate"]);
+                        pData.animTime = ReadFloat(pLevels[pLevel]["animTime"]);
+                        m_TapGameLevelInfo[int.Parse(pLevel)] = pData;
+                    }
+                }
+                return m_TapGameLevelInfo;
+            }
+        }
+
+        /// <summary>An effect of the kind (0 on the dancers, 1 on the stage, 2 a sound), at random.</summary>
+        public string GetRandomEffect(int pKind)
+        {
+            string[] pNames = DanceEffectNames[pKind];
+            return pNames[Random.Range(0, pNames.Length)];
+        }
+
+        /// <summary>An effect of the chosen pack's kinds, at random.</summary>
+        public string GetRandomEffectCurPack()
+        {
+            int[] pKinds = EffectPackKinds[Mathf.Clamp(selectEffectPackIndex, 0, EffectPackKinds.Length - 1)];
+            return GetRandomEffect(pKinds[Random.Range(0, pKinds.Length)]);
+        }
+
+        /// <summary>Forgets the scenes finished (their stars are to be won again).</summary>
+        public void ClearAllHaveCompleteScene()
+        {
+            CompleteSceneData.Clear();
+            haveCompleteData.Clear();
+        }
+
+        #endregion
     }
 }

@@ -389,5 +389,92 @@ namespace TabTale.Zenmenia
         }
 
         #endregion
+
+        #region Show
+
+        [Inject]
+        public GameShowRateUsSignal showRateUsSignal { get; set; }
+
+        /// <summary>Counts a crew group toward the crews achievement: the record keeps each crew
+        /// danced with once.</summary>
+        public void SetCrewsAchievements(int pCrewGroupIndex)
+        {
+            List<int> pCrews = recordStateModel.crewsAchievementsList;
+            if (!pCrews.Contains(pCrewGroupIndex))
+            {
+                pCrews.Add(pCrewGroupIndex);
+                recordStateModel.crewsAchievementsList = pCrews;
+            }
+        }
+
+        /// <summary>Counts a move toward the dance moves achievement: the record keeps each move
+        /// danced once.</summary>
+        public void SetDanceMovesAchievements(int pMoveIndex)
+        {
+            List<int> pMoves = recordStateModel.danceMovesAchievementsList;
+            if (!pMoves.Contains(pMoveIndex))
+            {
+                pMoves.Add(pMoveIndex);
+                recordStateModel.danceMovesAchievementsList = pMoves;
+            }
+        }
+
+        /// <summary>Posts the score on the game service's leaderboard, when the player is signed in.</summary>
+        public void SetLeaderboardScore(string pLeaderboardId, int pScore)
+        {
+            if (Social.localUser.authenticated)
+            {
+                Social.ReportScore(pScore, pLeaderboardId, success => Debug.Log("Game Center: score " + (success ? "posted" : "not posted")));
+            }
+        }
+
+        /// <summary>The rivals of league three (ranks 40 to 59 of the table) dance new shows.</summary>
+        public void RefreshRankDataByLeagueThree()
+        {
+            RefreshRankDataByLeague(3);
+        }
+
+        /// <summary>The rivals of league four (ranks 60 to 79 of the table) dance new shows.</summary>
+        public void RefreshRankDataByLeagueFour()
+        {
+            RefreshRankDataByLeague(4);
+        }
+
+        /// <summary>Asks the player to rate the game (GameShowRateUsSignal) while the session and
+        /// the record still allow it; true when it was asked.</summary>
+        public bool ShowRateUs()
+        {
+            if (!gameData.isCanShowRateUs || !recordStateModel.getCanRateus())
+            {
+                return false;
+            }
+            showRateUsSignal.Dispatch();
+            return true;
+        }
+
+        // The rivals whose place in the rank table (the most fans first, twenty places a league)
+        // is in the league get a new show made up for them; their names, fans and shows stay.
+        void RefreshRankDataByLeague(int pLeague)
+        {
+            List<string> pVideos = RankVideos;
+            for (int i = 0; i < pVideos.Count; i++)
+            {
+                int pPlace = pVideos.Count - 1 - i;
+                if (Mathf.Clamp(pPlace, 1, 99) / 20 + 1 != pLeague)
+                {
+                    continue;
+                }
+                RecordVideoData pOld = LitJson.JsonMapper.ToObject<RecordVideoData>(pVideos[i]);
+                RecordVideoData pNew = CreateRandomVideoData();
+                pNew.showName = pOld.showName;
+                pNew.avatarImage = pOld.avatarImage;
+                pNew.showTimesIndex = pOld.showTimesIndex;
+                pNew.fansNum = pOld.fansNum;
+                pVideos[i] = LitJson.JsonMapper.ToJson(pNew);
+            }
+            recordStateModel.RankVideoList = pVideos;
+        }
+
+        #endregion
     }
 }

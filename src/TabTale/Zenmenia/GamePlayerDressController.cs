@@ -83,6 +83,13 @@ namespace TabTale.Zenmenia
         }
 
         /// <summary>A new character in the current scene, under the name given, with the body of
+        /// its type.</summary>
+        public GameCharacterController CreateNewCharaterTrans(string pName, DressPersonType pType)
+        {
+            return CreateCharacter(pName, pType);
+        }
+
+        /// <summary>A new character in the current scene, under the name given, with the body of
         /// its type (the look index only picks art).</summary>
         public GameCharacterController CreateNewCharaterTrans(string pName, DressPersonType pType, int pLookIndex)
         {

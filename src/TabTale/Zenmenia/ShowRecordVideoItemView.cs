@@ -1,19 +1,25 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace TabTale.Zenmenia
 {
     /// <summary>
     /// A saved video in the videos popup's list (Show/ShowRecordVideoItemPrefab): it takes the
-    /// video that the popup hands out right after making it, shows whether the video is new, and a
-    /// tap replays the video (by its show name).
+    /// video that the popup hands out right after making it, shows its preview (the picture that
+    /// the show saved in the save folder) and whether the video is new, and a tap replays the video
+    /// (by its show name).
     /// </summary>
     public class ShowRecordVideoItemView : GameView, IPointerClickHandler
     {
         [Inject]
         public GameData gameData { get; set; }
 
+        [Inject]
+        public GamePluginManager pluginManager { get; set; }
+
         public GameObject newFlag;
+        public RawImage previewImage;
 
         private string showName;
 
@@ -43,6 +49,10 @@ namespace TabTale.Zenmenia
         {
             showName = pVideoData.showName;
             newFlag.SetActive(pVideoData.isNew);
+            if (!string.IsNullOrEmpty(pVideoData.preViewTexturePath))
+            {
+                StartCoroutine(pluginManager.ProcessDownloadImage(pluginManager.GetTexturePersistentDataPath(pVideoData.preViewTexturePath), pTexture => previewImage.texture = pTexture));
+            }
         }
     }
 }

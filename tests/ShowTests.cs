@@ -1,0 +1,260 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using LitJson;
+using Play;
+using TabTale;
+using TabTale.Publishing;
+using TabTale.Zenmenia;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>J40 (the entry gate), J41 (design the stage), J42 (pick a song), J43 (effect
+    /// packs), J44 (perform), J45 (save the show), J46 (voting video, final score, exits, replay)
+    /// and the Show part of J39 (pause and leave) in the Show scene.</summary>
+    public class ShowTests
+    {
+        static GameData Data { get { return Host.Get<GameData>(); } }
+
+        static GameRecordStateModel Record { get { return Host.Get<GameRecordStateModel>(); } }
+
+        /// <summary>A player past the tutorial with that many shows done, a routine of eight moves
+        /// saved and, unless told otherwise, the stars that open the stage door; she enters the
+        /// show as the hub's door sends her.</summary>
+        static void ReturningPlayer(int shows, bool enoughStars = true)
+        {
+            Host.Tap("AgeGateOK");
+            Record.curGuideIndex = Data.GuideNum;
+            Record.ShowCompleteTimes = shows;
+            Record.showTimes = shows;
+            Record.designDanceStepDataList = Enumerable.Range(0, 8).ToList();
+            Record.currentStar = enoughStars ? Record.maxStar : 0;
+            Data.CurSceneID = GameSceneID.Show;
+        }
+
+        static void Buy(GameProductID product)
+        {
+            ((BillingService)Host.Get<IBillingService>()).CompleteTestPurchase(Host.Get<StoreData>().GetProductKey(product));
+        }
+
+        static void WaitFor(Func<bool> done, float seconds)
+        {
+            for (float t = 0f; t < seconds && !done(); t += 0.25f) Host.Wait(0.25f);
+            Assert.True(done(), "waited " + seconds + " s");
+        }
+
+        /// <summary>Taps each tap button of the dance when its ring has half closed (a perfect
+        /// tap), until the dance is over; the taps made.</summary>
+        static int TapAlong()
+        {
+            int taps = 0;
+            var tapped = new HashSet<Transform>();
+            while (Data.curDanceStep == DanceStep.PlayDance)
+            {
+                Transform panel = Host.Find("CombooButPanel").transform;
+                Transform button = panel.childCount > 0 ? panel.GetChild(panel.childCount - 1) : null;
+                Transform ring = button != null ? button.GetComponentsInChildren<Transform>().FirstOrDefault(t => t.name == "Image - Button - BG") : null;
+                if (ring != null && ring.localScale.x < 0.6f && ring.localScale.x > 0.4f && tapped.Add(button))
+                {
+                    foreach (string target in button.name.EndsWith("one") ? new[] { "show_effect_button_one/Button" } : new[] { "Button1/Button", "Button2/Button" })
+                    {
+                        Host.Tap("CombooButPanel/" + (target.StartsWith("Button") ? button.name + "/" : string.Empty) + target);
+                        taps++;
+                    }
+                }
+                Host.Wait(1f / 32f);
+            }
+            return taps;
+        }
+
+        /// <summary>The judges' words are tapped away; the other dancer's video plays, gets three
+        /// stars and ends; the final score comes.</summary>
+        static void VoteForTheOtherShow()
+        {
+            WaitFor(() => Data.curDanceStep == DanceStep.ViewVideo, 10f);
+            WaitFor(() => Data.isPlayingRecord, 30f);
+            Host.Tap("VotingStar2");
+            WaitFor(() => Data.curDanceStep == DanceStep.ShowFinalScore, 30f);
+            Host.Wait(6f);
+        }
+
+        static string Text(string name) { return Host.Find(name).GetComponent<Text>().text; }
+
+        [Fact]
+        public void TheGateWantsTheStarsAndSendsToAnActivityOrTheHubButLetsThemIn()
+        {
+            using (var run = new GameRun())
+            {
+                ReturningPlayer(1, false);
+                Host.Open("Show");
+                Assert.Contains("Modality: open UIPrefabs/ShowEnterLimitUIPrefab (Masked)", run.Log);
+                Assert.Equal("0/2", Text("StarCount"));
+                Assert.Equal(DanceStep.Start, Data.curDanceStep);
+                Host.Tap("LimitGoScene");
+                Host.Wait(7f);
+                Assert.Contains(Engine.activeScene, new[] { "Dress", "MakeUp", "TrainingRoom", "HairSalon" });
+                Assert.Equal(EnteySceneClickType.From_Done_Click, Data.ClickEnteySceneType);
+
+                Host.Open("Show");
+                Host.Tap("ShowLimitClose");
+                Host.Wait(7f);
+                Assert.Equal("MainScene", Engine.activeScene);
+
+                Record.currentStar = Record.maxStar;
+                Host.Open("Show");
+                Assert.Null(Host.Find("StarCount"));
+                Assert.Equal(DanceStep.PlayDance, Data.curDanceStep);
+                Assert.Contains("Analytics: Show_entry_unlocked", run.Log);
+                run.AssertClean();
+            }
+        }
+
+        [Fact]
+        public void DesigningTheStageSwapsTheModelsAndScoresEachCategoryOnce()
+        {
+            using (var run = new GameRun())
+            {
+                ReturningPlayer(0);
+                Record.curGuideIndex = 2;
+                Host.Open("Show");
+                Host.Wait(1f);
+                Assert.Equal(DanceStep.DesignStage, Data.curDanceStep);
+                Assert.Contains("Modality: open UIPrefabs/ShowDesignStageTIpPopup (NonMasked)", run.Log);
+                Assert.True(Record.HasKey("ShowDesignStageTIpPopup"));
+                Assert.NotNull(Host.Find("Show_Items_Musics(Clone)"));
+                Assert.False(Host.Find("Show_Items_Musics(Clone)").transform.FindNode("Image_musicPlugin", true).gameObject.activeSelf);
+
+                Host.Tap("Category_Curtains");
+                Host.Wait(1f);
+                Assert.Null(Host.Find("ShowDesignStageTIpPopup(Clone)"));
+                Host.Tap("Grid/ShowCurtain_02");
+                Host.Wait(1.5f);
+                Assert.Equal(new[] { "ShowCurtain_02" }, Host.Find("StageCurtain").transform.GetChildren().Select(t => t.name));
+                Assert.Equal(80, Data.StageScore);
+                Host.Tap("Grid/ShowCurtain_01");
+                Host.Wait(1.5f);
+                Assert.Equal("ShowCurtain_01", Host.Find("StageCurtain").transform.GetChild(0).name);
+                Assert.Equal(80, Data.StageScore);
+
+                foreach (string category in new[] { "Sceneries/ShowScenery_02", "Floors/ShowFloor_02", "Lights/ShowLight_02", "Musics/opera_stage_music_02" })
+                {
+                    Host.Tap("Category_" + category.Split('/')[0]);
+                    Host.Wait(1f);
+                    Host.Tap("Grid/" + category.Split('/')[1]);
+                    Host.Wait(1.5f);
+                }
+                Assert.Equal(400, Data.StageScore);
+                Assert.Equal("opera_stage_music_02", Data.currMusicModelName);
+                Assert.Contains("Music: stop", run.Log);
+                Assert.Equal(new[] { "ShowCurtain_01", "ShowScenery_02", "ShowFloor_02", "ShowLight_02", "opera_stage_music_02" }.OrderBy(n => n), Data.listDesignStageData.OrderBy(n => n));
+
+                Host.Tap("SwitchToDesignDance");
+                Host.Wait(1f);
+                Assert.Equal(DanceStep.DesignDance, Data.curDanceStep);
+                Assert.Equal(3, Data.selectEffectPackIndex); // the tutorial's pack
+                Assert.Contains("Modality: open UIPrefabs/MiniGameTips (Masked)", run.Log);
+                Host.Tap("CloseButton");
+                Host.Wait(1f);
+                Assert.True(Record.GetBool("ShowScene_First_Guide"));
+                Assert.Equal(DanceStep.PlayDance, Data.curDanceStep);
+                run.AssertClean();
+            }
+        }
+
+        [Fact]
+        public void TheSongListOffersTheStoreCountrysSongsAndAPickWithoutSubscriptionOpensTheMusicApp()
+        {
+            using (var run = new GameRun())
+            {
+                ReturningPlayer(1);
+                Host.Open("Show");
+                Host.Get<GameMainController>().ShowPopup("UIPrefabs/ShowMusicSongsPopup"); // as the music list's Apple Music cell does
+                Host.Wait(1f);
+                Transform grid = Host.Find("Songs/Grid").transform;
+                Assert.Equal(new[] { "Spotlight Step", "Curtain Call", "Midnight Pirouette" }, grid.GetChildren().Select(t => t.Find("Title").GetComponent<Text>().text));
+                Assert.Equal("Studio Nine", Text("Songs/Grid/ShowMusicSongItem(Clone)/Artist"));
+                Assert.Contains("Analytics: UM_Song_list_online {Scene=Show, Step=2e}", run.Log);
+
+                Host.Tap("Songs/Grid/ShowMusicSongItem(Clone)");
+                Assert.Contains("Application.OpenURL: music://", run.Log);
+                Assert.False(Data.havePickedSong);
+                Assert.Null(Data.pickedSongInfo);
+                Assert.False(Host.Find("Songs/Grid/ShowMusicSongItem(Clone)").transform.Find("Select").gameObject.activeSelf);
+                run.AssertClean();
+            }
+        }
+
+        [Fact]
+        public void AReplayOffersTheEffectPacksAndTheChosenPackDrivesTheNextDance()
+        {
+            using (var run = new GameRun())
+            {
+                ReturningPlayer(1);
+                Buy(GameProductID.UltimateDance);
+                Host.Open("Show");
+                WaitFor(() => Data.curDanceStep == DanceStep.Finished, 120f);
+                VoteForTheOtherShow();
+                Assert.Equal(2, Record.showTimes);
+                Assert.Null(Host.Find("ShowFinalScoreReplay/Lock"));
+
+                Host.Tap("ShowFinalScoreReplay");
+                Host.Wait(1f);
+                Assert.Equal(DanceStep.DesignDance, Data.curDanceStep);
+                Assert.Contains("Modality: open UIPrefabs/selectEffectPopup (NonMasked)", run.Log);
+                Host.Tap("EffectPack_Star");
+                Host.Wait(1f);
+                Assert.Null(Host.Find("selectEffectPopup(Clone)"));
+                Assert.Equal(3, Data.selectEffectPackIndex);
+                Assert.Equal("_EffectPack_Star", Record.HaveUseEffectPack);
+                Assert.Contains("Analytics: Special_effect_selection {pack=EffectPack_Star_locked}", run.Log);
+                Assert.True(Record.GetBool("Record_SelectEffect_Flurry"));
+
+                Host.Tap("CloseButton"); // the tap game's tips, once
+                Host.Wait(1f);
+                Assert.Equal(DanceStep.PlayDance, Data.curDanceStep);
+                Assert.Equal(2, Record.showTimes); // a replay is no new show
+                WaitFor(() => Data.curDanceStep == DanceStep.Finished, 120f);
+                Assert.Equal(2, Record.ShowCompleteTimes);
+                Assert.Equal(2, Record.ShowRecordList.Count);
+                Assert.DoesNotContain("Exception: ", run.Log);
+            }
+        }
+
+        [Fact]
+        public void TheShowDancesTheRoutineWhileTheTapsScoreAndRecordsWhatItShows()
+        {
+            using (var run = new GameRun())
+            {
+                ReturningPlayer(5);
+                Host.Open("Show");
+                Assert.Equal(DanceStep.PlayDance, Data.curDanceStep);
+                Assert.Equal(6, Record.showTimes);
+                Assert.True(Data.isEnteredShow);
+                Assert.Equal(800, Data.DanceScore);
+                Assert.Equal(Enumerable.Range(0, 8), Data.curRecordVideoData.animOrderIndex);
+                Assert.Equal(new[] { "opera_stage_music_01", "ShowCurtain_01", "ShowScenery_01", "ShowFloor_01", "ShowLight_01" }, Data.curRecordVideoData.sceneModels);
+                Assert.Equal(new[] { 0, 1, 2 }, Data.curRecordVideoData.rolesPosIndex);
+                Assert.Equal(Enumerable.Range(0, 8), Record.danceMovesAchievementsList);
+                Assert.Equal(new[] { 0 }, Record.crewsAchievementsList);
+
+                int taps = TapAlong();
+                Assert.True(taps >= 20, taps + " taps");
+                Assert.Equal(taps, Data.PerfectNum);
+                Assert.Null(Host.Find("PerfectPanel"));
+                Assert.InRange(Data.danceScore, 55, 100);
+                Assert.InRange(Data.styleScore, 50, 80);
+                Assert.Equal(0, Data.fitnessScore);
+                Assert.Equal(Mathf.RoundToInt(1800f * (Data.styleScore + Data.danceScore) / 300 + 120), Data.fansNum);
+                List<string> effects = Data.curRecordVideoData.danceEffectData;
+                Assert.True(effects.Count > 10, effects.Count + " effects");
+                Assert.Equal(40 * effects.Select(e => e.Split(',')[1]).Distinct().Count(), Data.EffectsScore);
+                Assert.Equal(6, Record.showTimes);
+                Assert.DoesNotContain("Exception: ", run.Log);
+            }
+        }
+    }
+}
