@@ -60,9 +60,9 @@ namespace Tests
                 Transform ring = button != null ? button.GetComponentsInChildren<Transform>().FirstOrDefault(t => t.name == "Image - Button - BG") : null;
                 if (ring != null && ring.localScale.x < 0.6f && ring.localScale.x > 0.4f && tapped.Add(button))
                 {
-                    foreach (string target in button.name.EndsWith("one") ? new[] { "show_effect_button_one/Button" } : new[] { "Button1/Button", "Button2/Button" })
+                    foreach (string target in button.name.EndsWith("one") ? new[] { "/Button" } : new[] { "/Button1/Button", "/Button2/Button" })
                     {
-                        Host.Tap("CombooButPanel/" + (target.StartsWith("Button") ? button.name + "/" : string.Empty) + target);
+                        Host.Tap("CombooButPanel/" + button.name + target);
                         taps++;
                     }
                 }
@@ -172,7 +172,7 @@ namespace Tests
             {
                 ReturningPlayer(1);
                 Host.Open("Show");
-                Host.Get<GameMainController>().ShowPopup("UIPrefabs/ShowMusicSongsPopup"); // as the music list's Apple Music cell does
+                Host.Get<GameMainController>().ShowPopup("UIPrefabs/ShowMusicSongsPopup"); // the Apple Music cell, hidden on Android
                 Host.Wait(1f);
                 Transform grid = Host.Find("Songs/Grid").transform;
                 Assert.Equal(new[] { "Spotlight Step", "Curtain Call", "Midnight Pirouette" }, grid.GetChildren().Select(t => t.Find("Title").GetComponent<Text>().text));
@@ -201,6 +201,9 @@ namespace Tests
                 Assert.Equal(2, Record.showTimes);
                 Assert.Null(Host.Find("ShowFinalScoreReplay/Lock"));
 
+                // The view puts the replay button below the screen; the host's taps know no screen
+                // edges, and after the tutorial only the replay leads to the effect packs.
+                Assert.Equal(-90000f, Host.Find("ShowFinalScoreReplay").transform.localPosition.y);
                 Host.Tap("ShowFinalScoreReplay");
                 Host.Wait(1f);
                 Assert.Equal(DanceStep.DesignDance, Data.curDanceStep);
@@ -218,6 +221,7 @@ namespace Tests
                 Assert.Equal(DanceStep.PlayDance, Data.curDanceStep);
                 Assert.Equal(2, Record.showTimes); // a replay is no new show
                 WaitFor(() => Data.curDanceStep == DanceStep.Finished, 120f);
+                Assert.Equal(71, Data.danceScore); // eight moves, no tap: 55, and 30 % more for pack 3
                 Assert.Equal(2, Record.ShowCompleteTimes);
                 Assert.Equal(2, Record.ShowRecordList.Count);
                 Assert.DoesNotContain("Exception: ", run.Log);
@@ -253,6 +257,276 @@ namespace Tests
                 Assert.True(effects.Count > 10, effects.Count + " effects");
                 Assert.Equal(40 * effects.Select(e => e.Split(',')[1]).Distinct().Count(), Data.EffectsScore);
                 Assert.Equal(6, Record.showTimes);
+                Assert.DoesNotContain("Exception: ", run.Log);
+            }
+        }
+        [Fact]
+        public void TheEndOfTheShowSavesItsVideoWithThePreviewAndCountsItsFans()
+        {
+            using (var run = new GameRun())
+            {
+                ReturningPlayer(1);
+                Record.fansValue = 100;
+                Host.Open("Show");
+                WaitFor(() => Data.curDanceStep == DanceStep.Finished, 120f);
+                Assert.Equal(2, Record.ShowCompleteTimes);
+                Assert.Equal(new[] { 90, 20, 90, 712 }, new[] { Data.styleScore, Data.fitnessScore, Data.danceScore, Data.fansNum });
+                Assert.Equal(1, Record.ShowVideoTotalNum);
+                Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "ShowRecordTexture_2_0.png")));
+                RecordVideoData video = JsonMapper.ToObject<RecordVideoData>(Record.ShowRecordList.Single());
+                Assert.Equal(Record.ShowRecordList[0], Record.PlayerRankVideo);
+                Assert.Equal("2_0", video.showName);
+                Assert.Equal("ShowRecordTexture_2_0", video.preViewTexturePath);
+                Assert.True(video.isMy);
+                Assert.Equal(1, video.showTimesIndex);
+                Assert.Equal(300, video.fansNum); // the fans before the show and its three scores
+                Assert.Equal(Enumerable.Range(0, 8), video.animOrderIndex);
+                Assert.Contains("Modality: open UIPrefabs/ShowViewVideoUIPrefab (NonMasked)", run.Log);
+
+                Host.Wait(4f); // the picture flies into the album, then the voting comes
+                Assert.Null(Host.Find("Capture"));
+                Assert.Equal(DanceStep.ViewVideo, Data.curDanceStep);
+                Assert.Equal(100, Record.fansValue); // counted when the show is left
+                run.AssertClean();
+            }
+        }
+
+        [Fact]
+        public void TheFinalScoreCountsUpAndNextAsksForARatingBeforeTheHubWhereTheVideoWaits()
+        {
+            using (var run = new GameRun())
+            {
+                ReturningPlayer(1);
+                Record.rankValue = 45;
+                var plugins = Host.Get<GamePluginManager>();
+                foreach (string avatar in new[] { plugins.characterAvatarImagePath, plugins.characterAvatarImagePathForSmall, plugins.characterAvatarImagePathForBig })
+                    plugins.SaveTextureToPersistentDataPath(new Texture2D(4, 4, TextureFormat.ARGB32, false), avatar);
+                Host.Open("Show");
+                WaitFor(() => Data.curDanceStep == DanceStep.Finished, 120f);
+                VoteForTheOtherShow();
+                Assert.Contains("Modality: open UIPrefabs/ShowFinalScoreUIPrefab (NonMasked)", run.Log);
+                Assert.Equal(new[] { "90 / 100", "20 / 100", "90 / 100" }, new[] { "Look", "Shape", "Dance" }.Select(bar => Text(bar + "_Score/Value")));
+                Assert.Equal(0.9f, Host.Find("Look_Score").GetComponent<Image>().fillAmount, 3);
+                Assert.False(Host.Find("LookBar/Shine").GetComponent<GameLeanTweenAlphaView>().enabled); // shines when full
+                Assert.Equal("+200", Text("Total_Score"));
+                Assert.Equal("712", Text("Total_FansScore"));
+                Assert.All(new[] { 0, 1, 2 }, i => Assert.Equal(Vector3.one, Host.Find("Cup_" + i + "/Cup").transform.localScale));
+                Assert.Equal("cup_3", Host.Find("Cup_0/Cup").GetComponent<Image>().sprite.name); // rank 45
+                Assert.Equal(Vector3.zero, Host.Find("ShowFinalScoreClose").transform.localScale);
+
+                Host.Tap("ShowFinalScoreNext");
+                Host.Wait(1f);
+                Assert.Contains("Modality: open UIPrefabs/RateUsPrefab (NonMasked)", run.Log);
+                Assert.Equal("Show", Engine.activeScene);
+                Host.Tap("RateUsLater");
+                Host.Wait(7f);
+                Assert.Equal("MainScene", Engine.activeScene);
+                Assert.Equal(712, Record.fansValue);
+                Assert.Equal(0, Record.currentStar); // a second show wants the stars anew
+                Assert.True(Data.showSceneFinished);
+
+                Host.Open("Map");
+                WaitFor(() => Host.Get<GameMainController>().isCanDrag, 20f);
+                Host.Tap("VideoButton");
+                Host.Wait(1f);
+                Texture preview = Host.Find("Grid/ShowRecordVideoItemPrefab(Clone)/Preview").GetComponent<RawImage>().texture;
+                Assert.Equal(Screen.width / 2, preview.width);
+                Assert.DoesNotContain("Exception: ", run.Log);
+            }
+        }
+
+        [Fact]
+        public void PausingTheDanceStopsItAndLeavingAsksFirst()
+        {
+            using (var run = new GameRun())
+            {
+                ReturningPlayer(2);
+                Host.Open("Show");
+                Host.Wait(2f);
+                AudioSource music = Host.Find("StageMusic/opera_stage_music_01").GetComponent<AudioSource>();
+                Assert.True(music.isPlaying);
+                Host.Tap("MusicPause");
+                Assert.False(music.isPlaying);
+                Host.Tap("MusicPause");
+                Assert.True(music.isPlaying);
+
+                Host.Tap("DancePause");
+                Host.Wait(1f);
+                Assert.NotNull(Host.Find("UIPopupParent/ShowPauseUIPrefab(Clone)"));
+                Assert.Equal(0f, Time.timeScale);
+                float clock = Time.time;
+                Host.Wait(2f);
+                Assert.Equal(clock, Time.time);
+                Host.Tap("ShowPauseClose");
+                Host.Wait(1f);
+                Assert.Equal(1f, Time.timeScale);
+                Assert.Null(Host.Find("ShowPauseUIPrefab(Clone)"));
+
+                Host.Tap("DancePause");
+                Host.Tap("ShowPauseHome");
+                Host.Wait(1f);
+                Host.Tap("ShowConfirmClose");
+                Host.Wait(1f);
+                Assert.Equal(1f, Time.timeScale);
+                Assert.Equal(DanceStep.PlayDance, Data.curDanceStep);
+                Host.Tap("DancePause");
+                Host.Tap("ShowPauseHome");
+                Host.Wait(1f);
+                Host.Tap("ShowConfirmOk");
+                Host.Wait(7f);
+                Assert.Equal("MainScene", Engine.activeScene);
+                Assert.Equal(1f, Time.timeScale);
+                Assert.Equal(0, Record.currentStar); // the dance began: the stars are spent
+                run.AssertClean();
+            }
+        }
+
+        [Fact]
+        public void LockedStageItemsOpenTheMiniStoreUntilUltimateDanceIsBought()
+        {
+            using (var run = new GameRun())
+            {
+                ReturningPlayer(0);
+                Record.curGuideIndex = 2;
+                Host.Open("Show");
+                Host.Wait(1f);
+                Host.Tap("Category_Curtains");
+                Host.Wait(1f);
+                Assert.NotNull(Host.Find("Grid/ShowCurtain_03/Lock"));
+                Host.Tap("Grid/ShowCurtain_03");
+                Host.Wait(1.5f);
+                Assert.Contains("Modality: open UIPrefabs/MiniStorePrefab (Masked)", run.Log);
+                Assert.Equal(GameProductID.UltimateDance, Data.LimitShowSceneProductId);
+                Assert.Equal("ShowCurtain_01", Host.Find("StageCurtain").transform.GetChild(0).name);
+                Assert.Equal(0, Data.StageScore);
+
+                Buy(GameProductID.UltimateDance);
+                Assert.Null(Host.Find("Grid/ShowCurtain_03/Lock"));
+                Host.Tap("Grid/ShowCurtain_03");
+                Host.Wait(1.5f);
+                Assert.Equal("ShowCurtain_03", Host.Find("StageCurtain").transform.GetChild(0).name);
+                Assert.Equal(new[] { "ShowCurtain_03" }, Data.listUsedIapItems);
+                Assert.Equal(80, Data.StageScore);
+                run.AssertClean();
+            }
+        }
+
+        [Fact]
+        public void RankAndVideoPacksOpenTheirStoresAndARankPackOnceUsedWantsAVideo()
+        {
+            using (var run = new GameRun())
+            {
+                ReturningPlayer(1, false);
+                Host.Open("Show");
+                var main = Host.Get<GameMainController>();
+                main.ShowPopup("UIPrefabs/selectEffectPopup", IModalMaskType.NonMasked); // as the show's pack step does
+                Host.Wait(1f);
+                Host.Tap("EffectPack_Star");
+                Assert.Contains("Modality: open UIPrefabs/RankStorePrefab (NonMasked)", run.Log);
+                Assert.Equal(4, Data.rankStoreLimitIndex);
+                Host.Tap("EffectPack_Party");
+                Assert.Contains("Modality: open UIPrefabs/MiniStorePrefab (Masked)", run.Log);
+                Assert.Equal(GameProductID.UltimateDance, Data.LimitShowSceneProductId);
+                Assert.NotNull(Host.Find("selectEffectPopup(Clone)"));
+                Assert.Equal(0, Data.selectEffectPackIndex);
+
+                Record.rankValue = 70; // the Rising League
+                Host.Open("Show");
+                main.ShowPopup("UIPrefabs/selectEffectPopup", IModalMaskType.NonMasked);
+                Host.Wait(1f);
+                Host.Tap("EffectPack_Star");
+                Host.Wait(1f);
+                Assert.Equal(3, Data.selectEffectPackIndex);
+                Assert.Equal("_EffectPack_Star", Record.HaveUseEffectPack);
+                Assert.Null(Host.Find("selectEffectPopup(Clone)"));
+
+                main.ShowPopup("UIPrefabs/selectEffectPopup", IModalMaskType.NonMasked);
+                Host.Wait(1f);
+                Assert.NotNull(Host.Find("EffectPack_Star/Lock")); // no video is ready
+                Host.Tap("EffectPack_Star");
+                Assert.NotNull(Host.Find("selectEffectPopup(Clone)"));
+                run.AssertClean();
+            }
+        }
+
+        [Fact]
+        public void TheGateOpensOnceUltimateDanceIsBoughtFromItsStore()
+        {
+            using (var run = new GameRun())
+            {
+                ReturningPlayer(1, false);
+                Host.Open("Show");
+                Host.Tap("LimitGoStore");
+                Assert.Contains("Modality: open UIPrefabs/MiniStorePrefab (Masked)", run.Log);
+                Assert.True(Data.isLimitShowScene);
+                Assert.Equal(GameProductID.UltimateDance, Data.LimitShowSceneProductId);
+                Host.Wait(2f);
+                Assert.Equal(DanceStep.Start, Data.curDanceStep);
+
+                Buy(GameProductID.UltimateDance);
+                Host.Wait(1f);
+                Assert.Null(Host.Find("ShowEnterLimitUIPrefab(Clone)"));
+                Assert.Equal(DanceStep.PlayDance, Data.curDanceStep);
+                Assert.Equal(0, Record.currentStar);
+                run.AssertClean();
+            }
+        }
+
+        [Fact]
+        public void BoughtScenesAndFinishedActivitiesRaiseTheScoresOfALaterShow()
+        {
+            using (var run = new GameRun())
+            {
+                ReturningPlayer(5);
+                Buy(GameProductID.AllItems);
+                Data.haveCompleteData.Add(GameSceneID.TrainingRoom);
+                Host.Open("Show");
+                WaitFor(() => Data.curDanceStep == DanceStep.Finished, 120f);
+                Assert.InRange(Data.styleScore, 75, 100);
+                Assert.InRange(Data.fitnessScore, 75, 100); // the clinic is still locked
+                Assert.Equal(Mathf.RoundToInt(1800f * (Data.styleScore + Data.fitnessScore + Data.danceScore) / 300 + 120), Data.fansNum);
+                Assert.DoesNotContain("Exception: ", run.Log);
+            }
+        }
+
+        [Fact]
+        public void TheFirstShowTellsTheJudgesStoryMovesTheTutorialOnAndKeepsTheStars()
+        {
+            using (var run = new GameRun())
+            {
+                ReturningPlayer(0);
+                Record.curGuideIndex = 2;
+                Host.Open("Show");
+                Host.Wait(1f);
+                Host.Tap("SwitchToDesignDance");
+                Host.Wait(1f);
+                Host.Tap("CloseButton");
+                WaitFor(() => Text("JudgeDialog/TextParent/Bubble/Text").Length > 0, 12f);
+                Assert.Equal(GameLocalization.Get("txt_tutorial_6_1_judge"), Text("JudgeDialog/TextParent/Bubble/Text"));
+                Assert.True(Data.IsDelayShowHandTip);
+                WaitFor(() => Host.Find("BgButton") != null, 1f);
+                Host.Tap("BgButton");
+                Host.Wait(1f);
+                Assert.Equal(GameLocalization.Get("txt_tutorial_6_2_mentor"), Text("MentorDialog/TextParent/Bubble/Text"));
+                WaitFor(() => Host.Find("BgButton") != null, 1f);
+                Host.Tap("BgButton");
+                Host.Wait(1f);
+                Assert.Equal(GameLocalization.Get("txt_tutorial_6_3_judge"), Text("JudgeDialog/TextParent/Bubble/Text"));
+                Host.Tap("Stage");
+                Host.Wait(1f);
+                Assert.False(Data.IsDelayShowHandTip);
+
+                WaitFor(() => Data.curDanceStep == DanceStep.Finished, 120f);
+                Assert.Equal(3, Record.curGuideIndex);
+                Assert.Equal(new[] { 80, 20, 75, 337 }, new[] { Data.styleScore, Data.fitnessScore, Data.danceScore, Data.fansNum });
+                VoteForTheOtherShow();
+                Host.Tap("ShowFinalScoreNext");
+                Host.Wait(1f);
+                Host.Tap("RateUsLater");
+                Host.Wait(7f);
+                Assert.Equal("MainScene", Engine.activeScene);
+                Assert.Equal(337, Record.fansValue);
+                Assert.Equal(2, Record.currentStar); // the first show keeps the stars
                 Assert.DoesNotContain("Exception: ", run.Log);
             }
         }

@@ -287,10 +287,10 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A controller's states and clips are art (not written): every state lasts one
-    /// second and goes back to "Idle" (see Animator). The host gives a scene's controller the
-    /// transitions from Idle that the scene's scripts start with a bool parameter, and the lengths
-    /// and the exit transitions of the states whose timing the scene's scripts wait on.</summary>
+    /// <summary>A controller's states and clips are art (not written): a state lasts one second
+    /// and goes back to "Idle" (see Animator). The host gives a scene's controller the transitions
+    /// from Idle that the scene's scripts start with a bool parameter, and the lengths and the exit
+    /// transitions of the states whose timing the scene's scripts wait on.</summary>
     public class RuntimeAnimatorController : Object
     {
         internal Dictionary<string, string> m_BoolTransitions = new Dictionary<string, string>();
