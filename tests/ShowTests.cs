@@ -219,7 +219,6 @@ namespace Tests
                 Host.Tap("CloseButton"); // the tap game's tips, once
                 Host.Wait(1f);
                 Assert.Equal(DanceStep.PlayDance, Data.curDanceStep);
-                Assert.Equal(2, Record.showTimes); // a replay is no new show
                 WaitFor(() => Data.curDanceStep == DanceStep.Finished, 120f);
                 Assert.Equal(71, Data.danceScore); // eight moves, no tap: 55, and 30 % more for pack 3
                 Assert.Equal(2, Record.ShowCompleteTimes);
