@@ -1,6 +1,8 @@
+using TabTale;
 using TabTale.Zenmenia;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace Play
 {
@@ -47,6 +49,32 @@ namespace Play
             root.AddComponent<StoreData>();
             root.AddComponent<GameGestureView>();
             Make("EventSystem", root.transform).AddComponent<EventSystem>();
+        }
+
+        /// <summary>An activity scene's score bar: its star ("statesIcon") is the coins' target and
+        /// the star popup's start.</summary>
+        static GameObject ScoreBar(GameObject canvas, GameSceneID sceneId)
+        {
+            GameObject bar = Make("ProgressBar", canvas.transform);
+            bar.transform.localPosition = new Vector3(0f, 300f);
+            var addValue = bar.AddComponent<GameAddValueView>();
+            addValue.sceneId = sceneId;
+            addValue.BarImage = Make("Bar", bar.transform).AddComponent<Image>();
+            addValue.BarImage.fillAmount = 0f;
+            addValue.scoreText = Make("Score", bar.transform).AddComponent<Text>();
+            GameObject star = Make("statesIcon", bar.transform);
+            star.AddComponent<Image>();
+            addValue.starAnima = star.AddComponent<Animation>();
+            addValue.Effect = Make("FullEffect", bar.transform);
+            addValue.Effect.SetActive(false);
+            return bar;
+        }
+
+        /// <summary>The coins' maker and the anchor they drop from.</summary>
+        static GameGenerateStarView StarGenerator(GameObject canvas)
+        {
+            Make("AnchorBottom", canvas.transform).transform.localPosition = new Vector3(0f, -300f);
+            return Make("StarGenerator", canvas.transform).AddComponent<GameGenerateStarView>();
         }
 
         static GameObject Make(string name, Transform parent)

@@ -34,21 +34,8 @@ namespace Play
             itemScroll.AddComponent<ScrollRect>();
             Make("Gride_CategoryItems", itemScroll.transform).AddComponent<GridLayoutGroup>().constraintCount = 3;
 
-            // The score bar: its star is the coins' target and the star popup's start.
-            GameObject bar = Make("ProgressBar", canvas.transform);
-            bar.transform.localPosition = new Vector3(0f, 300f);
-            var addValue = bar.AddComponent<GameAddValueView>();
-            addValue.sceneId = GameSceneID.Dress;
-            addValue.BarImage = Make("Bar", bar.transform).AddComponent<Image>();
-            addValue.BarImage.fillAmount = 0f;
-            addValue.scoreText = Make("Score", bar.transform).AddComponent<Text>();
-            GameObject star = Make("statesIcon", bar.transform);
-            star.AddComponent<Image>();
-            addValue.starAnima = star.AddComponent<Animation>();
-            addValue.Effect = Make("FullEffect", bar.transform);
-            addValue.Effect.SetActive(false);
-            Make("AnchorBottom", canvas.transform).transform.localPosition = new Vector3(0f, -300f);
-            var generator = Make("StarGenerator", canvas.transform).AddComponent<GameGenerateStarView>();
+            ScoreBar(canvas, GameSceneID.Dress);
+            var generator = StarGenerator(canvas);
             generator.starRange = new[] { new Vector2(-100f, -60f), new Vector2(-40f, 0f), new Vector2(20f, 60f), new Vector2(80f, 120f) };
 
             GameObject backMap = Make("BackMapButton", canvas.transform);

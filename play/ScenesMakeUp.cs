@@ -83,21 +83,8 @@ namespace Play
             FeedTipHand(canvas, 1);
             FeedTipHand(canvas, 2);
 
-            // The score bar: its star is the coins' target and the star popup's start.
-            GameObject bar = Make("ProgressBar", canvas.transform);
-            bar.transform.localPosition = new Vector3(0f, 300f);
-            var addValue = bar.AddComponent<GameAddValueView>();
-            addValue.sceneId = GameSceneID.MakeUp;
-            addValue.BarImage = Make("Bar", bar.transform).AddComponent<Image>();
-            addValue.BarImage.fillAmount = 0f;
-            addValue.scoreText = Make("Score", bar.transform).AddComponent<Text>();
-            GameObject star = Make("statesIcon", bar.transform);
-            star.AddComponent<Image>();
-            addValue.starAnima = star.AddComponent<Animation>();
-            addValue.Effect = Make("FullEffect", bar.transform);
-            addValue.Effect.SetActive(false);
-            Make("AnchorBottom", canvas.transform).transform.localPosition = new Vector3(0f, -300f);
-            var generator = Make("StarGenerator", canvas.transform).AddComponent<GameGenerateStarView>();
+            ScoreBar(canvas, GameSceneID.MakeUp);
+            var generator = StarGenerator(canvas);
             generator.starRange = new[] { new Vector2(-200f, -160f), new Vector2(-140f, -100f), new Vector2(-80f, -40f),
                 new Vector2(-20f, 20f), new Vector2(40f, 80f), new Vector2(100f, 140f), new Vector2(160f, 200f) };
 

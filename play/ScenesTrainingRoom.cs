@@ -61,19 +61,7 @@ namespace Play
                 hat.AddComponent<CCButton>();
             }
 
-            // The score bar: its star is the coins' target and the star popup's start.
-            GameObject bar = Make("ProgressBar", canvas.transform);
-            bar.transform.localPosition = new Vector3(0f, 300f);
-            var addValue = bar.AddComponent<GameAddValueView>();
-            addValue.sceneId = GameSceneID.TrainingRoom;
-            addValue.BarImage = Make("Bar", bar.transform).AddComponent<Image>();
-            addValue.BarImage.fillAmount = 0f;
-            addValue.scoreText = Make("Score", bar.transform).AddComponent<Text>();
-            GameObject star = Make("statesIcon", bar.transform);
-            star.AddComponent<Image>();
-            addValue.starAnima = star.AddComponent<Animation>();
-            addValue.Effect = Make("FullEffect", bar.transform);
-            addValue.Effect.SetActive(false);
+            ScoreBar(canvas, GameSceneID.TrainingRoom);
             Make("TrainingStars", canvas.transform).AddComponent<GameGenerateTraningStarView>();
             GameObject scoreParent = Make("ScoreParentTrans", canvas.transform);
 
