@@ -77,6 +77,21 @@ namespace Play
             return Make("StarGenerator", canvas.transform).AddComponent<GameGenerateStarView>();
         }
 
+        /// <summary>The view that pops the next button and the thought bubble in at the end, with
+        /// the tip that stands for the bubble until the show has been entered.</summary>
+        static void ThoughtBubble(GameObject canvas, Transform tipParent, GameObject next, GameObject bubble)
+        {
+            GameObject showTip = Make("BubbleShowTip", tipParent);
+            showTip.transform.localPosition = bubble.transform.localPosition;
+            showTip.AddComponent<Image>();
+            Make("gray", showTip.transform).AddComponent<Image>().enabled = false;
+            showTip.SetActive(false);
+            var bubbleView = Make("Bubble", canvas.transform).AddComponent<GameBubbleView>();
+            bubbleView.next = next;
+            bubbleView.bubbleTip = bubble;
+            bubbleView.bubbleShowTip = showTip;
+        }
+
         static GameObject Make(string name, Transform parent)
         {
             var go = new GameObject(name);

@@ -49,7 +49,7 @@ namespace Play
             Image icon = Make("Icon", next.transform).AddComponent<Image>();
             Text nextText = Make("NextText", next.transform).AddComponent<Text>();
             GameObject bubble = SpaClinicButton("BubbleBg", canvas.transform, new Vector3(400f, 200f), GameSceneID.Spa);
-            SpaClinicBubble(canvas, next, bubble);
+            ThoughtBubble(canvas, canvas.transform, next, bubble);
 
             // The patient's controller: each tool's bool starts its treatment at Idle.
             var controller = new RuntimeAnimatorController { name = "ClinicAnimController" };

@@ -55,16 +55,7 @@ namespace Play
             bubble.AddComponent<GameLoadLevelButtonView>().targetSceneId = GameSceneID.Dance;
             Image bubbleIcon = Make("BubbleIcon", bubble.transform).AddComponent<Image>();
             bubbleIcon.raycastTarget = false;
-            // Until the show has been entered, this tip stands for the bubble.
-            GameObject showTip = Make("BubbleShowTip", bubbleHolder.transform);
-            showTip.transform.localPosition = new Vector3(400f, 200f);
-            showTip.AddComponent<Image>();
-            Make("gray", showTip.transform).AddComponent<Image>().enabled = false;
-            showTip.SetActive(false);
-            var bubbleView = Make("Bubble", canvas.transform).AddComponent<GameBubbleView>();
-            bubbleView.next = next;
-            bubbleView.bubbleTip = bubble;
-            bubbleView.bubbleShowTip = showTip;
+            ThoughtBubble(canvas, bubbleHolder.transform, next, bubble);
 
             var tips = Make("TipDialog", canvas.transform).AddComponent<GameTipDialogUIView>();
             tips.dialogUiParentLeft = TipBubble("TipLeft", tips.transform);

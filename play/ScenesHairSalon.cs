@@ -97,16 +97,7 @@ namespace Play
             bubble.AddComponent<Image>();
             bubble.AddComponent<GameLoadLevelButtonView>().targetSceneId = GameSceneID.Spa;
             Image bubbleIcon = Make("BubbleIcon", bubble.transform).AddComponent<Image>();
-            // Until the show has been entered, this tip stands for the bubble.
-            GameObject showTip = Make("BubbleShowTip", canvas.transform);
-            showTip.transform.localPosition = new Vector3(400f, 200f);
-            showTip.AddComponent<Image>();
-            Make("gray", showTip.transform).AddComponent<Image>().enabled = false;
-            showTip.SetActive(false);
-            var bubbleView = Make("Bubble", canvas.transform).AddComponent<GameBubbleView>();
-            bubbleView.next = next;
-            bubbleView.bubbleTip = bubble;
-            bubbleView.bubbleShowTip = showTip;
+            ThoughtBubble(canvas, canvas.transform, next, bubble);
 
             var tips = Make("TipDialog", canvas.transform).AddComponent<GameTipDialogUIView>();
             tips.dialogUiParentLeft = TipBubble("TipLeft", tips.transform);

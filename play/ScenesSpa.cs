@@ -31,7 +31,7 @@ namespace Play
             GameObject next = SpaClinicButton("Next", canvas.transform, new Vector3(520f, -280f), GameSceneID.TrainingRoom);
             GameObject bubble = SpaClinicButton("BubbleBg", canvas.transform, new Vector3(400f, 200f), GameSceneID.TrainingRoom);
             Image bubbleIcon = Make("BubbleIcon", bubble.transform).AddComponent<Image>();
-            SpaClinicBubble(canvas, next, bubble);
+            ThoughtBubble(canvas, canvas.transform, next, bubble);
 
             // The nozzle starts hidden; its box takes rays once its treatment shows it.
             GameObject nozzle = Make("Nozzle", null);
@@ -87,21 +87,6 @@ namespace Play
             button.AddComponent<Image>();
             button.AddComponent<GameLoadLevelButtonView>().targetSceneId = target;
             return button;
-        }
-
-        // The view that pops the next button and the thought bubble in at the end (with the tip
-        // that stands for the bubble until the show has been entered).
-        static void SpaClinicBubble(GameObject canvas, GameObject next, GameObject bubble)
-        {
-            GameObject showTip = Make("BubbleShowTip", canvas.transform);
-            showTip.transform.localPosition = bubble.transform.localPosition;
-            showTip.AddComponent<Image>();
-            Make("gray", showTip.transform).AddComponent<Image>().enabled = false;
-            showTip.SetActive(false);
-            var bubbleView = Make("Bubble", canvas.transform).AddComponent<GameBubbleView>();
-            bubbleView.next = next;
-            bubbleView.bubbleTip = bubble;
-            bubbleView.bubbleShowTip = showTip;
         }
     }
 }
