@@ -494,7 +494,7 @@ namespace UnityEngine
 
         internal static bool IsSerialized(FieldInfo f)
         {
-            if (f.IsStatic || f.IsInitOnly || f.IsNotSerialized) return false;
+            if (f.IsStatic || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) return false;
             return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
         }
 
@@ -528,7 +528,7 @@ namespace UnityEngine
                 copy = result;
                 return true;
             }
-            if (value.GetType().IsSerializable && value.GetType().GetConstructor(Type.EmptyTypes) != null)
+            if (value.GetType().IsDefined(typeof(SerializableAttribute), false) && value.GetType().GetConstructor(Type.EmptyTypes) != null)
             {
                 copy = Activator.CreateInstance(value.GetType());
                 CopyFields(value, copy, value.GetType(), typeof(object), remap, false);
@@ -575,7 +575,7 @@ namespace UnityEngine
                 asset.name = name;
                 return asset;
             }
-            if (type.IsSerializable && !typeof(Delegate).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)
+            if (type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)
                 return Activator.CreateInstance(type);
             return null;
         }
