@@ -30,11 +30,11 @@ namespace TabTale
 
         bool m_Playing;
 
-        public SongSelector.SongInfo CurrentSong { get; private set; }
+        internal SongSelector.SongInfo CurrentSong { get; private set; }
 
-        public bool Paused { get; private set; }
+        internal bool Paused { get; private set; }
 
-        public bool Loop { get; private set; }
+        internal bool Loop { get; private set; }
 
         public void MusicPlayBySongInfo(SongSelector.SongInfo song)
         {

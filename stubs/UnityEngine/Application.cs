@@ -17,7 +17,7 @@ namespace UnityEngine
         public static float smoothDeltaTime { get { return s_Delta; } }
         public static float unscaledTime { get { return s_Unscaled; } }
         public static float realtimeSinceStartup { get { return s_Unscaled; } }
-        public static int frameCount { get { return s_Frame; } }
+        internal static int frameCount { get { return s_Frame; } }
 
         internal static void Advance(float step)
         {

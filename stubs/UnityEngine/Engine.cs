@@ -52,7 +52,7 @@ namespace UnityEngine
 
         /// <summary>Objects made inside this scope are awoken together at its end, with their
         /// unset serialized references filled, as a scene's objects are when it loads.</summary>
-        public static IDisposable Building()
+        internal static IDisposable Building()
         {
             s_Building++;
             return new Scope(() =>

@@ -19,7 +19,7 @@ namespace UnityEngine
             set { m_Name = value ?? string.Empty; }
         }
 
-        public int GetInstanceID() { return m_InstanceId; }
+        internal int GetInstanceID() { return m_InstanceId; }
 
         static bool IsDead(Object o) { return ReferenceEquals(o, null) || o.m_Destroyed; }
 

@@ -15,7 +15,7 @@ namespace strange.extensions.command.impl
 {
     public class Command : api.ICommand
     {
-        public bool retain { get; private set; }
+        internal bool retain { get; private set; }
 
         public virtual void Execute() { }
 
@@ -53,7 +53,7 @@ namespace strange.extensions.context.impl
 
         public readonly InjectionBinder injectionBinder = new InjectionBinder();
         public readonly command.impl.CommandBinder commandBinder;
-        public readonly GameObject contextView;
+        internal readonly GameObject contextView;
 
         public Context(MonoBehaviour view)
         {
