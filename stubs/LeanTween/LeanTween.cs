@@ -146,29 +146,17 @@ public static class LeanTween
     /// <summary>Fades the alpha of the UI graphics (images, texts) on the element's object.</summary>
     public static LTDescr alpha(RectTransform rectTransform, float to, float time)
     {
-        Graphic[] graphics = new Graphic[0];
-        Color[] from = new Color[0];
-        return Add(Owner(rectTransform), time,
-            t =>
-            {
-                graphics = t.gameObject.GetComponents<Graphic>();
-                from = Array.ConvertAll(graphics, g => g.color);
-            },
-            (t, r) =>
-            {
-                for (int i = 0; i < graphics.Length; i++)
-                {
-                    if (graphics[i] == null) continue;
-                    Color c = from[i];
-                    c.a = Lerp(from[i].a, to, r);
-                    graphics[i].color = c;
-                }
-                return r;
-            });
+        return GraphicsColor(rectTransform, time, (f, r) => new Color(f.r, f.g, f.b, Lerp(f.a, to, r)));
     }
 
     /// <summary>Changes the colour of the UI graphics on the element's object to the target.</summary>
     public static LTDescr color(RectTransform rectTransform, Color to, float time)
+    {
+        return GraphicsColor(rectTransform, time, (f, r) => new Color(Lerp(f.r, to.r, r), Lerp(f.g, to.g, r), Lerp(f.b, to.b, r), Lerp(f.a, to.a, r)));
+    }
+
+    // Each graphic's colour, read when the tween starts, goes toward the target by the eased ratio.
+    static LTDescr GraphicsColor(RectTransform rectTransform, float time, Func<Color, float, Color> toward)
     {
         Graphic[] graphics = new Graphic[0];
         Color[] from = new Color[0];
@@ -181,11 +169,7 @@ public static class LeanTween
             (t, r) =>
             {
                 for (int i = 0; i < graphics.Length; i++)
-                {
-                    if (graphics[i] == null) continue;
-                    Color f = from[i];
-                    graphics[i].color = new Color(Lerp(f.r, to.r, r), Lerp(f.g, to.g, r), Lerp(f.b, to.b, r), Lerp(f.a, to.a, r));
-                }
+                    if (graphics[i] != null) graphics[i].color = toward(from[i], r);
                 return r;
             });
     }
