@@ -49,7 +49,7 @@ namespace Tests
         {
             using (var run = new GameRun())
             {
-                Host.Get<GameRecordStateModel>().curGuideIndex = Host.Get<GameData>().GuideNum; // notifications wait for the guide's end
+                GameRun.EndGuide(); // notifications wait for the guide's end
                 int requests = 0;
                 Host.Get<RequestGeneralLocalNotificationSignal>().AddListener(() => requests++);
                 Host.Tap("AgeGateOK"); // the request waits while a popup (the first start's age gate) is open

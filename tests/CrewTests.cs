@@ -108,8 +108,7 @@ namespace Tests
                 Assert.False(LockPart(3, "Lock").activeSelf); // groups 2 to 5 are locked, but 3 is the saved one
                 Assert.True(LockPart(2, "Lock").activeSelf);
 
-                var store = Host.Get<StoreData>();
-                ((BillingService)Host.Get<IBillingService>()).CompleteTestPurchase(store.GetProductKey(GameProductID.AllItems));
+                GameRun.Buy(GameProductID.AllItems);
                 Host.Open("SelectCrew");
                 Assert.False(LockPart(2, "Lock").activeSelf);
                 Assert.False(LockPart(5, "Lock").activeSelf);

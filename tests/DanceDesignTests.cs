@@ -173,8 +173,7 @@ namespace Tests
                 TapMoves(6);
                 Assert.Equal(new[] { 0, 1, 2, 6, -1, -1, -1, -1 }, Data.designDanceDataArray);
 
-                var store = Host.Get<StoreData>();
-                ((BillingService)Host.Get<IBillingService>()).CompleteTestPurchase(store.GetProductKey(GameProductID.DanceTime));
+                GameRun.Buy(GameProductID.DanceTime);
                 Host.Tap("DanceListItemRemove_3");
                 Assert.False(Data.designDanceIsFull);
                 Assert.False(ButtonOn("DanceComplete"));

@@ -170,8 +170,7 @@ namespace Tests
 
                 Host.Tap("CloseButton");
                 Host.Wait(1f);
-                var store = Host.Get<StoreData>();
-                ((BillingService)Host.Get<IBillingService>()).CompleteTestPurchase(store.GetProductKey(GameProductID.AllItems));
+                GameRun.Buy(GameProductID.AllItems);
                 Assert.False(Marked("leotard_003", "Lock"));
                 Host.Tap("Gride_CategoryItems/leotard_003");
                 Host.Wait(4f);

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using Play;
+using TabTale;
+using TabTale.Zenmenia;
 using UnityEngine;
 using Xunit;
 
@@ -28,6 +30,18 @@ namespace Tests
 
         /// <summary>Starts the game again on the same save folder, as a second launch.</summary>
         public void Restart() { Host.Start(); }
+
+        /// <summary>Marks the product bought, as only a test's own call may.</summary>
+        public static void Buy(GameProductID product)
+        {
+            ((BillingService)Host.Get<IBillingService>()).CompleteTestPurchase(Host.Get<StoreData>().GetProductKey(product));
+        }
+
+        /// <summary>A returning player: the tutorial is over.</summary>
+        public static void EndGuide()
+        {
+            Host.Get<GameRecordStateModel>().curGuideIndex = Host.Get<GameData>().GuideNum;
+        }
 
         /// <summary>The log has no exception or error from the game.</summary>
         public void AssertClean()

@@ -175,7 +175,7 @@ namespace Tests
                 Assert.Equal(Color.clear, hair.GetColor("_Discolor"));
 
                 // All items bought: the store lock opens at the next refresh.
-                ((BillingService)Host.Get<IBillingService>()).CompleteTestPurchase(Host.Get<StoreData>().GetProductKey(GameProductID.AllItems));
+                GameRun.Buy(GameProductID.AllItems);
                 Host.Get<RequestRefreshButtonRvSignal>().Dispatch();
                 TapItem("HairTypeGrid", 3);
                 Host.Wait(1f);

@@ -18,8 +18,6 @@ namespace Tests
 
         static MainSceneUIControl HubUI { get { return Host.Find("MainSceneUI").GetComponent<MainSceneUIControl>(); } }
 
-        static void EndGuide() { Record.curGuideIndex = Host.Get<GameData>().GuideNum; }
-
         static Color TitleColor(string activity) { return Host.Find(activity + "/title_bg").GetComponent<Image>().color; }
 
         [Fact]
@@ -27,7 +25,7 @@ namespace Tests
         {
             using (var run = new GameRun())
             {
-                EndGuide();
+                GameRun.EndGuide();
                 var parts = new List<GameSceneID>();
                 Host.Get<GameData>().ChangeMainSceneIdSignal.AddListener(parts.Add);
                 Host.Open("MainScene");
@@ -54,7 +52,7 @@ namespace Tests
         {
             using (var run = new GameRun())
             {
-                EndGuide();
+                GameRun.EndGuide();
                 var data = Host.Get<GameData>();
                 Record.maxStar = 3;
                 Record.currentStar = 1;
@@ -95,8 +93,8 @@ namespace Tests
         {
             using (var run = new GameRun())
             {
-                EndGuide();
-                ((BillingService)Host.Get<IBillingService>()).CompleteTestPurchase(Host.Get<StoreData>().GetProductKey(GameProductID.Spa));
+                GameRun.EndGuide();
+                GameRun.Buy(GameProductID.Spa);
                 Record.ShowCompleteTimes = 2;
                 Host.Open("MainScene");
                 Host.Tap("ActivitiesButton");

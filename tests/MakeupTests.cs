@@ -266,7 +266,7 @@ namespace Tests
                 Host.Tap("CloseButton");
                 Host.Wait(1f);
 
-                ((BillingService)Host.Get<IBillingService>()).CompleteTestPurchase(Host.Get<StoreData>().GetProductKey(GameProductID.AllItems));
+                GameRun.Buy(GameProductID.AllItems);
                 Assert.Null(Host.Find("eyeshadow_001_1/Button/RankLock"));
                 // A steep drag scrolls the list; a sideways one paints, a locked item's more coins.
                 Host.Drag("eyeshadow_001_1/Button", 20f, -200f);

@@ -151,7 +151,7 @@ namespace Tests
             {
                 Host.Tap("AgeGateOK");
                 SaveAvatar();
-                ((BillingService)Host.Get<IBillingService>()).CompleteTestPurchase(Host.Get<StoreData>().GetProductKey(GameProductID.Spa));
+                GameRun.Buy(GameProductID.Spa);
                 Host.Get<GameData>().sceneStarCount = 1;
                 Record.currentStar = 3;
                 Host.Open("Map");

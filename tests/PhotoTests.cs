@@ -23,7 +23,7 @@ namespace Tests
             MapTests.SaveAvatar();
             Host.Tap("AgeGateOK");
             if (bought)
-                ((BillingService)Host.Get<IBillingService>()).CompleteTestPurchase(Host.Get<StoreData>().GetProductKey(GameProductID.Photo));
+                GameRun.Buy(GameProductID.Photo);
             Host.Get<GameLoadLevelSignal>().Dispatch(GameSceneID.PhotoStudio);
             Host.Wait(7f);
         }
@@ -204,7 +204,7 @@ namespace Tests
                 Assert.NotNull(Host.Find("MiniStorePrefab(Clone)"));
                 Assert.Contains("Analytics: Selfie_entry_locked", run.Log);
 
-                ((BillingService)Host.Get<IBillingService>()).CompleteTestPurchase(Host.Get<StoreData>().GetProductKey(GameProductID.Photo));
+                GameRun.Buy(GameProductID.Photo);
                 Host.Wait(1f);
                 Assert.False(Host.Get<StoreData>().IsCurSceneLock);
                 Assert.Contains("Analytics: Selfie_duration_unlocked {} (timed start)", run.Log);

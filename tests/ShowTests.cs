@@ -36,11 +36,6 @@ namespace Tests
             Data.CurSceneID = GameSceneID.Show;
         }
 
-        static void Buy(GameProductID product)
-        {
-            ((BillingService)Host.Get<IBillingService>()).CompleteTestPurchase(Host.Get<StoreData>().GetProductKey(product));
-        }
-
         static void WaitFor(Func<bool> done, float seconds)
         {
             for (float t = 0f; t < seconds && !done(); t += 0.25f) Host.Wait(0.25f);
@@ -194,7 +189,7 @@ namespace Tests
             using (var run = new GameRun())
             {
                 ReturningPlayer(1);
-                Buy(GameProductID.UltimateDance);
+                GameRun.Buy(GameProductID.UltimateDance);
                 Host.Open("Show");
                 WaitFor(() => Data.curDanceStep == DanceStep.Finished, 120f);
                 VoteForTheOtherShow();
@@ -399,7 +394,7 @@ namespace Tests
                 Assert.Equal("ShowCurtain_01", Host.Find("StageCurtain").transform.GetChild(0).name);
                 Assert.Equal(0, Data.StageScore);
 
-                Buy(GameProductID.UltimateDance);
+                GameRun.Buy(GameProductID.UltimateDance);
                 Assert.Null(Host.Find("Grid/ShowCurtain_03/Lock"));
                 Host.Tap("Grid/ShowCurtain_03");
                 Host.Wait(1.5f);
@@ -462,7 +457,7 @@ namespace Tests
                 Host.Wait(2f);
                 Assert.Equal(DanceStep.Start, Data.curDanceStep);
 
-                Buy(GameProductID.UltimateDance);
+                GameRun.Buy(GameProductID.UltimateDance);
                 Host.Wait(1f);
                 Assert.Null(Host.Find("ShowEnterLimitUIPrefab(Clone)"));
                 Assert.Equal(DanceStep.PlayDance, Data.curDanceStep);
@@ -477,7 +472,7 @@ namespace Tests
             using (var run = new GameRun())
             {
                 ReturningPlayer(5);
-                Buy(GameProductID.AllItems);
+                GameRun.Buy(GameProductID.AllItems);
                 Data.haveCompleteData.Add(GameSceneID.TrainingRoom);
                 Host.Open("Show");
                 WaitFor(() => Data.curDanceStep == DanceStep.Finished, 120f);

@@ -22,7 +22,7 @@ namespace Tests
         {
             Host.Tap("AgeGateOK");
             if (buy)
-                ((BillingService)Host.Get<IBillingService>()).CompleteTestPurchase(Host.Get<StoreData>().GetProductKey(product));
+                GameRun.Buy(product);
             Host.Get<GameLoadLevelSignal>().Dispatch(scene);
             Host.Wait(7f);
         }

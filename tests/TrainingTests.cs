@@ -19,8 +19,6 @@ namespace Tests
 
         static GameRecordStateModel Record { get { return Host.Get<GameRecordStateModel>(); } }
 
-        static BillingService Billing { get { return (BillingService)Host.Get<IBillingService>(); } }
-
         static float Bar { get { return Data.GetSceneValue(GameSceneID.TrainingRoom); } }
 
         /// <summary>Enters the room as a load button does; two shows done open it.</summary>
@@ -111,7 +109,7 @@ namespace Tests
                 Assert.Contains("Modality: open UIPrefabs/MiniStorePrefab", run.Log);
                 Host.Tap("MiniStore/CloseButton");
                 Host.Wait(1f);
-                Billing.CompleteTestPurchase(Host.Get<StoreData>().GetProductKey(GameProductID.AllItems));
+                GameRun.Buy(GameProductID.AllItems);
                 Host.Get<RequestRefreshButtonRvSignal>().Dispatch();
                 Host.Tap("training_hat_003");
                 Host.Wait(0.5f);
@@ -193,7 +191,7 @@ namespace Tests
                 // Bought in the room, the store closes onto the difficulties, without the tips.
                 Host.Get<GameLoadLevelSignal>().Dispatch(GameSceneID.TrainingRoom);
                 Host.Wait(7f);
-                Billing.CompleteTestPurchase(Host.Get<StoreData>().GetProductKey(GameProductID.FullVersion));
+                GameRun.Buy(GameProductID.FullVersion);
                 Host.Find("RankStore/FullVersion").GetComponent<StoreItemButton>().afterPurchased();
                 Host.Wait(1f);
                 Assert.Null(Host.Find("RankStorePrefab(Clone)"));

@@ -411,7 +411,7 @@ namespace Tests
             using (var run = new GameRun())
             {
                 OpenMap(0);
-                ((BillingService)Host.Get<IBillingService>()).CompleteTestPurchase(Host.Get<StoreData>().GetProductKey(GameProductID.FullVersion));
+                GameRun.Buy(GameProductID.FullVersion);
                 Record.lastRank = 65;
                 Record.rankValue = 35;
 
