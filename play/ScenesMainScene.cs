@@ -7,11 +7,11 @@ namespace Play
 {
     public static partial class Scenes
     {
-        /// <summary>The hub (its own manager is not in the game's files, so the scene holds the
-        /// hub's views): the UI camera and canvas; the stage door with its play and grey buttons;
-        /// the star bar; the buttons shown after the tutorial; the activities button that opens
-        /// the activity panel (masks, back button, one entry button per activity); the tutorial's
-        /// hand, mask and dialog; the tip bubbles and tip hand; the dancer with her idle poses.</summary>
+        /// <summary>The hub: the UI camera and canvas; the stage door with its play and grey buttons;
+        /// the star bar; the buttons shown after the tutorial; the activities button and the
+        /// activity panel (masks, back button, one entry button per activity); the tutorial's
+        /// hand, mask, dialog and touch image; the tip bubbles and tip hand; the dancer with her
+        /// idle poses; and the hub's manager.</summary>
         static void MainScene()
         {
             GameObject uiCamera = Make("Camera_UI2", null);
@@ -23,7 +23,7 @@ namespace Play
             var doorControl = door.AddComponent<MainSceneDoorControl>();
             GameObject play = Make("PlayShowButton", door.transform);
             play.AddComponent<Image>();
-            play.AddComponent<GameLoadLevelButtonView>().targetSceneId = GameSceneID.SelectCrew;
+            var playShow = play.AddComponent<GameLoadLevelButtonView>();
             GameObject playGray = Make("PlayShowGrayButton", door.transform);
             playGray.AddComponent<Image>();
 
@@ -49,8 +49,7 @@ namespace Play
             var entries = new SceneEnterBtnControl[activities.Length];
             for (int i = 0; i < activities.Length; i++)
                 entries[i] = ActivityEntry(activities[i], buttons.transform);
-            GameObject back = Make("ActivityBackButton", panel.transform);
-            back.AddComponent<Image>();
+            GameObject back = NameButton("ActivityBackButton", panel.transform);
 
             var ui = Make("MainSceneUI", canvas.transform).AddComponent<MainSceneUIControl>();
             ui.mEnterScenePanel = panel;
@@ -73,10 +72,8 @@ namespace Play
             doorEffect.AddComponent<ParticleSystem>();
             Set(ui, "doorOpenEffect", doorEffect);
 
-            GameObject activitiesButton = Make("ActivitiesButton", canvas.transform);
-            activitiesButton.AddComponent<Image>();
-            activitiesButton.AddComponent<Button>().onClick.AddListener(() => ui.ShowEnterPanel(true));
-            back.AddComponent<Button>().onClick.AddListener(ui.HideEnterScenePanel);
+            Set(ui, "guideTouchImage", Make("GuideTouchImage", canvas.transform));
+            NameButton("ActivitiesButton", canvas.transform);
 
             GameObject guide = Make("GuideSystem", canvas.transform);
             var guideSystem = guide.AddComponent<GuideSystemControl>();
@@ -103,6 +100,11 @@ namespace Play
             GameObject dancer = Make("Dancer", null);
             dancer.AddComponent<Animator>();
             dancer.AddComponent<RandomControlControl>();
+
+            var manager = Make("GameMainSceneManager", null).AddComponent<GameMainSceneManager>();
+            manager.mainSceneUI = ui;
+            manager.guideSystem = guideSystem;
+            manager.playShowButton = playShow;
         }
 
         /// <summary>An activity's entry: its line, its button (title_bg, loading the activity)

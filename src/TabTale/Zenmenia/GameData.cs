@@ -521,7 +521,7 @@ namespace TabTale.Zenmenia
             {
                 GuideStep(new Vector3(0, -200, 0), true, "txt_guide_0_mentor", 1),
                 GuideStep(new Vector3(250, -120, 0), true, "txt_guide_1_mentor", -1),
-                GuideStep(Vector3.zero, true, "txt_guide_2_mentor", -1),
+                GuideStep(Vector3.zero, false, "txt_guide_2_mentor", -1),
                 GuideStep(new Vector3(0, -200, 0), false, "txt_guide_3_mentor", 1),
                 GuideStep(new Vector3(-380, 220, 0), true, "txt_guide_4_mentor", 1),
                 GuideStep(Vector3.zero, false, "txt_guide_5_mentor", -1),
