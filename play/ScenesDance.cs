@@ -55,6 +55,7 @@ namespace Play
             // The routine's slots along the top; each has its remove button.
             GameObject designGo = Make("DesignDanceManager", canvas.transform);
             var design = designGo.AddComponent<DesignDanceManagerView>();
+            FeedTipHand(canvas, 3);
             design.danceListParent = Make("DanceListParent", designGo.transform);
             for (int i = 0; i < slotCount; i++)
             {

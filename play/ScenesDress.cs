@@ -11,7 +11,8 @@ namespace Play
         /// puts them beside the character), the UI camera; on its canvas the category grid (the manager makes
         /// the category buttons from the catalogue), the scrolling item grid, the score bar with its
         /// star ("statesIcon") and the coins' anchor, the back-to-map button, the next button, the
-        /// thought bubble in its holder, the tips; and the scene's manager.</summary>
+        /// thought bubble in its holder (the first-time flow logs their return to the hub), the
+        /// tips; and the scene's manager.</summary>
         static void Dress()
         {
             Make("Main Camera", null).AddComponent<Camera>();
@@ -56,6 +57,8 @@ namespace Play
             Image bubbleIcon = Make("BubbleIcon", bubble.transform).AddComponent<Image>();
             bubbleIcon.raycastTarget = false;
             ThoughtBubble(canvas, bubbleHolder.transform, next, bubble);
+            Set(Make("FirstFlowBack", canvas.transform).AddComponent<GameFirstFlowBackControl>(), "btns",
+                new[] { next.GetComponent<GameLoadLevelButtonView>(), bubble.GetComponent<GameLoadLevelButtonView>() });
 
             var tips = Make("TipDialog", canvas.transform).AddComponent<GameTipDialogUIView>();
             tips.dialogUiParentLeft = TipBubble("TipLeft", tips.transform);

@@ -100,6 +100,8 @@ namespace Play
             design.targetNextButton = DanceButton("SwitchToDesignDance", designGo.transform, new Vector3(420f, -300f));
             Make("Icon", design.targetNextButton.transform);
             Make("Mark", design.targetNextButton.transform);
+            for (int i = 0; i < 3; i++)
+                FeedTipHand(canvas, i);
             GameObject categories = Make("Categories", designGo.transform);
             design.categoryUIParent = categories.transform;
             string[] categoryNames = { "Musics", "Curtains", "Sceneries", "Floors", "Lights" };

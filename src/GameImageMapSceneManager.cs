@@ -292,8 +292,8 @@ public class GameImageMapSceneManager : GameView
     }
 
     /// <summary>
-    /// Called when a star finishes flying. The animation is restarted so quick repeats replay it
-    /// from the start.
+    /// Called when a star finishes flying: the bar takes the stars of the record. The animation is
+    /// restarted so quick repeats replay it from the start.
     /// </summary>
     private void AddStarCount()
     {
@@ -302,6 +302,7 @@ public class GameImageMapSceneManager : GameView
             starAnima.Stop();
         }
         starAnima.Play();
+        gameData.lastStarCount = recordStateModel.currentStar;
 
         if (gameData.lastStarCount >= recordStateModel.maxStar)
         {

@@ -169,6 +169,7 @@ namespace Tests
                 Coins(1, 100, 11f);
                 Assert.NotNull(Host.Find(Popup));
                 Assert.True(Host.Find("Shield").activeSelf);
+                Assert.Equal(Vector3.one, Host.Find(Popup + "/FeedTipHand").transform.localScale); // on the skill's bar
                 Assert.Equal(GameLocalization.Get("txt_tip_skill"), Host.Find("TipRight/TextParent/Text").GetComponent<Text>().text);
                 Assert.True(Host.Get<GameMainController>().TipDialogIsShow);
                 Assert.True(Record.HasKey("SkillTipDialogKey"));

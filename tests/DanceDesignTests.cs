@@ -84,6 +84,7 @@ namespace Tests
                 TapMoves(4, 1, 7, 0);
                 Assert.True(ButtonOn("PlayDancePreivew"));
                 Assert.True(ButtonOn("DanceComplete"));
+                Assert.Equal(Vector3.one, Host.Find("FeedTipHand_3").transform.localScale); // the hint on a button
 
                 Host.Tap("PlayDancePreivew");
                 Animator dancer = Dancer("MainCharacter");

@@ -92,6 +92,7 @@ namespace Tests
                 Assert.Equal(1, Record.curGuideIndex);
                 Assert.Contains(GameSceneID.Dress, Data.CompleteSceneData);
                 Assert.False(Record.firstEnterScene(GameSceneID.Dress));
+                Assert.Equal("Pick an outfit for your first show!", Host.Find("TipLeft/TextParent/Text").GetComponent<UnityEngine.UI.Text>().text);
 
                 Wear("Dressup_Top", "top_002");
                 Assert.Equal(new[] { "top_001", "top_002", "top_003" }, Children("Gride_CategoryItems"));
@@ -118,6 +119,7 @@ namespace Tests
                 Host.Tap("Next");
                 Host.Wait(7f);
                 Assert.Equal("MainScene", Engine.activeScene);
+                Assert.Contains("Analytics: First_Time_Flow_2_Return_To_Selection_After_DU {Clicked=V}", run.Log);
                 Assert.Equal(new[] { "top_002", "bottom_001", "tights_002", "shoes_001", "earrings_001" }, Record.GetCharacterRecordDataList);
                 Assert.NotNull(Host.Find("MainCharacter/earrings_001"));
                 Assert.Null(Host.Find("MirrorModel")); // the scene's mirror does not go with her

@@ -152,7 +152,7 @@ namespace Tests
                 Host.Tap("AgeGateOK");
                 SaveAvatar();
                 GameRun.Buy(GameProductID.Spa);
-                Host.Get<GameData>().sceneStarCount = 1;
+                Host.Get<GameRequestGiftSignal>().Dispatch(GameSceneID.Dress); // a venue hands its star on
                 Record.currentStar = 3;
                 Host.Open("Map");
                 // The lock view dims the 3D venue and hides the UI one while their product is owned.

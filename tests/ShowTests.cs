@@ -126,8 +126,10 @@ namespace Tests
                 Host.Tap("Category_Curtains");
                 Host.Wait(1f);
                 Assert.Null(Host.Find("ShowDesignStageTIpPopup(Clone)"));
+                Assert.Equal(Vector3.one, Host.Find("FeedTipHand_1").transform.localScale); // the hint on an item
                 Host.Tap("Grid/ShowCurtain_02");
                 Host.Wait(1.5f);
+                Assert.Equal(Vector3.zero, Host.Find("FeedTipHand_1").transform.localScale);
                 Assert.Equal(new[] { "ShowCurtain_02" }, Host.Find("StageCurtain").transform.GetChildren().Select(t => t.name));
                 Assert.Equal(80, Data.StageScore);
                 Host.Tap("Grid/ShowCurtain_01");
@@ -143,6 +145,7 @@ namespace Tests
                     Host.Wait(1.5f);
                 }
                 Assert.Equal(400, Data.StageScore);
+                Assert.Equal(Host.Find("SwitchToDesignDance").transform.position, Host.Find("FeedTipHand_0").transform.position); // the hint on Next
                 Assert.Equal("opera_stage_music_02", Data.currMusicModelName);
                 Assert.Contains("Music: stop", run.Log);
                 Assert.Equal(new[] { "ShowCurtain_01", "ShowScenery_02", "ShowFloor_02", "ShowLight_02", "opera_stage_music_02" }.OrderBy(n => n), Data.listDesignStageData.OrderBy(n => n));
@@ -307,6 +310,7 @@ namespace Tests
                 Assert.All(new[] { 0, 1, 2 }, i => Assert.Equal(Vector3.one, Host.Find("Cup_" + i + "/Cup").transform.localScale));
                 Assert.Equal("cup_3", Host.Find("Cup_0/Cup").GetComponent<Image>().sprite.name); // rank 45
                 Assert.Equal(Vector3.zero, Host.Find("ShowFinalScoreClose").transform.localScale);
+                WaitFor(() => Host.Find("ShowFinalScoreUIPrefab(Clone)/FeedTipHand").transform.localScale == Vector3.one, 10f); // the hint on Next
 
                 Host.Tap("ShowFinalScoreNext");
                 Host.Wait(1f);

@@ -399,8 +399,12 @@ namespace TabTale.Zenmenia
         /// <summary>The stars of the map's bar, shown against the record's maxStar.</summary>
         public int lastStarCount;
 
-        /// <summary>The stars that the last scene earned; the map's star bar flies one in.</summary>
-        public int sceneStarCount;
+        /// <summary>The stars that the venues finished since the map was last shown earned; the
+        /// map's star bar flies one in.</summary>
+        public int sceneStarCount
+        {
+            get { return sceneIdList.Count; }
+        }
 
         /// <summary>Set once the show has been entered, so the map flies no star for it.</summary>
         public bool isEnteredShow;
