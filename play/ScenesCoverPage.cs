@@ -7,8 +7,9 @@ namespace Play
     public static partial class Scenes
     {
         /// <summary>The cover page: its manager, the main and intro cameras, the cover's buttons
-        /// (start, intro, Game Center, music, terms, for parents, more apps) and the intro's UI
-        /// (skip button, the mentor's and the player's dialogs with their tip hands).</summary>
+        /// (start, intro, Game Center, music, terms, for parents, more apps; the last two log their
+        /// clicks) and the intro's UI (skip button, the mentor's and the player's dialogs with
+        /// their tip hands).</summary>
         static void CoverPage()
         {
             Make("Main Camera", null).AddComponent<Camera>();
@@ -23,11 +24,14 @@ namespace Play
             music.AddComponent<Image>();
             music.AddComponent<Button>().onClick.AddListener(music.AddComponent<GameMusicSettingButtonView>().OnClick);
             Make("TermsOfUseButton", canvas.transform).AddComponent<GameTermsOfUseButtonView>();
-            Make("ForParentButton", canvas.transform).AddComponent<GameForParentButtonView>();
+            GameObject forParent = Make("ForParentButton", canvas.transform);
+            forParent.AddComponent<GameForParentButtonView>();
+            ClickEvent(forParent, "For_Parents");
             GameObject moreApps = Make("MoreAppsButton", canvas.transform);
             var moreAppsView = moreApps.AddComponent<GameMoreAppsControllerView>();
             moreAppsView.mTargetTransform = moreApps.transform;
             moreApps.AddComponent<Button>().onClick.AddListener(moreAppsView.OnClick);
+            ClickEvent(moreApps, "More_Apps");
 
             GameObject intro = Make("IntroStep", canvas.transform);
             GameObject mentorDialog = Make("MentorDialog", intro.transform);
@@ -48,6 +52,15 @@ namespace Play
             manager.bgButton.enabled = false;
             manager.loadingUI = Make("IntroLoading", intro.transform);
             manager.skipButton = NameButton("SkipIntro", intro.transform);
+        }
+
+        /// <summary>The button's analytics view: a cover page click with the button's value.</summary>
+        static void ClickEvent(GameObject button, string value)
+        {
+            var flurry = button.AddComponent<GameButtonFlurryView>();
+            flurry.eventName = "Cover_Page";
+            flurry.parameterNams = new[] { "Clicks" };
+            flurry.parameterValues = new[] { value };
         }
 
         static GameObject NameButton(string name, Transform parent)

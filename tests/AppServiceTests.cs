@@ -14,6 +14,25 @@ namespace Tests
     /// dress codes, analytics, and the entitlements in StoreData.</summary>
     public class AppServiceTests
     {
+        /// <summary>Quits, sets the saved close time that many days back and starts again.</summary>
+        static void ComeBackAfter(GameRun run, int days)
+        {
+            var record = Host.Get<GameRecordStateModel>();
+            Engine.Quit();
+            string file = Path.Combine(Application.persistentDataPath, "GameRecordStateModel.json");
+            string stamp = System.Text.Json.JsonSerializer.Serialize(record.CloseAppTime);
+            string earlier = System.Text.Json.JsonSerializer.Serialize(DateTime.Now.AddDays(-days));
+            File.WriteAllText(file, File.ReadAllText(file).Replace(stamp, earlier));
+            run.Restart();
+        }
+
+        static int MapRank()
+        {
+            MapTests.SaveAvatar();
+            Host.Open("Map");
+            return int.Parse(Host.Find("TopBar/RankText").GetComponent<UnityEngine.UI.Text>().text);
+        }
+
         [Fact]
         public void PlayTimeAndCloseTimeAreKeptAndAnAbsenceOfTwoWeeksDropsTheRankTwice()
         {
@@ -24,23 +43,28 @@ namespace Tests
                 Assert.Equal("language_en", GameLocalization.language);
                 Host.Wait(61f);
                 Assert.Equal(1, record.totalTime);
+                record.fansValue = 1000; // rank 87
 
                 Engine.Focus(false);
                 Assert.True((DateTime.Now - record.CloseAppTime).TotalSeconds < 5);
-                Engine.Quit();
-
-                string file = Path.Combine(Application.persistentDataPath, "GameRecordStateModel.json");
-                string stamp = System.Text.Json.JsonSerializer.Serialize(record.CloseAppTime);
-                string earlier = System.Text.Json.JsonSerializer.Serialize(DateTime.Now.AddDays(-15));
-                File.WriteAllText(file, File.ReadAllText(file).Replace(stamp, earlier));
-                int drops = 0;
-                Engine.Reset();
-                Play.Scenes.Register();
-                Engine.sceneLoaded += scene => Host.Get<RankAttenuationSignal>().AddListener(() => drops++);
-                Engine.LoadScene(Play.Scenes.First);
-                Host.Wait(1f);
-                Assert.Equal(2, drops);
+                ComeBackAfter(run, 15);
                 Assert.Equal(2, Host.Get<GameRecordStateModel>().totalSessionNum);
+                Assert.Equal(89, MapRank());
+                Assert.Contains("Analytics: Rank_Reached_Down {Rank=89,", run.Log);
+            }
+        }
+
+        [Fact]
+        public void AMonthAwayDropsTheRankThreeTimesAtMostAndNeverBelowTheLowest()
+        {
+            using (var run = new GameRun())
+            {
+                Host.Get<GameRecordStateModel>().fansValue = 225; // rank 94
+                ComeBackAfter(run, 30);
+                Assert.Equal(97, MapRank());
+                Host.Get<GameRecordStateModel>().fansValue = 30; // rank 98
+                ComeBackAfter(run, 30);
+                Assert.Equal(99, MapRank());
             }
         }
 
@@ -96,14 +120,17 @@ namespace Tests
         {
             using (var run = new GameRun())
             {
-                var flurry = new GameObject("TermsButton").AddComponent<GameButtonFlurryView>();
-                flurry.eventName = "Privacy";
+                Host.Tap("AgeGateOK");
+                Host.Tap("MoreAppsButton");
+                Assert.Contains("Analytics: Cover_Page {Clicks=More_Apps}", run.Log);
+                var flurry = Host.Find("MoreAppsButton").GetComponent<GameButtonFlurryView>();
+                flurry.eventName = "Apps";
                 flurry.needSceneId = true;
                 flurry.parameterNams = new[] { "Clicks", "Where" };
-                flurry.parameterValues = new[] { "Privacy_Policy", "Cover" };
-                Host.Tap("TermsButton");
-                Assert.Contains("Analytics: Cover_Privacy {Clicks=Privacy_Policy}", run.Log);
-                Assert.Contains("Analytics: Cover_Privacy {Where=Cover}", run.Log);
+                flurry.parameterValues = new[] { "More_Apps", "Cover" };
+                Host.Tap("MoreAppsButton");
+                Assert.Contains("Analytics: Cover_Apps {Clicks=More_Apps}", run.Log);
+                Assert.Contains("Analytics: Cover_Apps {Where=Cover}", run.Log);
 
                 var plugins = Host.Get<GamePluginManager>();
                 plugins.SceneEntryRecord(GameSceneID.Spa, true);
@@ -113,9 +140,29 @@ namespace Tests
                 plugins.RecordDicFlurry("Second_Visit");
                 Assert.Contains("Analytics: Second_Visit", run.Log);
 
-                flurry.parameterValues = new[] { "Privacy_Policy" };
-                Host.Tap("TermsButton");
-                Assert.Contains("Error: TermsButton Flurry Parameter Count Error !", run.Log);
+                flurry.parameterValues = new[] { "More_Apps" };
+                Host.Tap("MoreAppsButton");
+                Assert.Contains("Error: MoreAppsButton Flurry Parameter Count Error !", run.Log);
+            }
+        }
+
+        [Fact]
+        public void TheVotingVideosSpecialOfferAsksForTheFullVersionAndItsClickIsLogged()
+        {
+            using (var run = new GameRun())
+            {
+                Host.Tap("AgeGateOK");
+                MapTests.SaveAvatar();
+                Host.Open("Map");
+                Host.Wait(2f);
+                Host.Tap("RankButton");
+                Host.Wait(1f);
+                Host.Tap("RankItem_0/Image_Video");
+                Host.Wait(1f);
+                Host.Tap("VideoSpecialOffer");
+                Assert.Contains("Analytics: VotingVideo_Store {Clicks=full_version, Game_Duration=0, Session_Number=1}", run.Log);
+                Assert.Contains("Billing: purchase of " + Host.Get<StoreData>().GetProductKey(GameProductID.FullVersion), run.Log);
+                Assert.DoesNotContain("Exception: ", run.Log);
             }
         }
 

@@ -94,17 +94,17 @@ namespace Tests
         }
 
         [Fact]
-        public void TermsLogAndOpenThePolicyAndForParentsIsDispatched()
+        public void TermsLogAndOpenThePolicyAndForParentsLogsAndShowsTheParentsPage()
         {
             using (var run = new GameRun())
             {
-                int forParents = 0;
-                Host.Get<GameForParentSignal>().AddListener(() => forParents++);
+                Host.Tap("AgeGateOK");
                 Host.Tap("TermsOfUseButton");
                 Assert.Contains("Analytics: Cover_Page {Clicks=Privacy_Policy}", run.Log);
                 Assert.Contains("EtceteraAndroid: web view https://publisher.example/terms_of_use_none_multiview.html", run.Log);
                 Host.Tap("ForParentButton");
-                Assert.Equal(1, forParents);
+                Assert.Contains("Analytics: Cover_Page {Clicks=For_Parents}", run.Log);
+                Assert.Contains("Location ForParents: shown and closed", run.Log);
                 run.AssertClean();
             }
         }
@@ -114,10 +114,8 @@ namespace Tests
         {
             using (var run = new GameRun())
             {
+                Host.Tap("AgeGateOK");
                 var view = Host.Find("MoreAppsButton").GetComponent<GameMoreAppsControllerView>();
-                Assert.Equal(view.hidePosVec, view.transform.localPosition);
-                ((LocationManager)Host.Get<ILocationManager>()).SetReady(ApplicationLocation.MoreApps, true);
-                Host.Wait(2f);
                 Assert.Equal(view.showPosVec, view.transform.localPosition);
 
                 int shelves = 0;

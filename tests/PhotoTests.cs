@@ -139,7 +139,7 @@ namespace Tests
         }
 
         [Fact]
-        public void APhotoShowsInItsPopupIsWrittenAsPngAndSaveSendsItsPathOnce()
+        public void APhotoShowsInItsPopupIsWrittenAsPngAndEachSaveAddsItToTheAlbum()
         {
             using (var run = new GameRun())
             {
@@ -152,12 +152,14 @@ namespace Tests
                 Assert.Equal(512, photo.width);
                 Assert.Equal(800f, ((RectTransform)Host.Find("PhotoFrame").transform).sizeDelta.x, 2);
 
-                var saves = new System.Collections.Generic.List<string>();
-                Host.Get<PhotoAlbumSaveImageSignal>().AddListener(saves.Add);
+                string album = Path.Combine(Application.persistentDataPath, "DCIM");
                 Host.Tap("SaveButton");
-                Host.Tap("SaveButton"); // a save is already under way
-                Assert.Equal(new[] { path }, saves);
-                Assert.True(Host.Get<GamePluginManager>().processSaveImage);
+                Host.Wait(1f);
+                Assert.Contains("RequestPremission: [android.permission.WRITE_EXTERNAL_STORAGE]", run.Log);
+                Assert.Equal(new[] { 512, 384 }, PngSize(Path.Combine(album, "PhotoStudio.png")));
+                Host.Tap("SaveButton");
+                Host.Wait(1f);
+                Assert.Equal(2, Directory.GetFiles(album).Length);
 
                 Host.Tap("CloseButton");
                 Host.Wait(1f);

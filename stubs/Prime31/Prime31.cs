@@ -1,7 +1,7 @@
 // Stand-in for Prime31's Android plug-ins (Etcetera and the Android permissions wrapper): a plain
 // device on which the app holds the permissions it asks for, whose photo album is the folder DCIM
-// of its storage (the save folder; it has no pictures unless some are put there), and whose web
-// view only logs the page it would show.
+// of its storage (the save folder; it has no pictures unless some are put there or saved), and
+// whose web view only logs the page it would show.
 using System;
 using System.IO;
 using System.Linq;
@@ -58,6 +58,23 @@ public static class EtceteraAndroid
         }
         Debug.Log("EtceteraAndroid: album chooser for '" + name + "' -> " + pictures[pictures.Length - 1]);
         EtceteraAndroidManager.AlbumChooserSucceeded(pictures[pictures.Length - 1]);
+    }
+
+    /// <summary>Adds the picture to the album as a new file named after the title (title_1,
+    /// title_2... once taken); false if there is no such picture.</summary>
+    public static bool saveImageToGallery(string pathToPhoto, string title)
+    {
+        if (string.IsNullOrEmpty(pathToPhoto) || !File.Exists(pathToPhoto))
+        {
+            Debug.LogError("EtceteraAndroid: saveImageToGallery: no file at " + pathToPhoto);
+            return false;
+        }
+        string album = Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "DCIM")).FullName;
+        string target = Path.Combine(album, title + Path.GetExtension(pathToPhoto));
+        for (int n = 1; File.Exists(target); n++) target = Path.Combine(album, title + "_" + n + Path.GetExtension(pathToPhoto));
+        File.Copy(pathToPhoto, target);
+        Debug.Log("EtceteraAndroid: saved to the album as " + Path.GetFileName(target));
+        return true;
     }
 
     /// <summary>Would show the page in an in-app web view; there is no network, so it is logged.</summary>

@@ -1,13 +1,13 @@
 // Stand-in for the publisher's SDK ads: rewarded ads have none ready and report not watched (only a
-// test's own call may have one ready and watched); an ad location that is shown closes at once.
+// test's own call may have one ready and watched); every location is ready, and one that is shown
+// closes at once.
 using System;
-using System.Collections.Generic;
 using strange.extensions.signal.impl;
 using UnityEngine;
 
 namespace TabTale
 {
-    public enum ApplicationLocation { SceneTransitions, Interstitial, MoreApps }
+    public enum ApplicationLocation { SceneTransitions, Interstitial, MoreApps, ForParents }
 }
 
 namespace TabTale.Publishing
@@ -35,17 +35,11 @@ namespace TabTale.Publishing
         void Show(ApplicationLocation location);
     }
 
-    /// <summary>Interstitial and scene-transition locations count as loaded, the app shelf
-    /// (MoreApps) does not; SetReady changes that. Show (also asked through RequestAppShelfSignal
-    /// and RequestInterstitialSignal) closes the location at once with LocationClosedSignal.</summary>
+    /// <summary>Every location (interstitials, scene transitions, the app shelf, the parents'
+    /// page) counts as loaded. Show (also asked through RequestAppShelfSignal and
+    /// RequestInterstitialSignal) closes the location at once with LocationClosedSignal.</summary>
     public class LocationManager : ILocationManager
     {
-        readonly Dictionary<ApplicationLocation, bool> m_Ready = new Dictionary<ApplicationLocation, bool>
-        {
-            { ApplicationLocation.SceneTransitions, true },
-            { ApplicationLocation.Interstitial, true },
-            { ApplicationLocation.MoreApps, false },
-        };
         RequestAppShelfSignal m_AppShelfSignal;
         RequestInterstitialSignal m_InterstitialSignal;
 
@@ -76,14 +70,7 @@ namespace TabTale.Publishing
             }
         }
 
-        public bool IsReady(ApplicationLocation location)
-        {
-            bool ready;
-            return m_Ready.TryGetValue(location, out ready) && ready;
-        }
-
-        /// <summary>Sets whether the location counts as loaded.</summary>
-        public void SetReady(ApplicationLocation location, bool ready) { m_Ready[location] = ready; }
+        public bool IsReady(ApplicationLocation location) { return true; }
 
         public void Show(ApplicationLocation location)
         {

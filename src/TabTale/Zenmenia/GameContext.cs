@@ -75,6 +75,7 @@ namespace TabTale.Zenmenia
             commandBinder.Bind<GameSceneLockMaskSignal, GameSceneLockMaskCommand>();
             commandBinder.Bind<RequestDressCodesSignal, RequestDressCodesCommand>();
             commandBinder.Bind<RequestGeneralLocalNotificationSignal, RequestGeneralLocalNotificationCommand>();
+            commandBinder.Bind<RankAttenuationSignal, RankAttenuationCommand>();
 
             // Cover page
             injectionBinder.Bind<GamePlayerDressController>().ToSingleton();
@@ -88,6 +89,7 @@ namespace TabTale.Zenmenia
             injectionBinder.Bind<RateUsCloseSignal>().ToSingleton();
             injectionBinder.Bind<SetButtonStateSignal>().ToSingleton();
             commandBinder.Bind<TermsOfUseSignal, GameTermsOfUseButtonCommand>();
+            commandBinder.Bind<GameForParentSignal, GameForParentButtonCommand>();
             commandBinder.Bind<GameShowRateUsSignal, GameShowRateUsCommand>();
 
             // Stores, in-app purchases and rewarded video
@@ -164,6 +166,7 @@ namespace TabTale.Zenmenia
             injectionBinder.Bind<SelectCoverChangeSignal>().ToSingleton();
             injectionBinder.Bind<CameraResetSignal>().ToSingleton();
             commandBinder.Bind<RequestPickImageByAlbumSignal, RequestPickImageByAlbumCommand>();
+            commandBinder.Bind<PhotoAlbumSaveImageSignal, PhotoAlbumSaveImageCommand>();
 
             // Training room
             injectionBinder.Bind<TShowSendScoreSignal>().ToSingleton();
