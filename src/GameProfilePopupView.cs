@@ -205,7 +205,7 @@ public class GameProfilePopupView : GameView {
 
     private void InitUIDatas()
     {
-        string savePath = pluginManager.GetTexturePersistentDataPath(pluginManager.characterAvatarImagePathForBig);
+        string savePath = pluginManager.GetTexturePersistentDataPath(pluginManager.characterAvatarImagePath);
 
         StartCoroutine(pluginManager.ProcessDownloadImage(savePath, ProcessAvatarImageDownload));
 

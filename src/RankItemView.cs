@@ -223,7 +223,7 @@ using LitJson;
 			SetNewVideoFlag(false);
 
 			//自己头像
-			string iPath = pluginManager.GetTexturePersistentDataPath(pluginManager.characterAvatarImagePathForSmall);
+			string iPath = pluginManager.GetTexturePersistentDataPath(pluginManager.characterAvatarImagePath);
 			this.StartCoroutine(pluginManager.ProcessDownloadImage(iPath, ProcessAvatarImageDownload));
 
 		}

@@ -25,6 +25,8 @@ namespace Tests
             return Host.Find("CrewLockPanel").transform.GetChild(group).Find(part).gameObject;
         }
 
+        static Color Skin(string part) { return Host.Find(part).GetComponent<SkinnedMeshRenderer>().material.color; }
+
         static void Page(string arrow, int times)
         {
             for (int i = 0; i < times; i++)
@@ -48,11 +50,15 @@ namespace Tests
                 Page("RightBtn", 1);
                 Assert.Equal(new[] { 0, 1 }, pages);
                 Assert.Equal(Host.Find("Pages/page1").transform.position, Host.Find("PageSelect").transform.position);
+                Assert.Equal(new Color(0.5f, 0f, 0.5f), Skin("Crew1_TempRole_1/head")); // the crew's own purple
+                Assert.NotNull(Host.Find("Crew1_TempRole_1/lipstick_c021")); // and its make-up
+                Host.Tap("color2_R");
+                Assert.Equal(new Color(1f, 0.92f, 0.016f), Skin("Crew1_TempRole_2/Body"));
                 Host.Tap("color3_L");
                 Host.Tap("Select");
                 Host.Wait(5f);
                 Assert.Equal(1, Record.curCrewGroupIndex);
-                Assert.Equal(new[] { 5, 0 }, Record.curCrewSkinColorIndex); // white, yellow, purple: 0, 2, 5
+                Assert.Equal(new[] { 5, 2 }, Record.curCrewSkinColorIndex); // white, yellow, purple: 0, 2, 5
                 Assert.Equal("MainScene", Engine.activeScene); // the tutorial goes on in the hub
                 Assert.Contains("Analytics: First_Time_Flow_6_Select_Crew_Scene_Start", run.Log);
                 run.AssertClean();

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Play;
 using TabTale;
@@ -121,6 +122,8 @@ namespace Tests
                 Assert.Equal(new[] { "top_002", "bottom_001", "tights_002", "shoes_001", "earrings_001" }, Record.GetCharacterRecordDataList);
                 Assert.NotNull(Host.Find("MainCharacter/earrings_001"));
                 Assert.Null(Host.Find("MirrorModel")); // the scene's mirror does not go with her
+                var plugins = Host.Get<GamePluginManager>();
+                Assert.True(File.Exists(plugins.GetTexturePersistentDataPath(plugins.characterAvatarImagePath))); // her new portrait
                 run.AssertClean();
             }
         }

@@ -65,6 +65,29 @@ namespace Tests
             }
         }
 
+        static int PortraitWidth(string image) { return Host.Find(image).GetComponent<Image>().sprite.texture.width; }
+
+        [Fact]
+        public void NextTakesThePortraitThatTheMapTheRankListsOwnRowAndTheProfileShow()
+        {
+            using (var run = new GameRun())
+            {
+                OpenHome();
+                Host.Tap("NextButton");
+                Host.Wait(5f);
+                Host.Open("Map");
+                Host.Wait(2f);
+                Assert.Equal(80, PortraitWidth("PlayerIcon"));
+                Host.Tap("RankButton");
+                Host.Wait(1f);
+                Assert.Equal(80, PortraitWidth("RankItem_100/Image_Avatar_BG/Avatar"));
+                Host.Get<GameMainController>().ShowPopup("UIPrefabs/ProfileUIPrefab"); // opened by code not in the files
+                Host.Wait(1f);
+                Assert.Equal(80, PortraitWidth("ProfileAvatarButton"));
+                run.AssertClean();
+            }
+        }
+
         [Fact]
         public void TheEditNamePopupKeepsATypedNameOnOkAndLeavingHomeSavesIt()
         {

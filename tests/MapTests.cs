@@ -23,14 +23,12 @@ namespace Tests
             Host.Wait(7f);
         }
 
-        /// <summary>Saves the player's avatar as the home scene does: the map shows it, and logs
-        /// an error while there is none; and the small one that the rank list's own row shows
-        /// (written by code not in the files).</summary>
+        /// <summary>Saves the player's avatar as the home scene does: the map, the rank list's own
+        /// row and the profile show it, and log an error while there is none.</summary>
         internal static void SaveAvatar()
         {
             var plugins = Host.Get<GamePluginManager>();
             plugins.SaveTextureToPersistentDataPath(new Texture2D(4, 4, TextureFormat.ARGB32, false), plugins.characterAvatarImagePath);
-            plugins.SaveTextureToPersistentDataPath(new Texture2D(4, 4, TextureFormat.ARGB32, false), plugins.characterAvatarImagePathForSmall);
         }
 
         /// <summary>The first start's age gate answered, the avatar saved, then the map once its

@@ -292,9 +292,7 @@ namespace Tests
             {
                 ReturningPlayer(1);
                 Record.rankValue = 45;
-                var plugins = Host.Get<GamePluginManager>();
-                foreach (string avatar in new[] { plugins.characterAvatarImagePath, plugins.characterAvatarImagePathForSmall, plugins.characterAvatarImagePathForBig })
-                    plugins.SaveTextureToPersistentDataPath(new Texture2D(4, 4, TextureFormat.ARGB32, false), avatar);
+                MapTests.SaveAvatar();
                 Host.Open("Show");
                 WaitFor(() => Data.curDanceStep == DanceStep.Finished, 120f);
                 VoteForTheOtherShow();

@@ -38,14 +38,11 @@ namespace Tests
         }
 
         /// <summary>A returning player with those fans on the map once its intro is over: the age
-        /// gate answered, the avatars saved (the small and big ones, which the rank list and the
-        /// profile show, are written by code not in the files), the tutorial over.</summary>
+        /// gate answered, the avatar saved, the tutorial over.</summary>
         static void OpenMap(int fans)
         {
             Host.Tap("AgeGateOK");
-            var plugins = Host.Get<GamePluginManager>();
-            foreach (string avatar in new[] { plugins.characterAvatarImagePath, plugins.characterAvatarImagePathForSmall, plugins.characterAvatarImagePathForBig })
-                plugins.SaveTextureToPersistentDataPath(new Texture2D(4, 4, TextureFormat.ARGB32, false), avatar);
+            MapTests.SaveAvatar();
             Record.curGuideIndex = Data.GuideNum;
             Record.fansValue = fans;
             Host.Open("Map");

@@ -1052,6 +1052,7 @@ namespace TabTale.Zenmenia {
                 return;
             }
             isEndHomeScene = true;
+            StartCoroutine(TakeCharacterAvatarImage());
 
            
         }

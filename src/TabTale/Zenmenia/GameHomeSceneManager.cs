@@ -698,6 +698,7 @@ namespace TabTale.Zenmenia{
 				isEndHomeScene = true;
 				recordStateModel.SetData ("FirstFlowEnteredHome", true);
 				recordStateModel.SetData ("FansBar", true);
+				StartCoroutine (TakeCharacterAvatarImage ());
 				loadLevelSignal.Dispatch (GameSceneID.MainScene);
 			}
 		}
