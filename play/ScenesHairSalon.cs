@@ -9,8 +9,8 @@ namespace Play
     {
         /// <summary>The hair salon: the cameras; on the UI canvas the hair's collider that the
         /// tools work on, the six steps' tools and plates (shampoo, shower, drier, comb, the dye
-        /// tools with their own colliders, the last comb), the item grid with the colour and
-        /// style grids, the side panel, the score bar with its star ("statesIcon") and the coins'
+        /// tools with their own colliders, the last comb), the step arrows, the item grid with the
+        /// colour and style grids, the side panel, the score bar with its star ("statesIcon") and the coins'
         /// anchor, the next button, the thought bubble, the tip bubble and the guide's hand; the
         /// hair that follows the tools; and the scene's manager.</summary>
         static void HairSalon()
@@ -72,6 +72,11 @@ namespace Play
             }
             stepObjects[4] = dye;
             stepObjects[5] = SalonTool("Comb", tools.transform, hair, false);
+            stepObjects[5].GetComponent<GameSalonToolItemView>().isLastStep = true;
+
+            // The step arrows under the tools: on to the next step and back to the one before.
+            SalonStepArrow("StepPrevious", canvas.transform, new Vector3(280f, -330f), true);
+            SalonStepArrow("StepNext", canvas.transform, new Vector3(400f, -330f), false);
 
             // The item grid slides in from the right at the dye and comb steps.
             GameObject itemGrid = Make("ItemGrid", canvas.transform);
@@ -146,6 +151,14 @@ namespace Play
             tool.progressBarImg = Make("Progress", toolGo.transform);
             tool.progressBarImg.AddComponent<Image>();
             return toolGo;
+        }
+
+        static void SalonStepArrow(string name, Transform parent, Vector3 position, bool previous)
+        {
+            GameObject arrow = Make(name, parent);
+            arrow.transform.localPosition = position;
+            arrow.AddComponent<Image>();
+            arrow.AddComponent<GameSalonStepArrowView>().isPrevious = previous;
         }
 
         // The box that a tool's line test hits where the character's hair shows.

@@ -91,7 +91,7 @@ namespace Tests
         }
 
         [Fact]
-        public void WhileATreatmentPlaysNoToolTakesATouchAToolLetGoOffThePatientDoesNothingAndTheSecondRowFirstLeavesTheTrayUp()
+        public void WhileATreatmentPlaysOrOnceUsedNoToolTakesATouchAToolLetGoOffThePatientDoesNothingAndTheSecondRowFirstLeavesTheTrayUp()
         {
             using (var run = new GameRun())
             {
@@ -109,6 +109,12 @@ namespace Tests
                 foreach (string tool in new[] { "Injector", "Termomete", "Pill", "Stethoscope" })
                     Use(tool, 5f);
                 Assert.Equal(-300f, TrayY);
+
+                // A tool once used takes no more touch: it gives no second treatment.
+                Assert.False(Host.Tap("ClinicTray/Pill"));
+                Assert.False(Host.Drag("ClinicTray/IceBag", -100f, 0f));
+                Host.Wait(4f);
+                Assert.Equal(65f, Data.GetSceneValue(GameSceneID.Clinic));
                 run.AssertClean();
             }
         }

@@ -36,12 +36,12 @@ namespace Tests
             Host.Wait(wait);
         }
 
-        /// <summary>Goes on to the dye step as the salon's next signal does.</summary>
+        /// <summary>Goes on to the dye step by the step arrow.</summary>
         static void SkipToDye()
         {
             for (int i = 0; i < 4; i++)
             {
-                Host.Get<ChangeNextItemSignal>().Dispatch();
+                Assert.True(Host.Tap("StepNext"));
                 Host.Wait(3f);
             }
         }
@@ -75,8 +75,8 @@ namespace Tests
                 Assert.NotNull(Host.Find("Shower"));
                 Assert.NotNull(Host.Find("Plate_1"));
 
-                // Back to the shampoo: done again, it gives no more coins.
-                Host.Get<ChangePreviousItemSignal>().Dispatch();
+                // Back to the shampoo by the arrow: done again, it gives no more coins.
+                Assert.True(Host.Tap("StepPrevious"));
                 Host.Wait(3f);
                 Rub("Shampo");
                 Assert.Equal(18f, Score);
@@ -95,8 +95,35 @@ namespace Tests
                 Assert.True(Record.GetBool("First_Use_Comb"));
                 Assert.Equal(90f, Score);
 
+                // The comb, the last step, ends the visit: the star popup, then Next to the spa.
                 Rub("Comb", 3f);
                 Assert.Equal(100f, Score);
+                Host.Wait(15f);
+                Assert.Contains("Modality: open UIPrefabs/FinishedStarPrefab", run.Log);
+                Assert.True(Host.Tap("Next"));
+                Host.Wait(7f);
+                Assert.Equal("Spa", Engine.activeScene);
+                run.AssertClean();
+            }
+        }
+
+        [Fact]
+        public void OnAReturnVisitTheDyeStaysAtItsStepAndTheNextArrowLeadsToTheComb()
+        {
+            using (var run = new GameRun())
+            {
+                Record.SetData("First_Use_Comb", true);
+                EnterSalon();
+                SkipToDye();
+                Rub("DyeTool_0");
+                Assert.Equal(18f, Score);
+                Assert.NotNull(Host.Find("DyeTool_0"));
+                Assert.Null(Host.Find("Comb"));
+
+                Assert.True(Host.Tap("StepNext"));
+                Host.Wait(3f);
+                Rub("Comb", 3f);
+                Assert.Equal(54f, Score);
                 run.AssertClean();
             }
         }

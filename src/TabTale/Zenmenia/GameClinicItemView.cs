@@ -8,7 +8,7 @@ namespace TabTale.Zenmenia
     /// dragged to the patient (let go over patientArea) and go back to the tray. While held, the
     /// patient stands still and looks at the tool; the spray, once over her, makes her react. A use
     /// asks the scene for the tool's treatment (ClinicPlayAniSignal) and marks the tool done; no
-    /// tool takes a touch while a treatment plays (IsClinicCanDragSignal).
+    /// tool takes a touch while a treatment plays (IsClinicCanDragSignal), nor once it is used.
     /// </summary>
     public class GameClinicItemView : GameView, IPointerClickHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
@@ -52,7 +52,7 @@ namespace TabTale.Zenmenia
             CanvasGroup pGroup = GetComponent<CanvasGroup>();
             if (pGroup != null)
             {
-                pGroup.blocksRaycasts = pCanDrag;
+                pGroup.blocksRaycasts = pCanDrag && !gameData.listClinicUsedItems.Contains(itemId);
             }
         }
 

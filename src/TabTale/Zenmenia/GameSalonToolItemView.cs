@@ -7,13 +7,15 @@ namespace TabTale.Zenmenia
     /// <summary>
     /// A salon tool that works by rubbing (shampoo, shower, drier, comb): dragged over the hair's
     /// collider it fills its progress bar; once it has worked half a second the step is done
-    /// (PayItemAnimationSignal with true, so the salon goes on after the character's reaction).
+    /// (PayItemAnimationSignal with true, so the salon goes on after the character's reaction;
+    /// with false from the last step's tool, after which there is no step to go on to).
     /// The tool goes back home at the end of each stroke.
     /// </summary>
     public class GameSalonToolItemView : GameView, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
         public GameObject mCollider;
         public GameObject progressBarImg;
+        public bool isLastStep;
         private const float WorkTime = 0.5f;
         private const float TargetScale = 1.2f;
 
@@ -62,7 +64,7 @@ namespace TabTale.Zenmenia
             {
                 m_WorkedTime = 0f;
                 progressBarImg.SetActive(false);
-                mPayItemAnimationSignal.Dispatch(true);
+                mPayItemAnimationSignal.Dispatch(!isLastStep);
             }
         }
 
