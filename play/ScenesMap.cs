@@ -141,6 +141,7 @@ namespace Play
             manager.starAnima = starIcon.AddComponent<Animation>();
             manager.starEnoughPar = starEnough;
             manager.playerIcon = Make("PlayerIcon", topBar.transform).AddComponent<Image>();
+            manager.playerIcon.gameObject.AddComponent<GameLoadMyStatusView>().myStatusType = MyStatusType.Profile;
             manager.fansText = Make("FansText", topBar.transform).AddComponent<Text>();
             manager.rankText = Make("RankText", topBar.transform).AddComponent<Text>();
             manager.videoImage = shot;

@@ -225,6 +225,7 @@ public class GameImageMapSceneManager : GameView
         // maxStar is above 1.
         SetMaxStar();
         ChangeRank();
+        ShowRankUpPopup();
         StartCoroutine(setPlayerIcon());
         fansText.text = recordStateModel.fansValue.ToString();
         rankText.text = recordStateModel.rankValue.ToString();
@@ -586,6 +587,24 @@ public class GameImageMapSceneManager : GameView
         {
             recordStateModel.lastRank = recordStateModel.rankValue;
         }
+    }
+
+    /// <summary>
+    /// Opens the rank-up popup when the league has risen past the one that it last showed; its
+    /// close records the league shown and starts the count of scenes entered since again.
+    /// </summary>
+    private void ShowRankUpPopup()
+    {
+        if (mainCtrl.curRankLevel >= mainCtrl.lastRank)
+        {
+            return;
+        }
+        Instantiate(Resources.Load<GameObject>("UIPrefabs/RankUpUnlockUIPrefab"));
+        closeRankAndVideoSignal.AddOnce(() =>
+        {
+            recordStateModel.RankPopShowLevel = mainCtrl.curRankLevel;
+            recordStateModel.EnterSceneCountWithRankPopClose = 0;
+        });
     }
 
     private void CloseRankAndVideo()

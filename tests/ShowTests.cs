@@ -121,7 +121,6 @@ namespace Tests
                 Assert.Contains("Modality: open UIPrefabs/ShowDesignStageTIpPopup (NonMasked)", run.Log);
                 Assert.True(Record.HasKey("ShowDesignStageTIpPopup"));
                 Assert.NotNull(Host.Find("Show_Items_Musics(Clone)"));
-                Assert.False(Host.Find("Show_Items_Musics(Clone)").transform.FindNode("Image_musicPlugin", true).gameObject.activeSelf);
 
                 Host.Tap("Category_Curtains");
                 Host.Wait(1f);
@@ -161,13 +160,17 @@ namespace Tests
         }
 
         [Fact]
-        public void TheSongListOffersTheStoreCountrysSongsAndAPickWithoutSubscriptionOpensTheMusicApp()
+        public void TheMusicLibraryCellOpensTheStoreCountrysSongsAndAPickWithoutSubscriptionOpensTheMusicApp()
         {
             using (var run = new GameRun())
             {
-                ReturningPlayer(1);
+                ReturningPlayer(0);
+                Record.curGuideIndex = 2;
                 Host.Open("Show");
-                Host.Get<GameMainController>().ShowPopup("UIPrefabs/ShowMusicSongsPopup"); // the Apple Music cell, hidden on Android
+                Host.Wait(1f);
+                Host.Tap("Category_Musics");
+                Host.Wait(1f);
+                Host.Tap("Image_musicPlugin");
                 Host.Wait(1f);
                 Transform grid = Host.Find("Songs/Grid").transform;
                 Assert.Equal(new[] { "Spotlight Step", "Curtain Call", "Midnight Pirouette" }, grid.GetChildren().Select(t => t.Find("Title").GetComponent<Text>().text));

@@ -211,18 +211,15 @@ namespace Tests
         }
 
         [Fact]
-        public void TheRankUpPopupShowsTheNewLeagueWithTheItemsItUnlockedAndClosingItSaysSo()
+        public void RisingPastTheLeagueLastShownOpensTheRankUpPopupOnceWithTheItemsItUnlocked()
         {
             using (var run = new GameRun())
             {
-                OpenMap(0);
-                Record.lastRank = 65; // league 4 before
-                Record.rankValue = 35; // league 2 now
+                Record.RankPopShowLevel = 4; // league 4 shown before
+                Record.EnterSceneCountWithRankPopClose = 3;
                 int closed = 0;
                 Host.Get<CloseRankAndVideoSignal>().AddListener(() => closed++);
-
-                Object.Instantiate(Resources.Load<GameObject>("UIPrefabs/RankUpUnlockUIPrefab")); // as its opener would
-                Host.Wait(1f);
+                OpenMap(22000); // rank 35: league 2
                 Assert.True(Data.popupIsShow);
                 Assert.Equal("trophy_4", SpriteName("Bg/Cup"));
                 Assert.Equal("league_2", SpriteName("Bg/League"));
@@ -240,6 +237,12 @@ namespace Tests
                 Assert.Null(Host.Find("RankUpUnlockUIPrefab(Clone)"));
                 Assert.Equal(1, closed);
                 Assert.False(Data.popupIsShow);
+                Assert.Equal(2, Record.RankPopShowLevel);
+                Assert.Equal(0, Record.EnterSceneCountWithRankPopClose);
+
+                Host.Open("Map"); // the league already shown
+                Host.Wait(2f);
+                Assert.Null(Host.Find("RankUpUnlockUIPrefab(Clone)"));
                 run.AssertClean();
             }
         }
@@ -254,7 +257,7 @@ namespace Tests
                 Record.SetData(main.AgeGateAgeKey, 30);
                 Record.styleLevel = 3;
                 Record.styleProgress = 0.5f;
-                main.ShowPopup("UIPrefabs/ProfileUIPrefab");
+                Host.Tap("PlayerIcon");
                 Host.Wait(1f);
 
                 Assert.Equal(Data.curCharacterName, Text("Panel/Name"));
@@ -410,13 +413,9 @@ namespace Tests
         {
             using (var run = new GameRun())
             {
-                OpenMap(0);
+                Record.RankPopShowLevel = 4;
                 GameRun.Buy(GameProductID.FullVersion);
-                Record.lastRank = 65;
-                Record.rankValue = 35;
-
-                Object.Instantiate(Resources.Load<GameObject>("UIPrefabs/RankUpUnlockUIPrefab"));
-                Host.Wait(1f);
+                OpenMap(22000);
                 Assert.Equal("trophy_4", SpriteName("BgFull/Cup"));
                 Assert.Equal("league_2", SpriteName("BgFull/League"));
                 Assert.Equal(0f, Scale("TopCamera/Canvas/Items"));

@@ -28,10 +28,11 @@ namespace TabTale
 
         public GameObject curMusicParent;
 
-        /// <summary>The device's music library plug-in (Apple Music) serves the iOS build only.</summary>
+        /// <summary>Whether the device's music library plug-in (Apple Music) is there, as the music
+        /// player answers.</summary>
         public bool MusicPluginIsAvailable
         {
-            get { return Application.platform != RuntimePlatform.Android; }
+            get { return MusicManager.MusicIsAvailable(); }
         }
 
         protected override void Awake()

@@ -70,6 +70,9 @@ namespace TabTale
 
         public bool MusicIsPlaying() { return m_Playing; }
 
+        /// <summary>Whether the device's music library can be used: this player serves it.</summary>
+        public static bool MusicIsAvailable() { return true; }
+
         public void MusicSetLoop(bool loop) { Loop = loop; }
 
         public void MusicGetTheCountryCode(Action<string> callback) { callback?.Invoke(k_CountryCode); }

@@ -3,13 +3,14 @@ using strange.extensions.command.impl;
 namespace TabTale.Zenmenia
 {
 	/// <summary>
-	/// Opens the rank, video or star-shortage popup for the injected type.
+	/// Opens the rank, video, star-shortage or profile popup for the injected type.
 	/// </summary>
 	public class GameLoadMyStatusCommand : Command
 	{
 		string rankPrefabName = "UIPrefabs/RankBackground"; 
 		string viderPrefabName = "UIPrefabs/VideoBackground";
 		string starnotEnoughPrefabsName = "UIPrefabs/StarNotEnoughTip";
+		string profilePrefabName = "UIPrefabs/ProfileUIPrefab";
 		
 		[Inject]
 		public MyStatusType myStatusType{ get; set;}
@@ -47,6 +48,10 @@ namespace TabTale.Zenmenia
 			
 				case MyStatusType.StarNotEnough:
 				modalityManager.Add( new AppModalHandle(starnotEnoughPrefabsName) , true);
+				break;
+
+				case MyStatusType.Profile:
+				modalityManager.Add( new AppModalHandle(profilePrefabName) , true);
 				break;
 			}
 		}

@@ -252,15 +252,11 @@ namespace TabTale.Zenmenia
             return LitJson.JsonMapper.ToObject<RecordVideoData>(RankVideos[pIndex]);
         }
 
-        /// <summary>The player's league, 1 (the top) to 5, at the rank last recorded (the league
-        /// before the latest rank change); a player not ranked yet is in the last one.</summary>
+        /// <summary>The league, 1 (the top) to 5, that the rank-up popup last showed (the last one
+        /// until it has shown one).</summary>
         public int lastRank
         {
-            get
-            {
-                int pRank = recordStateModel.lastRank;
-                return pRank <= 0 ? 5 : Mathf.Clamp(pRank, 1, 99) / 20 + 1;
-            }
+            get { return recordStateModel.RankPopShowLevel; }
         }
 
         /// <summary>Shows the achievements, signing the player in first if needed.</summary>

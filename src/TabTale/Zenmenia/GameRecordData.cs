@@ -7,7 +7,8 @@ namespace TabTale.Zenmenia
     /// <summary>
     /// The saved player record behind GameRecordStateModel. The defaults are those of a new
     /// install: an empty version (so the first read of AppIsNewInstalled is true), levels at 1,
-    /// two stars to reach, rate-us and ads allowed, and an empty JSON object for keyed values.
+    /// two stars to reach, the rank-up popup last shown for the last league, rate-us and ads
+    /// allowed, and an empty JSON object for keyed values.
     /// </summary>
     [Serializable]
     public class GameRecordData
@@ -34,7 +35,7 @@ namespace TabTale.Zenmenia
         public int rankValue;
         public int lastRank;
         public int EnterSceneCountWithRankPopClose;
-        public int RankPopShowLevel;
+        public int RankPopShowLevel = 5;
         public int showCompleteTimes;
         public int showVideoTotalNum;
         public int showTeachStep;

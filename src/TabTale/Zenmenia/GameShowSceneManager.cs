@@ -592,6 +592,9 @@ namespace TabTale.Zenmenia
                 case "MusicPause":
                     SwitchMusicPauseButtonStatus();
                     break;
+                case "Image_musicPlugin":
+                    mainController.ShowPopup("UIPrefabs/ShowMusicSongsPopup");
+                    break;
             }
         }
         /// <summary>
