@@ -13,7 +13,7 @@ namespace Play
         /// slider and handle, the hats (the first free, the others locked for a rewarded video or
         /// All Items), the score bar with its star ("statesIcon") and the stars of the taps, the next
         /// button with its bubble; and the scene's manager with the rotate, jump and balance
-        /// games.</summary>
+        /// games and the round's time.</summary>
         static void TrainingRoom()
         {
             Make("Main Camera", null).AddComponent<Camera>();
@@ -98,6 +98,7 @@ namespace Play
             Set(manager, "PerfectPanel", perfect);
             managerGo.AddComponent<GameRotateTrainingView>().countDown = countDown;
             managerGo.AddComponent<GameJumpTrainingView>();
+            managerGo.AddComponent<GameTrainingTimeView>();
             var balance = managerGo.AddComponent<GameDanceTrainingView>();
             Set(balance, "danceUIObj", balanceUI);
             Set(balance, "slider", slider);

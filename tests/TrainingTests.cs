@@ -166,11 +166,33 @@ namespace Tests
                 Assert.Equal(1, Record.GetSceneComplteCount(GameSceneID.TrainingRoom));
                 Assert.Contains(GameSceneID.TrainingRoom, Data.CompleteSceneData);
 
-                // The session is over: no more buttons.
+                // The session is over: no more buttons, and past the round's time no time-out.
                 int score = Data.ScoreNum;
-                Host.Wait(10f);
+                Host.Wait(40f);
                 Assert.Null(Host.Find("Catwalk_Button_One"));
                 Assert.Equal(score, Data.ScoreNum);
+                Assert.DoesNotContain("TrainingFinishedPrefab", run.Log);
+                run.AssertClean();
+            }
+        }
+
+        [Fact]
+        public void ARoundLeftUntappedTimesOutIntoTheFinishedPanelWhoseAgainLoadsTheRoomAgain()
+        {
+            using (var run = new GameRun())
+            {
+                GameRun.Buy(GameProductID.FullVersion);
+                Enter(false);
+                Start("Degree_Easy");
+                Host.Wait(121f);
+                Assert.True(Host.Find("TimeOut").activeSelf);
+                Host.Wait(2f);
+                Assert.Contains("Modality: open UIPrefabs/TrainingFinishedPrefab", run.Log);
+                Assert.True(Host.Tap("TrainingAgain"));
+                Host.Wait(7f);
+                Assert.Equal("TrainingRoom", Engine.activeScene);
+                Assert.Null(Host.Find("TrainingFinishedPrefab(Clone)"));
+                Assert.NotNull(Host.Find("TrainingSelectPrefab(Clone)"));
                 run.AssertClean();
             }
         }
