@@ -78,12 +78,13 @@ namespace Tests
                 Host.Open("Map");
                 Host.Wait(2f);
                 Assert.Equal(80, PortraitWidth("PlayerIcon"));
+                Host.Tap("PlayerIcon");
+                Host.Wait(1f);
+                Assert.Equal(80, PortraitWidth("ProfileAvatarButton"));
+                Host.Tap("ProfileClose");
                 Host.Tap("RankButton");
                 Host.Wait(1f);
                 Assert.Equal(80, PortraitWidth("RankItem_100/Image_Avatar_BG/Avatar"));
-                Host.Get<GameMainController>().ShowPopup("UIPrefabs/ProfileUIPrefab"); // opened by code not in the files
-                Host.Wait(1f);
-                Assert.Equal(80, PortraitWidth("ProfileAvatarButton"));
                 run.AssertClean();
             }
         }

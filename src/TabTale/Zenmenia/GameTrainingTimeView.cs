@@ -4,8 +4,8 @@ namespace TabTale.Zenmenia
 {
     /// <summary>
     /// The training round's time: it runs from the music's start (mTimeCountDownOver) while it is
-    /// not paused (PauseTimeSignal: the gift of a full bar pauses it), and when the round's time is
-    /// up the time is out (TimeOutSignal), once.
+    /// not paused (PauseTimeSignal), and ends when the round is won (TrainingOpenGiftPanel: the
+    /// gift of a full bar); when the round's time is up the time is out (TimeOutSignal), once.
     /// </summary>
     public class GameTrainingTimeView : GameView
     {
@@ -22,6 +22,9 @@ namespace TabTale.Zenmenia
         [Inject]
         public PauseTimeSignal mPauseTimeSignal { get; set; }
 
+        [Inject]
+        public TrainingOpenGiftPanel mTrainingOpenGiftPanel { get; set; }
+
         private bool isRunning;
         private bool isPaused;
         private float timeUsed;
@@ -31,18 +34,25 @@ namespace TabTale.Zenmenia
             base.OnRegister();
             gameData.mTimeCountDownOver.AddListener(StartTime);
             mPauseTimeSignal.AddListener(PauseTime);
+            mTrainingOpenGiftPanel.AddListener(EndTime);
         }
 
         protected override void OnUnRegister()
         {
             gameData.mTimeCountDownOver.RemoveListener(StartTime);
             mPauseTimeSignal.RemoveListener(PauseTime);
+            mTrainingOpenGiftPanel.RemoveListener(EndTime);
             base.OnUnRegister();
         }
 
         private void StartTime(Degree pDegree)
         {
             isRunning = true;
+        }
+
+        private void EndTime()
+        {
+            isRunning = false;
         }
 
         private void PauseTime(bool pPause)
