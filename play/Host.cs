@@ -37,11 +37,14 @@ namespace Play
         public static T Get<T>() { return Context.firstContext.injectionBinder.GetInstance<T>(); }
 
         /// <summary>The active object of that name (or path end, "Parent/Child"); the latest made
-        /// when there are several, as the newest is on top.</summary>
+        /// when there are several, as the newest is on top, or the N-th made with "NAME#N".</summary>
         public static GameObject Find(string name)
         {
-            return UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
-                .LastOrDefault(g => Path(g).EndsWith("/" + name));
+            int hash = name.LastIndexOf('#'), n = 0;
+            if (hash > 0 && int.TryParse(name.Substring(hash + 1), out n)) name = name.Substring(0, hash);
+            GameObject[] found = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
+                .Where(g => Path(g).EndsWith("/" + name)).ToArray();
+            return n > 0 ? found.ElementAtOrDefault(n - 1) : found.LastOrDefault();
         }
 
         static string Path(GameObject go)
@@ -58,10 +61,11 @@ namespace Play
             var data = new PointerEventData { position = ScreenPoint(go) };
             PointerOver(go);
             FingerGestures.Raise(new FingerDownEvent());
+            Func<bool> pressed = Press();
             Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
             Engine.Step();
-            Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
-            Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
+            if (pressed()) Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
+            if (pressed()) Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
             FingerGestures.Raise(new TapGesture());
             FingerGestures.Raise(new FingerUpEvent());
             PointerOver(null);
@@ -79,25 +83,51 @@ namespace Play
             Vector2 start = data.position;
             PointerOver(go);
             FingerGestures.Raise(new FingerDownEvent());
+            Func<bool> pressed = Press();
             Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
-            Send<IBeginDragHandler>(go, h => h.OnBeginDrag(data));
+            if (pressed()) Send<IBeginDragHandler>(go, h => h.OnBeginDrag(data));
             FingerGestures.Raise(new DragGesture { Phase = ContinuousGesturePhase.Started, Position = start });
             for (int i = 0; i < steps; i++)
             {
                 Engine.Step();
                 data.delta = new Vector2(dx / steps, dy / steps);
                 data.position = data.position + data.delta;
-                Send<IDragHandler>(go, h => h.OnDrag(data));
+                if (pressed()) Send<IDragHandler>(go, h => h.OnDrag(data));
                 FingerGestures.Raise(new DragGesture { Phase = ContinuousGesturePhase.Updated, Position = data.position, DeltaMove = data.delta, TotalMove = data.position - start });
             }
             data.delta = Vector2.zero;
-            Send<IEndDragHandler>(go, h => h.OnEndDrag(data));
-            Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
+            if (pressed()) Send<IEndDragHandler>(go, h => h.OnEndDrag(data));
+            if (pressed()) Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
             FingerGestures.Raise(new DragGesture { Phase = ContinuousGesturePhase.Ended, Position = data.position, TotalMove = data.position - start });
             FingerGestures.Raise(new FingerUpEvent());
             PointerOver(null);
             Engine.Step();
             return true;
+        }
+
+        /// <summary>The keyboard types the text into the input field of that name, once a tap has
+        /// selected it: the field's text becomes the text.</summary>
+        public static bool Type(string name, string text)
+        {
+            if (!Tap(name)) return false;
+            UnityEngine.UI.InputField field = Find(name).GetComponent<UnityEngine.UI.InputField>();
+            if (field == null || !field.isActiveAndEnabled)
+            {
+                Debug.Log("Host: " + name + " is no input field that takes typing");
+                return false;
+            }
+            field.text = text;
+            Engine.Step();
+            return true;
+        }
+
+        // Whether the press that starts now still stands: the event system that took it is the
+        // current one and has not been switched off since (that drops the press and its drag).
+        static Func<bool> Press()
+        {
+            EventSystem system = EventSystem.current;
+            int off = system.timesDisabled;
+            return () => system == EventSystem.current && system.enabled && system.timesDisabled == off;
         }
 
         static GameObject Target(string name)
@@ -118,7 +148,34 @@ namespace Play
                 Debug.Log("Host: " + name + " takes no touch (not a raycast target, or scaled to nothing)");
                 return null;
             }
+            GameObject[] popups = TouchablePopups();
+            if (popups != null && !popups.Any(p => Within(go.transform, p)))
+            {
+                Debug.Log("Host: " + name + " is under a popup's mask");
+                return null;
+            }
+            Vector3 point = ScreenPoint(go);
+            if (!(point.x >= 0f && point.x <= Screen.width && point.y >= 0f && point.y <= Screen.height && point.z >= 0f))
+            {
+                Debug.Log("Host: " + name + " is off the screen");
+                return null;
+            }
             return go;
+        }
+
+        static bool Within(Transform t, GameObject root)
+        {
+            for (; t != null; t = t.parent)
+                if (t.gameObject == root) return true;
+            return false;
+        }
+
+        // While a masked popup is open, its full-screen mask takes the touches: only it and the
+        // popups above it can be reached (null: everything can).
+        static GameObject[] TouchablePopups()
+        {
+            var popups = Context.firstContext == null ? null : Get<TabTale.IModalityManager>() as TabTale.ModalityManager;
+            return popups == null ? null : popups.TouchablePopups;
         }
 
         // As Unity's raycast: an object whose graphics are none of them raycast targets, one
@@ -138,19 +195,20 @@ namespace Play
 
         // A UI object stands at its position on the screen; a scene object (one with a renderer or
         // a collider and no UI graphic) is where the main camera shows it.
-        static Vector2 ScreenPoint(GameObject go)
+        static Vector3 ScreenPoint(GameObject go)
         {
             bool inScene = go.GetComponent<Renderer>() != null || go.GetComponent<Collider>() != null;
-            if (!inScene || go.GetComponentInParent<UnityEngine.UI.Graphic>() != null || Camera.main == null) return go.transform.position;
+            if (!inScene || go.GetComponentInParent<UnityEngine.UI.Graphic>() != null || Camera.main == null) return (Vector2)go.transform.position;
             return Camera.main.WorldToScreenPoint(go.transform.position);
         }
 
-        // The event system hears whether the finger is on a UI object (one with a graphic) or on
-        // the scene; null when the finger leaves.
+        // The event system hears whether the finger is on a UI object (one with a graphic, or
+        // anything while a masked popup is open) or on the scene; null when the finger leaves.
         static void PointerOver(GameObject go)
         {
             if (EventSystem.current == null) return;
-            EventSystem.current.SetPointerOver(go != null && go.GetComponent<UnityEngine.UI.Graphic>() != null ? go : null);
+            bool onUI = go != null && (go.GetComponent<UnityEngine.UI.Graphic>() != null || TouchablePopups() != null);
+            EventSystem.current.SetPointerOver(onUI ? go : null);
         }
 
         // As Unity's event system does: the event goes to the nearest object, from the target up
@@ -170,8 +228,8 @@ namespace Play
             }
         }
 
-        /// <summary>Runs the commands of a command line: tap NAME, drag NAME DX DY, wait SECONDS,
-        /// open SCENE, focus on|off, quit.</summary>
+        /// <summary>Runs the commands of a command line: tap NAME, drag NAME DX DY, type NAME TEXT,
+        /// key KEY, gui TEXT, wait SECONDS, open SCENE, focus on|off, quit.</summary>
         public static void Run(string[] args)
         {
             Start();
@@ -181,6 +239,9 @@ namespace Play
                 {
                     case "tap": Tap(args[++i]); break;
                     case "drag": Drag(args[++i], Number(args[++i]), Number(args[++i])); break;
+                    case "type": Type(args[++i], args[++i]); break;
+                    case "key": Engine.PressKey(Enum.Parse<KeyCode>(args[++i], true)); break;
+                    case "gui": Engine.ClickGUI(args[++i]); break;
                     case "wait": Wait(Number(args[++i])); break;
                     case "open": Open(args[++i]); break;
                     case "focus": Engine.Focus(args[++i] == "on"); break;

@@ -92,6 +92,18 @@ namespace Play
             bubbleView.bubbleShowTip = showTip;
         }
 
+        /// <summary>A UI camera as the editor sets one: orthographic, one unit a screen pixel, at
+        /// the screen's centre (so is the centre of a canvas under it).</summary>
+        static Camera UICamera(string name)
+        {
+            GameObject go = Make(name, null);
+            go.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+            var camera = go.AddComponent<Camera>();
+            camera.orthographic = true;
+            camera.orthographicSize = Screen.height / 2f;
+            return camera;
+        }
+
         static GameObject Make(string name, Transform parent)
         {
             var go = new GameObject(name);

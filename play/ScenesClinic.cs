@@ -45,7 +45,7 @@ namespace Play
             }
             SpaClinicScoreBar(canvas, GameSceneID.Clinic);
 
-            GameObject next = SpaClinicButton("Next", canvas.transform, new Vector3(520f, -280f), GameSceneID.Spa);
+            GameObject next = SpaClinicButton("Next", canvas.transform, new Vector3(440f, -280f), GameSceneID.Spa);
             Image icon = Make("Icon", next.transform).AddComponent<Image>();
             Text nextText = Make("NextText", next.transform).AddComponent<Text>();
             GameObject bubble = SpaClinicButton("BubbleBg", canvas.transform, new Vector3(400f, 200f), GameSceneID.Spa);

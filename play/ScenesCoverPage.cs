@@ -7,7 +7,8 @@ namespace Play
     public static partial class Scenes
     {
         /// <summary>The cover page: its manager, the main and intro cameras, the cover's buttons
-        /// (start, intro, Game Center, music, terms, for parents, more apps) and the intro's UI
+        /// (start, intro, Game Center, music, terms, for parents, more apps in the bottom right
+        /// corner) and the intro's UI
         /// (skip button, the mentor's and the player's dialogs with their tip hands).</summary>
         static void CoverPage()
         {
@@ -16,6 +17,7 @@ namespace Play
             introCamera.AddComponent<Camera>().enabled = false;
 
             GameObject canvas = Make("Canvas", null);
+            canvas.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f);
             foreach (string name in new[] { "CoverPageStart", "GameCenterButton", "GameIntroButton" })
                 NameButton(name, canvas.transform);
 
@@ -24,7 +26,9 @@ namespace Play
             music.AddComponent<Button>().onClick.AddListener(music.AddComponent<GameMusicSettingButtonView>().OnClick);
             Make("TermsOfUseButton", canvas.transform).AddComponent<GameTermsOfUseButtonView>();
             Make("ForParentButton", canvas.transform).AddComponent<GameForParentButtonView>();
-            GameObject moreApps = Make("MoreAppsButton", canvas.transform);
+            GameObject corner = Make("BottomRight", canvas.transform);
+            corner.transform.localPosition = new Vector3(Screen.width / 2f, -Screen.height / 2f);
+            GameObject moreApps = Make("MoreAppsButton", corner.transform);
             var moreAppsView = moreApps.AddComponent<GameMoreAppsControllerView>();
             moreAppsView.mTargetTransform = moreApps.transform;
             moreApps.AddComponent<Button>().onClick.AddListener(moreAppsView.OnClick);

@@ -24,9 +24,7 @@ namespace Play
             musicSource.loop = true;
 
             // The UI camera sits on the screen's centre, so UI positions are screen pixels.
-            GameObject uiCamera = Make("UICamera", null);
-            uiCamera.AddComponent<Camera>();
-            uiCamera.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+            GameObject uiCamera = UICamera("UICamera").gameObject;
             GameObject canvas = Make("Canvas", uiCamera.transform);
             canvas.AddComponent<CanvasScaler>();
             ((RectTransform)canvas.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
@@ -70,22 +68,21 @@ namespace Play
                 slot.deleteButton.AddComponent<DesignDanceListItemRemoveView>().targetIndex = i;
             }
 
-            // The moves in a scrolling grid along the bottom. The grid goes right by its own width
-            // when the list starts, and lays its cells out from its left edge.
+            // The moves in a scrolling grid along the bottom, in one row.
             design.skillListParent = Make("SkillListParent", designGo.transform);
             GameObject scrollView = Make("SkillScrollView", design.skillListParent.transform);
-            scrollView.transform.localPosition = new Vector3(-490f, 0f);
-            scrollView.AddComponent<ScrollRect>();
             GameObject grid = Make("SkillGrid", scrollView.transform);
             grid.AddComponent<Image>();
             var gridLayout = grid.AddComponent<GridLayoutGroup>();
             gridLayout.spacing = new Vector2(10f, 0f);
             const int moveCount = 16;
-            float gridWidth = gridLayout.cellSize.x * moveCount + gridLayout.spacing.x * (moveCount - 1);
+            gridLayout.constraintCount = moveCount;
+            // The view (the manager makes it a screen and a quarter wide) starts at the screen's left edge.
+            scrollView.transform.localPosition = new Vector3(Screen.width * 1.25f / 2f - Screen.width / 2f, 0f);
+            scrollView.AddComponent<ScrollRect>().content = (RectTransform)grid.transform;
             for (int i = 0; i < moveCount; i++)
             {
                 GameObject cell = Make("SkillCell_" + i, grid.transform);
-                cell.transform.localPosition = new Vector3(-gridWidth + gridLayout.cellSize.x / 2f + i * (gridLayout.cellSize.x + gridLayout.spacing.x), 0f);
                 GameObject itemGo = Make("DanceMove_" + i, cell.transform);
                 itemGo.AddComponent<Image>().sprite = Resources.Load<Sprite>("Dance/dance_move_" + i);
                 var item = itemGo.AddComponent<DesignDanceSkillItemView>();

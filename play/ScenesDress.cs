@@ -19,16 +19,15 @@ namespace Play
             GameObject mirror = Make("MirrorModel", null);
 
             // The UI camera sits on the screen's centre, so UI positions are screen pixels.
-            GameObject uiCamera = Make("Camera_UI", null);
-            uiCamera.AddComponent<Camera>();
-            uiCamera.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+            GameObject uiCamera = UICamera("Camera_UI").gameObject;
             GameObject canvas = Make("Canvas", uiCamera.transform);
             ((RectTransform)canvas.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
             GameObject categoryScroll = Make("CategoryScroll", canvas.transform);
-            categoryScroll.AddComponent<ScrollRect>();
+            ((RectTransform)categoryScroll.transform).sizeDelta = new Vector2(90f, Screen.height);
             var categoryGrid = Make("Gride - BigCategory", categoryScroll.transform).AddComponent<GridLayoutGroup>();
-            categoryGrid.cellSize = new Vector2(120f, 120f);
-            categoryGrid.spacing = new Vector2(0f, 10f);
+            categoryScroll.AddComponent<ScrollRect>().content = (RectTransform)categoryGrid.transform;
+            categoryGrid.cellSize = new Vector2(90f, 90f);
+            categoryGrid.spacing = new Vector2(0f, 5f);
             categoryGrid.constraintCount = 1;
             GameObject itemScroll = Make("CategoryItemsScroll", canvas.transform);
             itemScroll.AddComponent<ScrollRect>();
@@ -45,7 +44,7 @@ namespace Play
             // The next button and the thought bubble (in a holder that hides it during the guide);
             // the manager points them at the next scene, the bubble view pops them in at the end.
             GameObject next = Make("Next", canvas.transform);
-            next.transform.localPosition = new Vector3(520f, -280f);
+            next.transform.localPosition = new Vector3(440f, -280f);
             next.AddComponent<Image>();
             next.AddComponent<GameLoadLevelButtonView>().targetSceneId = GameSceneID.MainScene;
             GameObject bubbleHolder = Make("BubbleHolder", canvas.transform);

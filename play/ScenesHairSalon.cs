@@ -17,9 +17,7 @@ namespace Play
         {
             Make("Main Camera", null).AddComponent<Camera>();
             // The UI camera sits on the screen's centre, so UI positions are screen pixels.
-            GameObject uiCamera = Make("Camera_UI", null);
-            uiCamera.AddComponent<Camera>();
-            uiCamera.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+            GameObject uiCamera = UICamera("Camera_UI").gameObject;
             GameObject canvas = Make("Canvas", uiCamera.transform);
             ((RectTransform)canvas.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
 
@@ -73,12 +71,13 @@ namespace Play
             stepObjects[4] = dye;
             stepObjects[5] = SalonTool("Comb", tools.transform, hair, false);
 
-            // The item grid slides in from the right at the dye and comb steps.
-            GameObject itemGrid = Make("ItemGrid", canvas.transform);
-            GameObject colorGrid = Make("ColorGrid", itemGrid.transform);
-            colorGrid.AddComponent<GridLayoutGroup>();
-            GameObject hairTypeGrid = Make("HairTypeGrid", itemGrid.transform);
-            hairTypeGrid.AddComponent<GridLayoutGroup>();
+            // The item grid, anchored at the right edge, slides in from it at the dye and comb
+            // steps; the colour and style grids scroll in their views.
+            GameObject rightEdge = Make("RightEdge", canvas.transform);
+            rightEdge.transform.localPosition = new Vector3(Screen.width / 2f, 0f);
+            GameObject itemGrid = Make("ItemGrid", rightEdge.transform);
+            GameObject colorGrid = ScrollGrid("ColorGrid", itemGrid.transform, new Vector3(110f, 150f));
+            GameObject hairTypeGrid = ScrollGrid("HairTypeGrid", itemGrid.transform, new Vector3(110f, -150f));
             GameObject sidePanel = Make("SidePanel", canvas.transform);
             sidePanel.transform.localPosition = new Vector3(500f, 0f);
 
@@ -89,7 +88,7 @@ namespace Play
 
             // The next button and the thought bubble; the bubble view pops them in at the end.
             GameObject next = Make("Next", canvas.transform);
-            next.transform.localPosition = new Vector3(520f, -280f);
+            next.transform.localPosition = new Vector3(440f, -280f);
             next.AddComponent<Image>();
             next.AddComponent<GameLoadLevelButtonView>().targetSceneId = GameSceneID.Spa;
             GameObject bubble = Make("BubbleBg", canvas.transform);
@@ -146,6 +145,18 @@ namespace Play
             tool.progressBarImg = Make("Progress", toolGo.transform);
             tool.progressBarImg.AddComponent<Image>();
             return toolGo;
+        }
+
+        // A grid as the content of its scroll view at that place.
+        static GameObject ScrollGrid(string name, Transform parent, Vector3 position)
+        {
+            GameObject scroll = Make(name.Replace("Grid", "Scroll"), parent);
+            scroll.transform.localPosition = position;
+            ((RectTransform)scroll.transform).sizeDelta = new Vector2(200f, 200f);
+            GameObject grid = Make(name, scroll.transform);
+            grid.AddComponent<GridLayoutGroup>();
+            scroll.AddComponent<ScrollRect>().content = (RectTransform)grid.transform;
+            return grid;
         }
 
         // The box that a tool's line test hits where the character's hair shows.

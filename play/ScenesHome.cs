@@ -17,6 +17,7 @@ namespace Play
             avatarCamera.AddComponent<Camera>();
 
             GameObject canvas = Make("Canvas", null);
+            canvas.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f);
             GameObject faceCategory = Make("HomeFaceCategory", canvas.transform);
             faceCategory.AddComponent<Image>();
             faceCategory.AddComponent<UICategoryButtonView>().selectedMark = Make("Selected", faceCategory.transform);

@@ -14,8 +14,7 @@ namespace Play
         /// hand, mask and dialog; the tip bubbles and tip hand; the dancer with her idle poses.</summary>
         static void MainScene()
         {
-            GameObject uiCamera = Make("Camera_UI2", null);
-            uiCamera.AddComponent<Camera>();
+            GameObject uiCamera = UICamera("Camera_UI2").gameObject;
             GameObject canvas = Make("Canvas", uiCamera.transform);
 
             GameObject door = Make("Door", canvas.transform);

@@ -19,34 +19,34 @@ namespace Play
         {
             Make("Main Camera", null).AddComponent<Camera>();
 
-            // The face is about the character's origin (the manager puts her there), a little
-            // behind her as the stand-in's rays see it; these points are just in front of it.
-            GameObject eyeLeft = FacePoint("EyeLeft", new Vector3(-70f, 60f, -40f), new Vector3(90f, 50f, 4f));
-            FacePoint("EyeRight", new Vector3(70f, 60f, -40f), new Vector3(90f, 50f, 4f));
-            GameObject lips = FacePoint("Chun", new Vector3(0f, -100f, -40f), new Vector3(110f, 50f, 4f));
+            // The face (her head's mesh, about (-0.03, 1.1) with the manager putting her at the
+            // origin, turned to the camera; see Characters/Girl): these points are just in front of
+            // it, left and right as the camera shows them.
+            GameObject eyeLeft = FacePoint("EyeLeft", new Vector3(-0.001f, 1.125f, 0f), new Vector3(0.038f, 0.021f, 0.002f));
+            FacePoint("EyeRight", new Vector3(-0.059f, 1.125f, 0f), new Vector3(0.038f, 0.021f, 0.002f));
+            GameObject lips = FacePoint("Chun", new Vector3(-0.03f, 1.058f, 0f), new Vector3(0.046f, 0.021f, 0.002f));
             GameObject[] tipTargets =
             {
                 eyeLeft,
-                FacePoint("TipCheekLeft", new Vector3(-90f, -30f, -40f), Vector3.zero),
+                FacePoint("TipCheekLeft", new Vector3(0.0076f, 1.0875f, 0f), Vector3.zero),
                 lips,
-                FacePoint("TipForehead", new Vector3(0f, 140f, -40f), Vector3.zero),
-                FacePoint("TipCheekRight", new Vector3(90f, -30f, -40f), Vector3.zero)
+                FacePoint("TipForehead", new Vector3(-0.03f, 1.1585f, 0f), Vector3.zero),
+                FacePoint("TipCheekRight", new Vector3(-0.0676f, 1.0875f, 0f), Vector3.zero)
             };
 
             // The UI camera sits on the screen's centre, so UI positions are screen pixels.
-            GameObject uiCamera = Make("Camera_UI", null);
-            uiCamera.AddComponent<Camera>();
-            uiCamera.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+            GameObject uiCamera = UICamera("Camera_UI").gameObject;
             GameObject canvas = Make("Canvas_Makeup", uiCamera.transform);
             ((RectTransform)canvas.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
             canvas.AddComponent<CanvasScaler>();
 
             GameObject categoryScroll = Make("CategoryScroll", canvas.transform);
             categoryScroll.transform.localPosition = new Vector3(-440f, 0f);
-            categoryScroll.AddComponent<ScrollRect>();
+            ((RectTransform)categoryScroll.transform).sizeDelta = new Vector2(80f, Screen.height);
             var categoryGrid = Make("Gride_BigCategory", categoryScroll.transform).AddComponent<GridLayoutGroup>();
-            categoryGrid.cellSize = new Vector2(100f, 100f);
-            categoryGrid.spacing = new Vector2(0f, 10f);
+            categoryScroll.AddComponent<ScrollRect>().content = (RectTransform)categoryGrid.transform;
+            categoryGrid.cellSize = new Vector2(80f, 80f);
+            categoryGrid.spacing = new Vector2(0f, 5f);
             categoryGrid.constraintCount = 1;
 
             GameObject itemScroll = Make("ItemsScroll", canvas.transform);
@@ -90,9 +90,9 @@ namespace Play
 
             // The next buttons: the one for a first visit (to the show) or a later one (to the
             // spa), and the one that the thought bubble pops in with at the end.
-            LoadButton("Button_Next_TShow", canvas.transform, new Vector3(520f, -200f), GameSceneID.Show);
-            LoadButton("Button_Next_Spa", canvas.transform, new Vector3(520f, -200f), GameSceneID.Spa);
-            GameObject next = LoadButton("Next", canvas.transform, new Vector3(520f, -280f), GameSceneID.HairSalon);
+            LoadButton("Button_Next_TShow", canvas.transform, new Vector3(440f, -200f), GameSceneID.Show);
+            LoadButton("Button_Next_Spa", canvas.transform, new Vector3(440f, -200f), GameSceneID.Spa);
+            GameObject next = LoadButton("Next", canvas.transform, new Vector3(440f, -280f), GameSceneID.HairSalon);
             GameObject bubbleHolder = Make("BubbleHolder", canvas.transform);
             GameObject bubble = LoadButton("BubbleBg", bubbleHolder.transform, new Vector3(400f, 200f), GameSceneID.HairSalon);
             Image bubbleIcon = Make("BubbleIcon", bubble.transform).AddComponent<Image>();

@@ -14,8 +14,7 @@ namespace Play
         /// star, the screenshot); and the map's manager.</summary>
         static void Map()
         {
-            GameObject uiCamera = Make("Camera_UI", null);
-            uiCamera.AddComponent<Camera>();
+            GameObject uiCamera = UICamera("Camera_UI").gameObject;
             GameObject canvas = Make("Canvas - UI", uiCamera.transform);
             canvas.GetComponent<RectTransform>().sizeDelta = new Vector2(1280, 720);
             GameObject topLeft = Make("ScreenTopLeft", canvas.transform);

@@ -34,9 +34,7 @@ namespace Play
             cameraBg.SetActive(false);
 
             // The UI camera sits on the screen's centre, so UI positions are screen pixels.
-            GameObject uiCamera = Make("Camera_UI", null);
-            uiCamera.AddComponent<Camera>();
-            uiCamera.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+            GameObject uiCamera = UICamera("Camera_UI").gameObject;
             GameObject canvas = Make("Canvas", uiCamera.transform);
             ((RectTransform)canvas.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
             IdButton("Button_SwitchToCameraImageBg", canvas.transform, GameButtonID.Photo_SwitchToCamera, new Vector3(440f, 300f));

@@ -16,8 +16,7 @@ namespace Play
             GameObject characterCamera = Make("CharacterCamera", null);
             characterCamera.AddComponent<Camera>();
 
-            GameObject uiCamera = Make("Camera_UI2", null);
-            uiCamera.AddComponent<Camera>();
+            GameObject uiCamera = UICamera("Camera_UI2").gameObject;
             GameObject canvas = Make("Canvas", uiCamera.transform);
             GameObject lockPanel = Make("CrewLockPanel", canvas.transform);
             GameObject pages = Make("Pages", canvas.transform);

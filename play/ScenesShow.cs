@@ -33,9 +33,7 @@ namespace Play
             cameraPath.transform.SetParent(stage.transform, false);
 
             // The UI camera sits on the screen's centre, so UI positions are screen pixels.
-            GameObject uiCamera = Make("UICamera", null);
-            uiCamera.AddComponent<Camera>();
-            uiCamera.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+            GameObject uiCamera = UICamera("UICamera").gameObject;
             GameObject canvas = Make("Canvas", uiCamera.transform);
             canvas.AddComponent<CanvasScaler>();
             ((RectTransform)canvas.transform).sizeDelta = new Vector2(Screen.width, Screen.height);

@@ -10,6 +10,7 @@ namespace Play
         // Where the spa's manager puts the main camera.
         static readonly Vector3 SpaCameraPos = new Vector3(0.026f, 1.1f, -0.67f);
         static readonly Vector3 SpaCameraAngles = new Vector3(5f, 0f, 0f);
+        const float SpaCameraFov = 30f;
 
         /// <summary>The spa: the main camera (the manager places it), the UI camera; on its canvas
         /// the treatments' category buttons (the grid makes them from the catalogue), the plate
@@ -19,7 +20,7 @@ namespace Play
         /// drags' rays; and the scene's manager.</summary>
         static void Spa()
         {
-            Make("Main Camera", null).AddComponent<Camera>();
+            Make("Main Camera", null).AddComponent<Camera>().fieldOfView = SpaCameraFov;
             GameObject canvas = SpaClinicCanvas();
 
             GameObject categoryGrid = Make("Gride_SpaCategory", canvas.transform);
@@ -28,24 +29,27 @@ namespace Play
             Make("SpaPlate", canvas.transform).AddComponent<GameSpaPlateView>();
             SpaClinicScoreBar(canvas, GameSceneID.Spa);
 
-            GameObject next = SpaClinicButton("Next", canvas.transform, new Vector3(520f, -280f), GameSceneID.TrainingRoom);
+            GameObject next = SpaClinicButton("Next", canvas.transform, new Vector3(440f, -280f), GameSceneID.TrainingRoom);
             GameObject bubble = SpaClinicButton("BubbleBg", canvas.transform, new Vector3(400f, 200f), GameSceneID.TrainingRoom);
             Image bubbleIcon = Make("BubbleIcon", bubble.transform).AddComponent<Image>();
             ThoughtBubble(canvas, canvas.transform, next, bubble);
 
             // The nozzle starts hidden; its box takes rays once its treatment shows it.
             GameObject nozzle = Make("Nozzle", null);
-            nozzle.AddComponent<BoxCollider>().size = new Vector3(60f, 60f, 60f);
+            nozzle.AddComponent<BoxCollider>().size = Vector3.one * 0.025f;
             nozzle.GetComponent<BoxCollider>().enabled = false;
             nozzle.AddComponent<GameSpaNozzleItemView>();
+            // The tools show 0.3 in front of the camera, at (880, 300) on the screen.
+            const float toolDistance = 0.3f;
+            float pixel = 2f * toolDistance * (float)System.Math.Tan(SpaCameraFov * System.Math.PI / 360.0) / Screen.height;
             Quaternion cameraTurn = Quaternion.Euler(SpaCameraAngles.x, SpaCameraAngles.y, SpaCameraAngles.z);
-            Vector3 toolPos = SpaCameraPos + cameraTurn * new Vector3(880f - Screen.width / 2f, 300f - Screen.height / 2f, 0f);
+            Vector3 toolPos = SpaCameraPos + cameraTurn * new Vector3((880f - Screen.width / 2f) * pixel, (300f - Screen.height / 2f) * pixel, toolDistance);
             foreach (AssetCategoryType type in new[] { AssetCategoryType.Spa_Steam, AssetCategoryType.Spa_Cleanser,
                 AssetCategoryType.Spa_Pimple, AssetCategoryType.Spa_PimpleSwab, AssetCategoryType.Spa_Nosestrip,
                 AssetCategoryType.Spa_Mask, AssetCategoryType.Spa_Pouch, AssetCategoryType.Spa_Concealer, AssetCategoryType.Spa_Hair })
             {
                 GameObject tool = Make(type + "Tool", null);
-                tool.AddComponent<BoxCollider>().size = new Vector3(60f, 60f, 60f);
+                tool.AddComponent<BoxCollider>().size = Vector3.one * 0.0125f;
                 var view = tool.AddComponent<GameSpaToolItemView>();
                 view.targetCategoryType = type;
                 view.showPos = toolPos;
@@ -64,9 +68,7 @@ namespace Play
         // The UI camera on the screen's centre (so UI positions are screen pixels) and its canvas.
         static GameObject SpaClinicCanvas()
         {
-            GameObject uiCamera = Make("Camera_UI", null);
-            uiCamera.AddComponent<Camera>();
-            uiCamera.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+            GameObject uiCamera = UICamera("Camera_UI").gameObject;
             GameObject canvas = Make("Canvas", uiCamera.transform);
             ((RectTransform)canvas.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
             return canvas;

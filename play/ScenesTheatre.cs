@@ -7,9 +7,9 @@ namespace Play
     public static partial class Scenes
     {
         /// <summary>The theatre, a developer's scene (not one of the game's): the dancer whose
-        /// clips the manager plays in sequence while key A is held (the host sends no keys), and the
-        /// hit recorder with its music, its hit-time button template and the buttons' parent (an
-        /// OnGUI tool: it draws nothing here and its buttons are never pressed).</summary>
+        /// clips the manager plays in sequence while key A is held, and the hit recorder with its
+        /// music, its hit-time button template and the buttons' parent (an OnGUI tool: it draws
+        /// nothing here; the host clicks its buttons by their text).</summary>
         static void Theatre()
         {
             Make("Main Camera", null).AddComponent<Camera>();
@@ -22,6 +22,7 @@ namespace Play
                 animation["dance_0" + clip].speed = 1f;
 
             GameObject canvas = Make("Canvas", null);
+            canvas.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f);
             GameObject templates = Make("Templates", null);
             templates.SetActive(false);
             GameObject hitButton = Make("HitButton", templates.transform);

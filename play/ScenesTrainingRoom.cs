@@ -18,9 +18,8 @@ namespace Play
         {
             Make("Main Camera", null).AddComponent<Camera>();
             // The UI camera sits on the screen's centre, so UI positions are screen pixels.
-            GameObject uiCamera = Make("Camera_UI", null);
-            Camera uiCameraComponent = uiCamera.AddComponent<Camera>();
-            uiCamera.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+            Camera uiCameraComponent = UICamera("Camera_UI");
+            GameObject uiCamera = uiCameraComponent.gameObject;
             GameObject canvas = Make("Canvas", uiCamera.transform);
             ((RectTransform)canvas.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
             GameObject ui = Make("TrainingUI", canvas.transform);
@@ -67,7 +66,7 @@ namespace Play
 
             // The next button and its bubble, which the bubble view pops in at the end.
             GameObject next = Make("Next", canvas.transform);
-            next.transform.localPosition = new Vector3(520f, -280f);
+            next.transform.localPosition = new Vector3(440f, -280f);
             next.AddComponent<Image>();
             next.AddComponent<GameLoadLevelButtonView>().targetSceneId = GameSceneID.MainScene;
             GameObject bubble = Make("NextBubble", canvas.transform);

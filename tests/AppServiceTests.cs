@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using Play;
 using TabTale;
@@ -88,6 +89,16 @@ namespace Tests
                 Host.Get<DressCodesChangeSignal>().AddListener(() => announced = true);
                 Host.Get<RequestDressCodesSignal>().Dispatch();
                 Assert.True(announced);
+
+                // Random is seeded from the clock: the starts do not all pick the same two (six
+                // alike would be one chance in 24 million).
+                var picks = new HashSet<string> { data.CurMasterProperty + "+" + data.CurDeputyProperty };
+                for (int i = 0; i < 5; i++)
+                {
+                    run.Restart();
+                    picks.Add(Host.Get<GameData>().CurMasterProperty + "+" + Host.Get<GameData>().CurDeputyProperty);
+                }
+                Assert.True(picks.Count > 1);
             }
         }
 
@@ -96,6 +107,7 @@ namespace Tests
         {
             using (var run = new GameRun())
             {
+                Host.Tap("AgeGateOK"); // the first start's age gate
                 var flurry = new GameObject("TermsButton").AddComponent<GameButtonFlurryView>();
                 flurry.eventName = "Privacy";
                 flurry.needSceneId = true;

@@ -28,6 +28,7 @@ namespace Tests
         {
             using (var run = new GameRun())
             {
+                AnswerAgeGate(0);
                 Assert.Null(Host.Find("GameIntroButton"));
                 Host.Tap("CoverPageStart");
                 Assert.True(Host.Get<GameData>().GamePlayStarted);
@@ -75,6 +76,7 @@ namespace Tests
         {
             using (var run = new GameRun())
             {
+                AnswerAgeGate(0);
                 var sound = Host.Get<SoundManager>();
                 Host.Tap("MusicButton");
                 Assert.False(Host.Get<GamePluginManager>().MusicIsOn);
@@ -98,6 +100,7 @@ namespace Tests
         {
             using (var run = new GameRun())
             {
+                AnswerAgeGate(0);
                 int forParents = 0;
                 Host.Get<GameForParentSignal>().AddListener(() => forParents++);
                 Host.Tap("TermsOfUseButton");
@@ -114,14 +117,16 @@ namespace Tests
         {
             using (var run = new GameRun())
             {
+                AnswerAgeGate(0);
+                int shelves = 0;
+                Host.Get<RequestAppShelfSignal>().AddListener(() => shelves++);
                 var view = Host.Find("MoreAppsButton").GetComponent<GameMoreAppsControllerView>();
                 Assert.Equal(view.hidePosVec, view.transform.localPosition);
+                Assert.False(Host.Tap("MoreAppsButton")); // parked off the screen
                 ((LocationManager)Host.Get<ILocationManager>()).SetReady(ApplicationLocation.MoreApps, true);
                 Host.Wait(2f);
                 Assert.Equal(view.showPosVec, view.transform.localPosition);
 
-                int shelves = 0;
-                Host.Get<RequestAppShelfSignal>().AddListener(() => shelves++);
                 Host.Tap("MoreAppsButton");
                 Assert.Equal(1, shelves);
                 Assert.Contains("Location MoreApps: shown and closed", run.Log);
@@ -168,6 +173,7 @@ namespace Tests
         {
             using (var run = new GameRun())
             {
+                AnswerAgeGate(0);
                 Host.Tap("CoverPageStart");
                 Host.Wait(7f);
                 for (int i = 0; i < 40 && Engine.activeScene == "CoverPage"; i++)
@@ -232,6 +238,7 @@ namespace Tests
         {
             using (var run = new GameRun())
             {
+                AnswerAgeGate(0);
                 int forParents = 0;
                 Host.Get<GameForParentSignal>().AddListener(() => forParents++);
                 Host.Get<ForbidButtonUITouchSignal>().Dispatch((ButtonLayerType)1);

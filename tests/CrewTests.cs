@@ -35,6 +35,24 @@ namespace Tests
         }
 
         [Fact]
+        public void ADragAcrossTheScreenPagesToTheNextCrew()
+        {
+            using (var run = new GameRun())
+            {
+                var pages = new List<int>();
+                Host.Get<SelectCrewSignal>().AddListener(pages.Add);
+                OpenSelectCrew();
+                // The crews stand a third of the view apart, as the main camera sees them.
+                Host.Drag("Crew0_TempRole_1", -600f, 0f);
+                Host.Wait(1f);
+                Assert.Equal(1, pages[pages.Count - 1]);
+                Assert.Equal(Host.Find("Crew1_TempRole_1").transform.position.x, Camera.main.transform.position.x, 3);
+                Assert.Equal(Host.Find("Pages/page1").transform.position, Host.Find("PageSelect").transform.position);
+                run.AssertClean();
+            }
+        }
+
+        [Fact]
         public void ACrewIsChosenWithItsSkinColoursAfterPaging()
         {
             using (var run = new GameRun())

@@ -64,7 +64,11 @@ namespace Tests
                 Assert.Null(Host.Find("DanceListItemRemove_0"));
 
                 Assert.True(Host.Find("DanceMove_9/Lock").activeSelf);
+                Assert.False(Host.Tap("DanceMove_9")); // off the screen until the list scrolls
+                Host.Drag("DanceMove_4", -300f, 0f);
                 TapMoves(9);
+                Host.Tap("MiniStore/CloseButton");
+                Host.Wait(1f);
                 DragOnto("DanceMove_10", 1);
                 Assert.Equal(new[] { -1, -1, -1, 5, -1, -1, -1, -1 }, Data.designDanceDataArray);
                 Assert.Contains("Modality: open UIPrefabs/MiniStorePrefab", run.Log);
@@ -167,6 +171,8 @@ namespace Tests
                 DragOnto("DanceMove_1", 5);
                 Assert.Equal(-1, Data.designDanceDataArray[5]);
                 Assert.Equal(GameProductID.DanceTime, Data.LimitShowSceneProductId);
+                Host.Tap("MiniStore/CloseButton");
+                Host.Wait(1f);
 
                 TapMoves(0, 1, 2, 3);
                 Assert.True(Data.designDanceIsFull);

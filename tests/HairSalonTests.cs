@@ -49,8 +49,7 @@ namespace Tests
         /// <summary>Taps the grid's item at that index (the items share their prefab's name).</summary>
         static bool TapItem(string grid, int index)
         {
-            Host.Find(grid).transform.GetChild(index).name = grid + "Item_" + index;
-            return Host.Tap(grid + "Item_" + index);
+            return Host.Tap(grid + "/" + Host.Find(grid).transform.GetChild(0).name + "#" + (index + 1));
         }
 
         static string WornHair()
@@ -114,7 +113,7 @@ namespace Tests
                 Host.Wait(5f);
                 Assert.Equal("1", Data.mCurColorSelectData.colorIndex);
                 Assert.Equal("hair_001_1", WornHair());
-                Assert.True(Host.Find("ColorGridItem_1/Select").activeSelf);
+                Assert.True(Host.Find("ColorGrid").transform.GetChild(1).Find("Select").gameObject.activeSelf);
                 Assert.False(Host.Find("ColorGrid").transform.GetChild(0).Find("Select").gameObject.activeSelf);
                 Assert.Equal(18f, Score); // the first pick finishes the dye step
 
@@ -164,6 +163,8 @@ namespace Tests
                 TapItem("HairTypeGrid", 2);
                 Assert.Contains("Modality: open UIPrefabs/MiniStorePrefab", run.Log);
                 Assert.Equal("hair_001_0", WornHair());
+                Host.Tap("MiniStore/CloseButton");
+                Host.Wait(1f);
                 TapItem("ColorGrid", 3);
                 Assert.Contains("Modality: open UIPrefabs/RankStorePrefab", run.Log);
                 Assert.Equal(3, Data.rankStoreLimitIndex);
@@ -173,6 +174,8 @@ namespace Tests
                 Assert.Equal(2, run.Log.Split('\n').Count(l => l.Contains("open UIPrefabs/MiniStorePrefab")));
                 Material hair = Host.Find("MainCharacter/hair_001_0").GetComponent<SkinnedMeshRenderer>().material;
                 Assert.Equal(Color.clear, hair.GetColor("_Discolor"));
+                Host.Tap("MiniStore/CloseButton");
+                Host.Wait(1f);
 
                 // All items bought: the store lock opens at the next refresh.
                 GameRun.Buy(GameProductID.AllItems);

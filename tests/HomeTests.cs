@@ -28,7 +28,7 @@ namespace Tests
 
         static void Type(string name)
         {
-            Host.Find("NameInput").GetComponent<InputField>().text = name;
+            Host.Type("NameInput", name);
         }
 
         [Fact]
@@ -136,7 +136,7 @@ namespace Tests
                 OpenHome();
                 Transform character = Host.Find("MainCharacter").transform;
                 float yaw = character.rotation.eulerAngles.y;
-                Host.Drag("MainCharacter", 100f, 0f);
+                Host.Drag("MainCharacter/head", 100f, 0f); // her face, where the camera shows it
                 Assert.Equal((yaw + 310f) % 360f, character.rotation.eulerAngles.y, 2);
 
                 yaw = character.rotation.eulerAngles.y;

@@ -90,10 +90,13 @@ namespace Tests
         }
 
         /// <summary>Drags the clear tool from its cell to that point of the face (its ray starts
-        /// under the finger).</summary>
+        /// under the finger). A press on it moves the camera: a tap first, so that the drag goes to
+        /// where the point then shows.</summary>
         static void Clear(string facePoint)
         {
             const string tool = "Makeup_Clear_Item_Prefab(Clone)/changeImage";
+            Host.Tap(tool);
+            Host.Wait(0.5f);
             Vector3 from = Host.Find(tool).transform.position;
             Vector3 to = OnScreen(facePoint);
             Host.Drag(tool, to.x - from.x, to.y - from.y);
@@ -106,7 +109,7 @@ namespace Tests
             Transform face = Host.Find("MainCharacter/" + mesh).transform;
             var canvas = (Texture2D)face.GetComponent<Renderer>().material.GetTexture(slot);
             Vector3 at = Host.Find(facePoint).transform.position - face.position;
-            return canvas.GetPixel((int)((at.x / 400f + 0.5f) * canvas.width), (int)((at.y / 400f + 0.5f) * canvas.height));
+            return canvas.GetPixel((int)((at.x / face.localScale.x + 0.5f) * canvas.width), (int)((at.y / face.localScale.y + 0.5f) * canvas.height));
         }
 
         [Fact]
@@ -252,6 +255,12 @@ namespace Tests
                 Host.Tap("eyelash_003_1/Button");
                 Host.Wait(1f);
                 Assert.Contains("Modality: open UIPrefabs/MiniStorePrefab", run.Log);
+                Host.Tap("CloseButton");
+                Host.Wait(1f);
+                // A sideways drag on it opens the store once: switching the event system off and
+                // on ends the drag.
+                Host.Drag("eyelash_003_1/Button", -200f, 20f);
+                Assert.Equal(2, run.Log.Split("Modality: open UIPrefabs/MiniStorePrefab").Length - 1);
                 Host.Tap("CloseButton");
                 Host.Wait(1f);
 

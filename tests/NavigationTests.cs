@@ -22,6 +22,7 @@ namespace Tests
         {
             using (var run = new GameRun())
             {
+                Host.Tap("AgeGateOK"); // the first start's age gate
                 var data = Host.Get<GameData>();
                 Host.Get<GameRecordStateModel>().curGuideIndex = data.GuideNum; // no interstitial during the guide
                 MapTests.SaveAvatar();

@@ -89,6 +89,8 @@ namespace Tests
                 Assert.Contains("Modality: open UIPrefabs/ShowEnterLimitUIPrefab (Masked)", run.Log);
                 Assert.Equal("0/2", Text("StarCount"));
                 Assert.Equal(DanceStep.Start, Data.curDanceStep);
+                Assert.False(Host.Tap("SwitchToDesignDance")); // under the gate's mask
+                Assert.Equal(DanceStep.Start, Data.curDanceStep);
                 Host.Tap("LimitGoScene");
                 Host.Wait(7f);
                 Assert.Contains(Engine.activeScene, new[] { "Dress", "MakeUp", "TrainingRoom", "HairSalon" });
@@ -100,6 +102,7 @@ namespace Tests
                 Assert.Equal("MainScene", Engine.activeScene);
 
                 Record.currentStar = Record.maxStar;
+                Record.curGuideIndex = Data.GuideNum; // a first visit to the dress scene starts the guide again
                 Host.Open("Show");
                 Assert.Null(Host.Find("StarCount"));
                 Assert.Equal(DanceStep.PlayDance, Data.curDanceStep);
@@ -196,9 +199,13 @@ namespace Tests
                 Assert.Equal(2, Record.showTimes);
                 Assert.Null(Host.Find("ShowFinalScoreReplay/Lock"));
 
-                // The view puts the replay button below the screen; the host's taps know no screen
-                // edges, and after the tutorial only the replay leads to the effect packs.
-                Assert.Equal(-90000f, Host.Find("ShowFinalScoreReplay").transform.localPosition.y);
+                // The view puts the replay button below the screen (left as written), where no tap
+                // reaches it; after the tutorial only the replay leads to the effect packs, so the
+                // test puts it back beside the next button.
+                Transform replay = Host.Find("ShowFinalScoreReplay").transform;
+                Assert.Equal(-90000f, replay.localPosition.y);
+                Assert.False(Host.Tap("ShowFinalScoreReplay"));
+                replay.localPosition = Host.Find("ShowFinalScoreNext").transform.localPosition;
                 Host.Tap("ShowFinalScoreReplay");
                 Host.Wait(1f);
                 Assert.Equal(DanceStep.DesignDance, Data.curDanceStep);
@@ -393,6 +400,8 @@ namespace Tests
                 Assert.Equal(GameProductID.UltimateDance, Data.LimitShowSceneProductId);
                 Assert.Equal("ShowCurtain_01", Host.Find("StageCurtain").transform.GetChild(0).name);
                 Assert.Equal(0, Data.StageScore);
+                Host.Tap("MiniStore/CloseButton");
+                Host.Wait(1f);
 
                 GameRun.Buy(GameProductID.UltimateDance);
                 Assert.Null(Host.Find("Grid/ShowCurtain_03/Lock"));

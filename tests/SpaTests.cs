@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Play;
 using TabTale;
@@ -27,13 +28,13 @@ namespace Tests
             Host.Wait(7f);
         }
 
-        /// <summary>Where the face's texture coordinate (u, v) is on the screen (the face's box is
-        /// 400 wide about the character, seen by the spa's camera).</summary>
+        /// <summary>Where the face's texture coordinate (u, v) is on the screen: the point of the
+        /// front of its box (see Collider) that the spa's camera shows there.</summary>
         static Vector2 Face(float u, float v)
         {
-            Transform camera = Camera.main.transform;
-            return new Vector2(Screen.width / 2f + (u - 0.5f) * 400f - camera.position.x,
-                Screen.height / 2f + ((v - 0.5f) * 400f - camera.position.y) / (float)System.Math.Cos(5 * System.Math.PI / 180));
+            Transform face = Makeup.SpaTargetTrans;
+            Vector3 size = face.localScale;
+            return Camera.main.WorldToScreenPoint(face.position + new Vector3((u - 0.5f) * size.x, (v - 0.5f) * size.y, -size.z / 2f));
         }
 
         /// <summary>A finger drag (as FingerGestures reports it) from the screen point to the
@@ -207,13 +208,27 @@ namespace Tests
         }
 
         [Fact]
-        public void TheSpaOpensBehindItsLockTurnsTheCharacterOnADragAndLeavingCleansUp()
+        public void TheSpaOpensBehindItsLockBoughtInItsStoreTurnsTheCharacterOnADragAndLeavingCleansUp()
         {
             using (var run = new GameRun())
             {
                 Enter(GameSceneID.Spa, GameProductID.Spa, false);
                 Assert.Contains("Analytics: Spa_entry_locked", run.Log);
                 Assert.Contains("Modality: open UIPrefabs/SceneLockMaskPerfab", run.Log);
+                // Under the mask and its store nothing of the scene is reached, and a finger on
+                // the store is on the UI.
+                Assert.False(Host.Tap("Spa_Steam"));
+                var onUI = new List<bool>();
+                Host.Get<DragGestureSignal>().AddListener(g => onUI.Add(GameMainController.Instance.IsUGUITouched));
+                Host.Drag("MiniStorePrefab(Clone)/MiniStore", -100f, 0f);
+                Assert.NotEmpty(onUI);
+                Assert.DoesNotContain(false, onUI);
+
+                // Paid (by the test's own call) while its mini store asks: the store and the mask go.
+                Host.Tap("MiniStore/Spa");
+                GameRun.Buy(GameProductID.Spa);
+                Host.Wait(1f);
+                Assert.False(Host.Get<IModalityManager>().IsModalPresent);
 
                 // A drag on no tool turns the character half a degree a pixel, against the drag.
                 Transform character = Host.Find("Stooge_0").transform;

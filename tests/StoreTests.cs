@@ -64,11 +64,16 @@ namespace Tests
                 OpenMainStore();
                 Assert.Equal(string.Empty, Price("MainStore/Spa"));
                 Host.Tap("MainStore/Spa");
+                Host.Wait(1f);
                 Assert.Contains("Billing: purchase of com.zenmenia.solnotra.spa (com.zenmenia.solnotra.spa) not paid", run.Log);
                 Assert.Contains("Analytics: Cover_MainStore {Clicks=Bath,", run.Log);
                 Assert.True(Host.Get<StoreData>().IsSceneLocked(GameSceneID.Spa));
+                Assert.DoesNotContain("Analytics: On_Purchase", run.Log);
 
+                // Paid by the test while the store asks: the main store's own path counts it.
+                Host.Tap("MainStore/Spa");
                 Billing.CompleteTestPurchase(Key(GameProductID.Spa));
+                Assert.Contains("Analytics: On_Purchase {Session_Number=1, Game_Duration=0, Scene_Name=Cover_MainStore}", run.Log);
                 Assert.Equal("Unlocked", Price("MainStore/Spa"));
                 Assert.Equal(string.Empty, Price("MainStore/Clinic"));
                 Assert.True(Host.Get<InventoryStateModel>().HasItem(Key(GameProductID.Spa)));
@@ -131,17 +136,17 @@ namespace Tests
                 Assert.Equal("cup_5", Host.Find("RankStore/Cup").GetComponent<Image>().sprite.name);
                 Assert.Equal("league_5", Host.Find("RankStore/League").GetComponent<Image>().sprite.name);
 
-                // What a paid purchase calls back: the store stays until the full version is owned.
-                var fullVersion = Host.Find("RankStore/FullVersion").GetComponent<StoreItemButton>();
-                fullVersion.afterPurchased();
+                // Unpaid, the store stays; paid by the test while the store asks, its own path
+                // counts the purchase and closes it, as the full version is owned.
+                Host.Tap("RankStore/FullVersion");
                 Host.Wait(1f);
                 Assert.NotNull(Host.Find("RankStorePrefab(Clone)"));
+                Host.Tap("RankStore/FullVersion");
                 Billing.CompleteTestPurchase(Key(GameProductID.FullVersion));
-                fullVersion.afterPurchased();
                 Host.Wait(1f);
                 Assert.Null(Host.Find("RankStorePrefab(Clone)"));
-                Assert.Equal(2, Count(run.Log, "Analytics: On_Purchase {Session_Number=1, Game_Duration=0, Scene_Name=Cover_RankStore}"));
-                Assert.Equal(2, Host.Get<GameRecordStateModel>().totalPurchaseNum);
+                Assert.Equal(1, Count(run.Log, "Analytics: On_Purchase {Session_Number=1, Game_Duration=0, Scene_Name=Cover_RankStore}"));
+                Assert.Equal(1, Host.Get<GameRecordStateModel>().totalPurchaseNum);
                 run.AssertClean();
             }
         }
@@ -151,6 +156,7 @@ namespace Tests
         {
             using (var run = new GameRun())
             {
+                Host.Tap("AgeGateOK"); // the first start's age gate
                 var data = Host.Get<GameData>();
                 var hat = HatLock("hat_crown");
                 Assert.True(hat.mLockedObj.activeSelf);
@@ -215,6 +221,7 @@ namespace Tests
                 Host.Get<StoreUpdatePriceSignal>().AddListener(() => refreshed++);
                 BuyItemResult result = null;
                 Host.Get<StoreManager>().BuyItem(Key(GameProductID.Spa), CurrencyType.AutoDetect).Done(r => result = r);
+                Host.Wait(1f);
                 Assert.Equal(BuyItemResultCode.Cancelled, result.resultCode);
                 Assert.True(Host.Get<StoreData>().IsSceneLocked(GameSceneID.Spa));
                 Assert.False(Host.Get<InventoryStateModel>().HasItem(Key(GameProductID.Spa)));
@@ -234,6 +241,7 @@ namespace Tests
         {
             using (var run = new GameRun())
             {
+                Host.Tap("AgeGateOK"); // the first start's age gate
                 ((RewardedAds)Host.Get<IRewardedAds>()).CompleteNextTestAd();
                 Billing.CompleteTestPurchase(Key(GameProductID.NoAds));
                 var hat = HatLock("hat_crown");
@@ -288,8 +296,8 @@ namespace Tests
 
                 Host.Tap("SceneLockMaskPerfab(Clone)/Content/MapButton");
                 Host.Wait(1f);
+                Host.Tap("MiniStore/Clinic");
                 Billing.CompleteTestPurchase(Key(GameProductID.Clinic));
-                Host.Find("MiniStore/Clinic").GetComponent<StoreItemButton>().afterPurchased();
                 Host.Wait(1f);
                 Assert.Contains("Analytics: On_Purchase {Session_Number=1, Game_Duration=0, Scene_Name=Doctor_MiniStore}", run.Log);
                 Assert.False(Host.Get<IModalityManager>().IsModalPresent);

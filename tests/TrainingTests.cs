@@ -74,13 +74,14 @@ namespace Tests
         }
 
         /// <summary>Taps every button on the beat until the score bar is full, then lets the star
-        /// popups close.</summary>
+        /// popups close and the next button pop in.</summary>
         static void PlayToTheEnd()
         {
             for (int i = 0; i < 100 && Bar < 100f; i++)
                 TapButton();
             for (int i = 0; i < 20 && Host.Find("FinishedStarPrefab(Clone)") != null; i++)
                 Host.Wait(1f);
+            Host.Wait(1f);
         }
 
         static bool Wears(string cloth) { return Host.Find("MainCharacter/" + cloth) != null; }
@@ -210,6 +211,8 @@ namespace Tests
             {
                 Record.SetData("First_Guide_Train", true);
                 Enter(true);
+                Assert.True(Host.Tap("Degree_Easy")); // these buttons come in the count-down, before the beats'
+                Host.Wait(1f);
 
                 // Early (the ring still wide) is good, a little later cool, half closed perfect.
                 foreach (float ring in new[] { 1f, 0.8f, 0.5f })
@@ -224,7 +227,7 @@ namespace Tests
                 TapButton(0.5f);
                 Assert.Equal(new[] { 5, 310, 3 }, new[] { Data.CombooNum, Data.ScoreNum, Data.PerfectNum });
 
-                Start("Degree_Easy");
+                Host.Wait(2f);
                 Assert.DoesNotContain("TrainingTips", run.Log);
                 Assert.NotNull(Host.Find("TrainingManager/opera_stage_music_01"));
                 run.AssertClean();

@@ -90,7 +90,7 @@ namespace Tests
         /// <summary>Types a name into the open name popup and confirms it.</summary>
         static void EditName(string name)
         {
-            Host.Find("NameInput").GetComponent<InputField>().text = name;
+            Host.Type("NameInput", name);
             Host.Tap("HomeEditNameOk");
             Host.Wait(1f);
         }
@@ -291,10 +291,10 @@ namespace Tests
             {
                 Host.Open("Theatre");
                 var dancer = Host.Find("TheatreDancer").GetComponent<Animation>();
-                Assert.False(dancer.isPlaying); // key A is never held: the host sends no keys
+                Assert.False(dancer.isPlaying);
 
-                // What holding key A starts: the clips of the sequence, one after the other.
-                Host.Find("TheatreManager").GetComponent<GameTheatreSceneManager>().StartCoroutine("playCharaterAnimation");
+                // Key A plays the clips of the sequence, one after the other.
+                Engine.PressKey(KeyCode.A);
                 var played = new List<string>();
                 for (int i = 0; i < 12; i++)
                 {
@@ -310,23 +310,27 @@ namespace Tests
                 File.Delete(file + ".back");
                 try
                 {
+                    // Key H while the (one-second) music plays is a hit; saved twice, the first
+                    // file is kept as the backup, and loading reads the file back.
                     var tool = Host.Find("HitRecorder").GetComponent<TallenorAudioHitRecordTool>();
+                    Engine.ClickGUI("StartMusic");
+                    Host.Wait(0.25f);
+                    Engine.PressKey(KeyCode.H);
                     Host.Wait(1f);
-                    Assert.False(File.Exists(file)); // its buttons are never pressed
-                    tool.hitList = new List<float> { 0.5f, 1.25f };
-                    tool.Invoke("SaveRecord", 0f);
-                    Host.Wait(0.1f);
-                    tool.hitList = new List<float> { 2f };
-                    tool.Invoke("SaveRecord", 0f);
-                    Host.Wait(0.1f);
-                    Assert.Contains("[2]", File.ReadAllText(file));
-                    Assert.Contains("[0.5,1.25]", File.ReadAllText(file + ".back"));
+                    Engine.PressKey(KeyCode.H);
+                    Assert.Single(tool.hitList);
+                    Engine.ClickGUI("SaveRecord");
+                    string first = File.ReadAllText(file);
+                    Engine.ClickGUI("StartMusic");
+                    Host.Wait(1.5f);
+                    Engine.ClickGUI("SaveRecord");
+                    Assert.Contains("[]", File.ReadAllText(file));
+                    Assert.Equal(first, File.ReadAllText(file + ".back"));
 
                     File.Copy(file + ".back", file, true);
-                    tool.Invoke("LoadRecord", 0f);
-                    Host.Wait(0.1f);
-                    Assert.Equal(new List<float> { 0.5f, 1.25f }, tool.hitList);
-                    Assert.Contains("Error: Load record 2", run.Log);
+                    Engine.ClickGUI("LoadRecord");
+                    Assert.Single(tool.hitList);
+                    Assert.Contains("Error: Load record 1", run.Log);
                 }
                 finally
                 {
@@ -389,6 +393,8 @@ namespace Tests
                 Assert.Contains("Host: RankItem_86/Image_Avatar_BG takes no touch", run.Log);
                 Assert.Contains("Host: RankItem_86/Name takes no touch", run.Log);
 
+                Assert.False(Host.Tap("RankItem_87/Name")); // below the list's view until it scrolls
+                Host.Drag("RankList", 0f, 6800f);
                 Host.Tap("RankItem_87/Name");
                 Host.Wait(1f);
                 EditName("Zoey");

@@ -1,8 +1,10 @@
-// Stand-in for the publisher's SDK billing: there is no store, so every purchase answers unpaid,
-// a restore restores nothing and no price is known. Only a test's own call
-// (BillingService.CompleteTestPurchase) marks a product bought.
+// Stand-in for the publisher's SDK billing: there is no store, so every purchase answers unpaid (a
+// second after it was asked, as a store's dialog that is left), a restore restores nothing and no
+// price is known. Only a test's own call (BillingService.CompleteTestPurchase) marks a product
+// bought, and answers a purchase of it still pending with success.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using strange.extensions.signal.impl;
 using UnityEngine;
 
@@ -78,6 +80,7 @@ namespace TabTale
     public class BillingService : IBillingService
     {
         readonly HashSet<string> m_Purchased = new HashSet<string>();
+        readonly List<KeyValuePair<string, Promise<BuyItemResult>>> m_Pending = new List<KeyValuePair<string, Promise<BuyItemResult>>>();
 
         [Inject]
         internal IAPPurchaseDoneSignal purchaseDoneSignal { get; set; }
@@ -93,21 +96,36 @@ namespace TabTale
         /// <summary>No store answers, so no price is known.</summary>
         public string GetLocalizedPriceString(string iapId) { return string.Empty; }
 
+        /// <summary>The purchase is pending for a second; then, unless a test's call has paid it,
+        /// it answers not paid.</summary>
         public IPromise<BuyItemResult> BuyItem(string itemId, CurrencyType currency)
         {
-            Debug.Log("Billing: purchase of " + itemId + " (" + ConfigDB.IAPIdOf(itemId) + ") not paid");
-            purchaseDoneSignal?.Dispatch(new PurchaseIAPResult(PurchaseIAP.Cancelled));
-            var promise = new Promise<BuyItemResult>();
-            promise.Resolve(new BuyItemResult(BuyItemResultCode.Cancelled));
-            return promise;
+            string iapId = ConfigDB.IAPIdOf(itemId) ?? itemId;
+            Debug.Log("Billing: purchase of " + itemId + " (" + iapId + ") pending");
+            var purchase = new KeyValuePair<string, Promise<BuyItemResult>>(iapId, new Promise<BuyItemResult>());
+            m_Pending.Add(purchase);
+            Engine.After(1f, () =>
+            {
+                if (!m_Pending.Remove(purchase)) return;
+                Debug.Log("Billing: purchase of " + itemId + " (" + iapId + ") not paid");
+                purchaseDoneSignal?.Dispatch(new PurchaseIAPResult(PurchaseIAP.Cancelled));
+                purchase.Value.Resolve(new BuyItemResult(BuyItemResultCode.Cancelled));
+            });
+            return purchase.Value;
         }
 
-        /// <summary>For tests only: marks the product bought and reports the purchase done.</summary>
+        /// <summary>For tests only: marks the product bought and reports the purchase done; a
+        /// purchase of it still pending answers success.</summary>
         public void CompleteTestPurchase(string iapId)
         {
             m_Purchased.Add(iapId);
             Debug.Log("Billing: test purchase of " + iapId);
             purchaseDoneSignal?.Dispatch(new PurchaseIAPResult(PurchaseIAP.Success));
+            foreach (var purchase in m_Pending.Where(p => p.Key == iapId).ToArray())
+            {
+                m_Pending.Remove(purchase);
+                purchase.Value.Resolve(new BuyItemResult(BuyItemResultCode.Success));
+            }
         }
 
         internal void RestorePurchases()

@@ -1,8 +1,9 @@
 // Stand-in for the publisher's SDK modality (popup) manager: a popup is the prefab at the handle's
-// Resources path, instantiated when added and kept on a stack until it closes; nothing is drawn,
-// so the mask type and layering are only kept.
+// Resources path, instantiated when added and kept on a stack until it closes; nothing is drawn.
+// A masked popup's full-screen mask takes the touches below it (TouchablePopups).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using strange.extensions.signal.impl;
 using UnityEngine;
 
@@ -96,12 +97,26 @@ namespace TabTale
             handle.m_Closed = false;
             m_Stack.Add(handle);
             GameObject popup = UnityEngine.Object.Instantiate(prefab);
+            // On the SDK's popup canvas, which covers the screen: its centre is the screen's.
+            popup.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
             handle.Parent = popup;
             AppModalView view = popup.GetComponent<AppModalView>();
             if (view == null) view = popup.AddComponent<AppModalView>();
             view.m_Handle = handle;
             Debug.Log("Modality: open " + handle.m_PrefabPath + " (" + handle.m_MaskType + ")");
             return handle;
+        }
+
+        /// <summary>The host's side: while a masked popup is open, the popups that a touch can
+        /// reach (the topmost masked one and those opened above it); null while none is open.</summary>
+        public GameObject[] TouchablePopups
+        {
+            get
+            {
+                if (!IsModalPresent) return null;
+                int masked = m_Stack.FindLastIndex(h => h.m_MaskType == IModalMaskType.Masked);
+                return masked < 0 ? null : m_Stack.Skip(masked).Select(h => h.Parent).ToArray();
+            }
         }
 
         internal void Remove(AppModalHandle handle) { m_Stack.Remove(handle); }

@@ -161,21 +161,42 @@ namespace UnityEngine
                 m_TargetTexture.m_Contents = m_BackgroundColor;
         }
 
+        /// <summary>Perspective (the default) or orthographic, as the editor sets the camera.</summary>
+        public bool orthographic { get; set; }
+
+        /// <summary>Half the height of the world that an orthographic camera sees.</summary>
+        public float orthographicSize { get; set; } = 5f;
+
+        // The world's size of one screen pixel at that distance in front of the camera: the
+        // vertical field of view (or the orthographic size) spans the screen's height.
+        float PixelSize(float distance)
+        {
+            float halfHeight = orthographic ? orthographicSize : distance * (float)System.Math.Tan(m_FieldOfView * Mathf.Deg2Rad / 2f);
+            return 2f * halfHeight / Screen.height;
+        }
+
+        /// <summary>The point of the world at that screen point, position.z units in front of the camera.</summary>
         public Vector3 ScreenToWorldPoint(Vector3 position)
         {
-            var offset = new Vector3(position.x - Screen.width / 2f, position.y - Screen.height / 2f, position.z);
+            float unit = PixelSize(position.z);
+            var offset = new Vector3((position.x - Screen.width / 2f) * unit, (position.y - Screen.height / 2f) * unit, position.z);
             return transform.position + transform.rotation * offset;
         }
 
+        /// <summary>Where the camera shows the point: screen pixels, and z its distance in front of
+        /// the camera (negative behind it).</summary>
         public Vector3 WorldToScreenPoint(Vector3 position)
         {
             Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-            return new Vector3(local.x + Screen.width / 2f, local.y + Screen.height / 2f, local.z);
+            float unit = PixelSize(local.z);
+            return new Vector3(local.x / unit + Screen.width / 2f, local.y / unit + Screen.height / 2f, local.z);
         }
 
+        /// <summary>The ray from the camera through the screen point.</summary>
         public Ray ScreenPointToRay(Vector3 position)
         {
-            return new Ray(ScreenToWorldPoint(new Vector3(position.x, position.y, 0f)), transform.rotation * Vector3.forward);
+            Vector3 origin = ScreenToWorldPoint(new Vector3(position.x, position.y, 0f));
+            return new Ray(origin, ScreenToWorldPoint(new Vector3(position.x, position.y, 1f)) - origin);
         }
     }
 

@@ -25,6 +25,7 @@ namespace UnityEngine
 
         internal static readonly List<GameObject> s_Objects = new List<GameObject>();
         internal static readonly List<Invocation> s_Invokes = new List<Invocation>();
+        static readonly List<KeyValuePair<float, Action>> s_Timers = new List<KeyValuePair<float, Action>>();
         static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
         static long s_YieldOrder;
         static readonly List<KeyValuePair<Object, float>> s_Doomed = new List<KeyValuePair<Object, float>>();
@@ -92,6 +93,11 @@ namespace UnityEngine
                 s_Invokes.Remove(i);
                 if (i.owner != null) Send(i.owner, i.method);
             }
+            foreach (var t in s_Timers.Where(t => Time.unscaledTime >= t.Key).ToArray())
+            {
+                s_Timers.Remove(t);
+                t.Value();
+            }
             Animation.SampleAll();
             foreach (MonoBehaviour b in Live().Where(b => b.m_Started).ToArray())
                 if (b.m_Live) Send(b, "LateUpdate");
@@ -112,6 +118,22 @@ namespace UnityEngine
             do Step(); while (Time.unscaledTime < end);
         }
 
+        /// <summary>Runs one frame with the key down: GetKeyDown and GetKey answer true during it.</summary>
+        public static void PressKey(KeyCode key)
+        {
+            Input.s_Pressed = key;
+            try { Step(); }
+            finally { Input.s_Pressed = null; }
+        }
+
+        /// <summary>Runs one frame in which the immediate-mode (OnGUI) button of that text is clicked.</summary>
+        public static void ClickGUI(string text)
+        {
+            GUI.s_Clicked = text;
+            try { Step(); }
+            finally { GUI.s_Clicked = null; }
+        }
+
         /// <summary>Tells every live behaviour that the application gained or lost focus.</summary>
         public static void Focus(bool focused)
         {
@@ -130,6 +152,7 @@ namespace UnityEngine
             foreach (GameObject go in s_Objects.Where(g => g.transform.parent == null).ToArray()) DestroyNow(go);
             s_Objects.Clear();
             s_Invokes.Clear();
+            s_Timers.Clear();
             s_Coroutines.Clear();
             s_Doomed.Clear();
             s_Built.Clear();
@@ -252,6 +275,13 @@ namespace UnityEngine
             if (b == null || !b.m_Awoken) return;
             if (b.isActiveAndEnabled && !b.m_Live) Enable(b);
             else if (!b.isActiveAndEnabled && b.m_Live) Disable(b);
+        }
+
+        /// <summary>Calls the action (of a stand-in for outside code) once the seconds of real
+        /// (unscaled) time have passed.</summary>
+        internal static void After(float seconds, Action action)
+        {
+            s_Timers.Add(new KeyValuePair<float, Action>(Time.unscaledTime + seconds, action));
         }
 
         internal static void ScheduleDestroy(Object obj, float delay)

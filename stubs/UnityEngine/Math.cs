@@ -234,12 +234,15 @@ namespace UnityEngine
 
 namespace UnityEngine
 {
-    /// <summary>Seeded afresh at every start of the player, so a run repeats.</summary>
+    /// <summary>Seeded from the clock at every start of the player, as Unity does; InitState
+    /// seeds it again (a test that needs a run to repeat).</summary>
     public static class Random
     {
-        static System.Random s_Random = new System.Random(0);
+        static System.Random s_Random = new System.Random((int)DateTime.Now.Ticks);
 
-        internal static void Reseed() { s_Random = new System.Random(0); }
+        internal static void Reseed() { s_Random = new System.Random((int)DateTime.Now.Ticks); }
+
+        public static void InitState(int seed) { s_Random = new System.Random(seed); }
 
         public static int Range(int min, int max) { return max <= min ? min : s_Random.Next(min, max); }
 

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine: the device and its services as a plain Android device answers
 // them (screen, input, system info, cache, file loading with WWW, the Java bridge, immediate-mode
-// GUI, physics queries, the game service's local user, the cameras). No keys or mouse from the
-// host, no network, no physics world.
+// GUI, physics queries, the game service's local user, the cameras). Keys and immediate-mode
+// buttons only as the host presses them; no mouse, no network, no physics world.
 using System;
 using System.IO;
 using System.Text;
@@ -20,14 +20,17 @@ namespace UnityEngine
 
     public enum KeyCode { A, E, H, L, R, S, T, U, W, Y }
 
-    /// <summary>The host sends taps and drags through the event system, never keys or mouse buttons.</summary>
+    /// <summary>The host sends taps and drags through the event system, and a key that it presses
+    /// (Engine.PressKey) for one frame; never mouse buttons.</summary>
     public static class Input
     {
+        internal static KeyCode? s_Pressed;
+
         public static bool multiTouchEnabled { get; set; } = true;
 
-        public static bool GetKey(KeyCode key) { return false; }
+        public static bool GetKey(KeyCode key) { return s_Pressed == key; }
 
-        public static bool GetKeyDown(KeyCode key) { return false; }
+        public static bool GetKeyDown(KeyCode key) { return s_Pressed == key; }
 
         public static bool GetMouseButtonDown(int button) { return false; }
     }
@@ -75,8 +78,16 @@ namespace UnityEngine
 
     public static class GUI
     {
-        /// <summary>Draws nothing and is never clicked.</summary>
-        public static bool Button(Rect position, string text) { return false; }
+        internal static string s_Clicked;
+
+        /// <summary>Draws nothing; true once for the button of the text that the host clicks
+        /// (Engine.ClickGUI).</summary>
+        public static bool Button(Rect position, string text)
+        {
+            if (text != s_Clicked) return false;
+            s_Clicked = null;
+            return true;
+        }
     }
 
     /// <summary>Loads a file (a file:// URL or a plain path) from disk at once, so it is done by the

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's event system: the pointer and drag handler interfaces that the
-// host's taps and drags are delivered through, and the scene's EventSystem (input on or off).
+// host's taps and drags are delivered through, and the scene's EventSystem (input on or off; off
+// drops the press and drag under way).
 namespace UnityEngine.EventSystems
 {
     public interface IEventSystemHandler { }
@@ -39,7 +40,13 @@ namespace UnityEngine.EventSystems
         /// when the finger leaves the screen).</summary>
         public void SetPointerOver(GameObject uiObject) { m_PointerOver = uiObject; }
 
+        /// <summary>The host's side: the times the system was switched off. Each drops the press
+        /// and the drag of the finger that is down, as Unity's input module forgets its pointers.</summary>
+        public int timesDisabled { get; private set; }
+
         void OnEnable() { current = this; }
+
+        void OnDisable() { timesDisabled++; }
 
         void OnDestroy()
         {

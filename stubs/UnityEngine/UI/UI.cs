@@ -139,12 +139,13 @@ namespace UnityEngine.UI
         }
     }
 
-    /// <summary>A vertical scroll view that shows its content as Unity's settles it after a
-    /// change: each frame it lays out the content's grid (if it has one) and, unless the movement
-    /// is unrestricted, brings the content (a child of the view) back within the view's height:
-    /// centred when it is shorter, its top or bottom at the view's edge when it is taller. It does
-    /// not scroll by itself.</summary>
-    public class ScrollRect : UIBehaviour
+    /// <summary>A scroll view that shows its content as Unity's settles it after a change: each
+    /// frame it lays out the content's grid (if it has one) and, unless the movement is
+    /// unrestricted, brings the content (a child of the view) back within the view, along each
+    /// axis: centred when it is shorter, its edge at the view's when it is longer. A drag moves the
+    /// content with the finger; a normalized position that the scripts set moves it too (0: its
+    /// left or bottom edge at the view's, 1: its right or top edge).</summary>
+    public class ScrollRect : UIBehaviour, IDragHandler
     {
         public enum MovementType { Unrestricted, Elastic, Clamped }
 
@@ -161,16 +162,35 @@ namespace UnityEngine.UI
         public float horizontalNormalizedPosition
         {
             get { return m_Position.x; }
-            set { m_Position.x = value; onValueChanged.Invoke(m_Position); }
+            set { m_Position.x = value; Scroll(0, value); onValueChanged.Invoke(m_Position); }
         }
 
         public float verticalNormalizedPosition
         {
             get { return m_Position.y; }
-            set { m_Position.y = value; onValueChanged.Invoke(m_Position); }
+            set { m_Position.y = value; Scroll(1, value); onValueChanged.Invoke(m_Position); }
         }
 
         Vector2 m_Position;
+
+        // Along the axis (0 x, 1 y), the content's centre at (0.5 - n) times the part of it that
+        // the view does not show.
+        void Scroll(int axis, float normalized)
+        {
+            if (content == null) return;
+            Vector2 view = ((RectTransform)transform).sizeDelta;
+            float excess = axis == 0 ? content.sizeDelta.x - view.x : content.sizeDelta.y - view.y;
+            Vector3 position = content.localPosition;
+            float at = excess > 0f ? (0.5f - normalized) * excess : 0f;
+            if (axis == 0) position.x = at;
+            else position.y = at;
+            content.localPosition = position;
+        }
+
+        public void OnDrag(PointerEventData eventData)
+        {
+            if (content != null) content.localPosition += (Vector3)eventData.delta;
+        }
 
         void LateUpdate()
         {
@@ -178,10 +198,13 @@ namespace UnityEngine.UI
             GridLayoutGroup grid = content.GetComponent<GridLayoutGroup>();
             if (grid != null) grid.LayOut();
             if (movementType == MovementType.Unrestricted || content.parent != transform) return;
-            float excess = (content.sizeDelta.y - ((RectTransform)transform).sizeDelta.y) / 2f;
+            Vector2 view = ((RectTransform)transform).sizeDelta;
             Vector3 position = content.localPosition;
-            position.y = excess <= 0f ? 0f : Mathf.Clamp(position.y, -excess, excess);
+            position.x = Settle(position.x, (content.sizeDelta.x - view.x) / 2f);
+            position.y = Settle(position.y, (content.sizeDelta.y - view.y) / 2f);
             content.localPosition = position;
         }
+
+        static float Settle(float at, float excess) { return excess <= 0f ? 0f : Mathf.Clamp(at, -excess, excess); }
     }
 }
