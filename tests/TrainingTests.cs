@@ -192,8 +192,8 @@ namespace Tests
                 // Bought in the room, the store closes onto the difficulties, without the tips.
                 Host.Get<GameLoadLevelSignal>().Dispatch(GameSceneID.TrainingRoom);
                 Host.Wait(7f);
-                GameRun.Buy(GameProductID.FullVersion);
-                Host.Find("RankStore/FullVersion").GetComponent<StoreItemButton>().afterPurchased();
+                Host.Tap("RankStore/FullVersion");
+                GameRun.Buy(GameProductID.FullVersion); // paid while the store asks
                 Host.Wait(1f);
                 Assert.Null(Host.Find("RankStorePrefab(Clone)"));
                 Assert.NotNull(Host.Find("TrainingSelectPrefab(Clone)"));
