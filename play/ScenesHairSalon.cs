@@ -17,9 +17,7 @@ namespace Play
         {
             Make("Main Camera", null).AddComponent<Camera>();
             // The UI camera sits on the screen's centre, so UI positions are screen pixels.
-            GameObject uiCamera = Make("Camera_UI", null);
-            uiCamera.AddComponent<Camera>();
-            uiCamera.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+            GameObject uiCamera = UICamera("Camera_UI").gameObject;
             GameObject canvas = Make("Canvas", uiCamera.transform);
             ((RectTransform)canvas.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
 
@@ -78,12 +76,13 @@ namespace Play
             SalonStepArrow("StepPrevious", canvas.transform, new Vector3(280f, -330f), true);
             SalonStepArrow("StepNext", canvas.transform, new Vector3(400f, -330f), false);
 
-            // The item grid slides in from the right at the dye and comb steps.
-            GameObject itemGrid = Make("ItemGrid", canvas.transform);
-            GameObject colorGrid = Make("ColorGrid", itemGrid.transform);
-            colorGrid.AddComponent<GridLayoutGroup>();
-            GameObject hairTypeGrid = Make("HairTypeGrid", itemGrid.transform);
-            hairTypeGrid.AddComponent<GridLayoutGroup>();
+            // The item grid, anchored at the right edge, slides in from it at the dye and comb
+            // steps; the colour and style grids scroll in their views.
+            GameObject rightEdge = Make("RightEdge", canvas.transform);
+            rightEdge.transform.localPosition = new Vector3(Screen.width / 2f, 0f);
+            GameObject itemGrid = Make("ItemGrid", rightEdge.transform);
+            GameObject colorGrid = ScrollGrid("ColorGrid", itemGrid.transform, new Vector3(110f, 150f));
+            GameObject hairTypeGrid = ScrollGrid("HairTypeGrid", itemGrid.transform, new Vector3(110f, -150f));
             GameObject sidePanel = Make("SidePanel", canvas.transform);
             sidePanel.transform.localPosition = new Vector3(500f, 0f);
 
@@ -94,7 +93,7 @@ namespace Play
 
             // The next button and the thought bubble; the bubble view pops them in at the end.
             GameObject next = Make("Next", canvas.transform);
-            next.transform.localPosition = new Vector3(520f, -280f);
+            next.transform.localPosition = new Vector3(440f, -280f);
             next.AddComponent<Image>();
             next.AddComponent<GameLoadLevelButtonView>().targetSceneId = GameSceneID.Spa;
             GameObject bubble = Make("BubbleBg", canvas.transform);
@@ -159,6 +158,18 @@ namespace Play
             arrow.transform.localPosition = position;
             arrow.AddComponent<Image>();
             arrow.AddComponent<GameSalonStepArrowView>().isPrevious = previous;
+        }
+
+        // A grid as the content of its scroll view at that place.
+        static GameObject ScrollGrid(string name, Transform parent, Vector3 position)
+        {
+            GameObject scroll = Make(name.Replace("Grid", "Scroll"), parent);
+            scroll.transform.localPosition = position;
+            ((RectTransform)scroll.transform).sizeDelta = new Vector2(200f, 200f);
+            GameObject grid = Make(name, scroll.transform);
+            grid.AddComponent<GridLayoutGroup>();
+            scroll.AddComponent<ScrollRect>().content = (RectTransform)grid.transform;
+            return grid;
         }
 
         // The box that a tool's line test hits where the character's hair shows.

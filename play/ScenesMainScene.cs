@@ -14,8 +14,7 @@ namespace Play
         /// idle poses; and the hub's manager.</summary>
         static void MainScene()
         {
-            GameObject uiCamera = Make("Camera_UI2", null);
-            uiCamera.AddComponent<Camera>();
+            GameObject uiCamera = UICamera("Camera_UI2").gameObject;
             GameObject canvas = Make("Canvas", uiCamera.transform);
 
             GameObject door = Make("Door", canvas.transform);

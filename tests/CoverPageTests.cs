@@ -28,6 +28,7 @@ namespace Tests
         {
             using (var run = new GameRun())
             {
+                AnswerAgeGate(0);
                 Assert.Null(Host.Find("GameIntroButton"));
                 Host.Tap("CoverPageStart");
                 Assert.True(Host.Get<GameData>().GamePlayStarted);
@@ -75,6 +76,7 @@ namespace Tests
         {
             using (var run = new GameRun())
             {
+                AnswerAgeGate(0);
                 var sound = Host.Get<SoundManager>();
                 Host.Tap("MusicButton");
                 Assert.False(Host.Get<GamePluginManager>().MusicIsOn);
@@ -98,7 +100,7 @@ namespace Tests
         {
             using (var run = new GameRun())
             {
-                Host.Tap("AgeGateOK");
+                AnswerAgeGate(0);
                 Host.Tap("TermsOfUseButton");
                 Assert.Contains("Analytics: Cover_Page {Clicks=Privacy_Policy}", run.Log);
                 Assert.Contains("EtceteraAndroid: web view https://publisher.example/terms_of_use_none_multiview.html", run.Log);
@@ -114,12 +116,12 @@ namespace Tests
         {
             using (var run = new GameRun())
             {
-                Host.Tap("AgeGateOK");
+                AnswerAgeGate(0);
+                int shelves = 0;
+                Host.Get<RequestAppShelfSignal>().AddListener(() => shelves++);
                 var view = Host.Find("MoreAppsButton").GetComponent<GameMoreAppsControllerView>();
                 Assert.Equal(view.showPosVec, view.transform.localPosition);
 
-                int shelves = 0;
-                Host.Get<RequestAppShelfSignal>().AddListener(() => shelves++);
                 Host.Tap("MoreAppsButton");
                 Assert.Equal(1, shelves);
                 Assert.Contains("Location MoreApps: shown and closed", run.Log);
@@ -166,6 +168,7 @@ namespace Tests
         {
             using (var run = new GameRun())
             {
+                AnswerAgeGate(0);
                 Host.Tap("CoverPageStart");
                 Host.Wait(7f);
                 for (int i = 0; i < 40 && Engine.activeScene == "CoverPage"; i++)
@@ -230,6 +233,7 @@ namespace Tests
         {
             using (var run = new GameRun())
             {
+                AnswerAgeGate(0);
                 int forParents = 0;
                 Host.Get<GameForParentSignal>().AddListener(() => forParents++);
                 Host.Get<ForbidButtonUITouchSignal>().Dispatch((ButtonLayerType)1);
