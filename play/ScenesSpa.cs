@@ -7,11 +7,6 @@ namespace Play
 {
     public static partial class Scenes
     {
-        // Where the spa's manager puts the main camera.
-        static readonly Vector3 SpaCameraPos = new Vector3(0.026f, 1.1f, -0.67f);
-        static readonly Vector3 SpaCameraAngles = new Vector3(5f, 0f, 0f);
-        const float SpaCameraFov = 30f;
-
         /// <summary>The spa: the main camera (the manager places it), the UI camera; on its canvas
         /// the treatments' category buttons (the grid makes them from the catalogue), the plate
         /// that shows the chosen treatment's tools, the score bar with its star ("statesIcon") and
@@ -20,7 +15,11 @@ namespace Play
         /// drags' rays; and the scene's manager.</summary>
         static void Spa()
         {
-            Make("Main Camera", null).AddComponent<Camera>().fieldOfView = SpaCameraFov;
+            // The main camera, where the spa's manager puts it.
+            Camera mainCamera = Make("Main Camera", null).AddComponent<Camera>();
+            mainCamera.fieldOfView = 30f;
+            mainCamera.transform.localPosition = new Vector3(0.026f, 1.1f, -0.67f);
+            mainCamera.transform.localEulerAngles = new Vector3(5f, 0f, 0f);
             GameObject canvas = SpaClinicCanvas();
 
             GameObject categoryGrid = Make("Gride_SpaCategory", canvas.transform);
@@ -40,10 +39,7 @@ namespace Play
             nozzle.GetComponent<BoxCollider>().enabled = false;
             nozzle.AddComponent<GameSpaNozzleItemView>();
             // The tools show 0.3 in front of the camera, at (880, 300) on the screen.
-            const float toolDistance = 0.3f;
-            float pixel = 2f * toolDistance * (float)System.Math.Tan(SpaCameraFov * System.Math.PI / 360.0) / Screen.height;
-            Quaternion cameraTurn = Quaternion.Euler(SpaCameraAngles.x, SpaCameraAngles.y, SpaCameraAngles.z);
-            Vector3 toolPos = SpaCameraPos + cameraTurn * new Vector3((880f - Screen.width / 2f) * pixel, (300f - Screen.height / 2f) * pixel, toolDistance);
+            Vector3 toolPos = mainCamera.ScreenToWorldPoint(new Vector3(880f, 300f, 0.3f));
             foreach (AssetCategoryType type in new[] { AssetCategoryType.Spa_Steam, AssetCategoryType.Spa_Cleanser,
                 AssetCategoryType.Spa_Pimple, AssetCategoryType.Spa_PimpleSwab, AssetCategoryType.Spa_Nosestrip,
                 AssetCategoryType.Spa_Mask, AssetCategoryType.Spa_Pouch, AssetCategoryType.Spa_Concealer, AssetCategoryType.Spa_Hair })
