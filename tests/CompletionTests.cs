@@ -59,10 +59,11 @@ namespace Tests
                 Assert.Equal(new[] { 12, 24, 36, 48, 60 }, scores);
                 Assert.Empty(gifts);
 
-                Coins(5, 60, 5f);
+                Coins(5, 60, 4f);
                 Assert.Equal(100f, Score);
                 Assert.Equal("100/100", Host.Find("Score").GetComponent<Text>().text);
-                Assert.True(Host.Find("FullEffect").activeSelf);
+                Assert.True(Host.Find("FullEffect").activeSelf); // for two seconds
+                Host.Wait(1f);
                 Assert.Equal(new[] { GameSceneID.HairSalon }, gifts);
                 Assert.Equal(1, giftGold);
                 Assert.Equal(1, Record.GetSceneComplteCount(GameSceneID.HairSalon));

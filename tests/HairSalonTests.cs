@@ -121,7 +121,7 @@ namespace Tests
 
                 Assert.True(Host.Tap("StepNext"));
                 Host.Wait(3f);
-                Rub("Comb", 3f);
+                Rub("Comb");
                 Assert.Equal(54f, Score);
                 run.AssertClean();
             }
