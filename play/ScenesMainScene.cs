@@ -35,8 +35,12 @@ namespace Play
             rankButton.AddComponent<Image>();
             GameObject forParent = Make("Button - ForParent", canvas.transform);
             forParent.AddComponent<Image>();
+            forParent.AddComponent<GameForParentButtonView>();
             GameObject moreApps = Make("ButtonMoreApps", canvas.transform);
             moreApps.AddComponent<Image>();
+            var moreAppsView = moreApps.AddComponent<GameMoreAppsControllerView>();
+            moreAppsView.mTargetTransform = moreApps.transform;
+            moreApps.AddComponent<Button>().onClick.AddListener(moreAppsView.OnClick);
 
             GameObject mask = Make("Mask", canvas.transform);
             GameObject modelMask = Make("ModelMask", canvas.transform);

@@ -27,7 +27,7 @@ namespace Play
             imageTopLeft.transform.position = new Vector3(-1024, 360, 0);
 
             GameObject buildings = Make("Buildings", middle.transform);
-            foreach (GameSceneID id in new[] { GameSceneID.Clinic, GameSceneID.Dress, GameSceneID.Restaurant, GameSceneID.Show,
+            foreach (GameSceneID id in new[] { GameSceneID.Clinic, GameSceneID.Dress, GameSceneID.Show,
                 GameSceneID.HairSalon, GameSceneID.PhotoStudio, GameSceneID.MakeUp, GameSceneID.Spa, GameSceneID.TrainingRoom,
                 GameSceneID.Store, GameSceneID.Home })
             {

@@ -108,6 +108,8 @@ public class GameImageMapSceneManager : GameView
         sendIdSignal.AddListener(GetSceneId);
         starFinish.AddListener(AddStarCount);
         rankAttenuationSignal.AddListener(rankAttenuation);
+        nameButtonSignal.AddListener(ProcessBackButtonEvent);
+        gameData.characterNameChangeSingal.AddListener(ProcessCharacterNameChangeEvent);
     }
 
     void OnApplicationFocus(bool focus)
@@ -158,6 +160,8 @@ public class GameImageMapSceneManager : GameView
         dragGestureSignal.RemoveListener(ProcessDragGesture);
         starFinish.RemoveListener(AddStarCount);
         rankAttenuationSignal.RemoveListener(rankAttenuation);
+        nameButtonSignal.RemoveListener(ProcessBackButtonEvent);
+        gameData.characterNameChangeSingal.RemoveListener(ProcessCharacterNameChangeEvent);
         if (pObj != null)
         {
             Destroy(pObj);

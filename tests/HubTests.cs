@@ -217,6 +217,11 @@ namespace Tests
                 Host.Tap("guidebut");
                 Assert.True(Host.Get<GameMainController>().GuideOver);
                 Assert.Null(Host.Find("GuideMask"));
+                Host.Wait(1f);
+                Assert.True(Host.Tap("Button - ForParent"));
+                Assert.Contains("Location ForParents: shown and closed", run.Log);
+                Assert.True(Host.Tap("ButtonMoreApps"));
+                Assert.Contains("Location MoreApps: shown and closed", run.Log);
                 Host.Tap("ActivitiesButton");
                 Host.Wait(3f);
                 Assert.NotNull(Host.Find("ActivityBackButton"));

@@ -367,6 +367,13 @@ namespace Tests
                 Host.Wait(1f);
                 Assert.Equal(1f, Time.timeScale);
                 Assert.Null(Host.Find("ShowPauseUIPrefab(Clone)"));
+                // Coming back to the app mid-dance pauses it too.
+                Engine.Focus(false);
+                Engine.Focus(true);
+                Host.Wait(1f);
+                Assert.NotNull(Host.Find("ShowPauseUIPrefab(Clone)"));
+                Host.Tap("ShowPauseClose");
+                Host.Wait(1f);
 
                 Host.Tap("DancePause");
                 Host.Tap("ShowPauseHome");

@@ -275,6 +275,7 @@ namespace Tests
                 EditName("Zoey");
                 Assert.Equal("Zoey", Text("Panel/Name"));
                 Assert.Equal("Zoey", Data.curCharacterName);
+                Assert.Equal("Zoey", Record.GetString(Data.characterNameKey)); // the map keeps it
 
                 Host.Tap("ProfileAvatarButton");
                 Host.Wait(7f);

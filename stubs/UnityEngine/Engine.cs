@@ -134,10 +134,16 @@ namespace UnityEngine
             finally { GUI.s_Clicked = null; }
         }
 
-        /// <summary>Tells every live behaviour that the application gained or lost focus.</summary>
+        /// <summary>Tells every live behaviour that the application came to the front or went to the
+        /// background, as a device does: it gains or loses focus and resumes or pauses.</summary>
         public static void Focus(bool focused)
         {
-            foreach (MonoBehaviour b in Live().ToArray()) Send(b, "OnApplicationFocus", focused);
+            foreach (MonoBehaviour b in Live().ToArray())
+            {
+                if (!focused) Send(b, "OnApplicationFocus", false);
+                Send(b, "OnApplicationPause", !focused);
+                if (focused) Send(b, "OnApplicationFocus", true);
+            }
         }
 
         /// <summary>Tells every live behaviour that the application quits.</summary>
