@@ -29,6 +29,7 @@ namespace Play
             GameObject bar = Make("ProgressBar", canvas.transform);
             var progressBar = bar.AddComponent<ProgressBarControl>();
             progressBar.ProgressMainImage = Make("Fill", bar.transform).AddComponent<Image>();
+            Set(progressBar, "progressNum", Make("Count", bar.transform).AddComponent<Text>());
             Make("startitle", bar.transform).AddComponent<Animation>();
 
             GameObject rankButton = Make("RankButton", canvas.transform);

@@ -85,7 +85,8 @@ namespace Play
             frames.framesPerSecond = 8;
             Make("HauteSign", middle.transform).AddComponent<MapHauteUVAnimation>();
             Make("SpaWater", middle.transform).AddComponent<MapSpaUVAnimation>();
-            Make("ShowSign", middle.transform).AddComponent<UIAutoFlashByScale>();
+            var showSign = Make("ShowSign", middle.transform).AddComponent<UIAutoFlashByScale>();
+            showSign.animTrans = showSign.transform;
 
             // The top bar.
             GameObject topBar = Make("TopBar", canvas.transform);

@@ -68,7 +68,7 @@ namespace Tests
                 Assert.Equal(1, Record.GetEnterSceneStarNum(GameSceneID.Dress));
                 Assert.Empty(data.CompleteSceneData);
                 Assert.Contains(GameSceneID.Dress, data.haveCompleteData);
-                Assert.Equal("3/3", Host.Find("ProgressBar/progressNum").GetComponent<Text>().text);
+                Assert.Equal("3/3", Host.Find("ProgressBar/Count").GetComponent<Text>().text);
                 Assert.Contains("Analytics: Show_Scene_Progress_After_1st_Time_Flow {3=DU}", run.Log);
                 Assert.Contains("Analytics: Show_Scene_Unlocked_After_1st_Time_Flow {Count=1}", run.Log);
                 Assert.Null(Host.Find("Door/PlayShowButton"));
@@ -87,7 +87,7 @@ namespace Tests
                 Host.Wait(1f);
                 Assert.NotNull(Host.Find("Door/PlayShowGrayButton"));
                 Assert.Equal(0, data.mCurGetStarNum);
-                Assert.Equal("0/3", Host.Find("ProgressBar/progressNum").GetComponent<Text>().text);
+                Assert.Equal("0/3", Host.Find("ProgressBar/Count").GetComponent<Text>().text);
                 run.AssertClean();
             }
         }

@@ -511,6 +511,7 @@ namespace Tests
             {
                 ReturningPlayer(0);
                 Record.curGuideIndex = 2;
+                Record.ShowTeachStep = 1; // as the tutorial's dance design leaves it
                 Host.Open("Show");
                 Host.Wait(1f);
                 Host.Tap("SwitchToDesignDance");
@@ -530,6 +531,12 @@ namespace Tests
                 Host.Tap("Stage");
                 Host.Wait(1f);
                 Assert.False(Data.IsDelayShowHandTip);
+                // The special effects slide in with their hint; a tapped one plays and is recorded.
+                Assert.True(Data.IsTeachStep);
+                Host.Tap("Grid/Light_Effect_02");
+                Assert.False(Data.IsTeachStep);
+                Assert.Equal(2, Record.ShowTeachStep);
+                Assert.EndsWith(",Light_Effect_02", Data.curRecordVideoData.danceEffectData.Single());
 
                 WaitFor(() => Data.curDanceStep == DanceStep.Finished, 120f);
                 Assert.Equal(3, Record.curGuideIndex);

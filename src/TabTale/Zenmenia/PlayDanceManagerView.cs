@@ -46,6 +46,8 @@ namespace TabTale.Zenmenia
             secondTipObj.SetActive(false);
 
             danceStepSignal.AddListener(ProcessDanceStepEvent);
+            gameData.showEffectUISingal.AddListener(ProcessShowUIEvent);
+            gameData.curDanceCategorySelectSignal.AddListener(ProcessCategorySelectEvent);
 
             targetUIParent.transform.localPosition = hidePos;
             // Applied with None at once so the button starts in the hidden position and no session
@@ -56,6 +58,8 @@ namespace TabTale.Zenmenia
         protected override void OnUnRegister()
         {
             danceStepSignal.RemoveListener(ProcessDanceStepEvent);
+            gameData.showEffectUISingal.RemoveListener(ProcessShowUIEvent);
+            gameData.curDanceCategorySelectSignal.RemoveListener(ProcessCategorySelectEvent);
 
             base.OnUnRegister();
         }
