@@ -144,8 +144,15 @@ namespace Tests
             using (var run = new GameRun())
             {
                 Record.GetCharacterFaceRecordList = new System.Collections.Generic.List<string> { "Eye,2", "Mouth,0" };
+                run.Restart();
                 OpenHome();
                 Assert.NotNull(Host.Find("eye_3/Selected"));
+                // Her clothes on, the saved face is put on her: the third eye shape of the head.
+                Host.Wait(1f);
+                var weights = (System.Collections.Generic.Dictionary<int, float>)typeof(SkinnedMeshRenderer)
+                    .GetField("m_BlendShapeWeights", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .GetValue(Host.Find("MainCharacter/head").GetComponent<SkinnedMeshRenderer>());
+                Assert.Equal(100f, weights[20]);
                 Host.Tap("eye_1");
                 Host.Open("MainScene");
                 Assert.Equal(new[] { "Eye,0", "Mouth,0" }, Record.GetCharacterFaceRecordList);

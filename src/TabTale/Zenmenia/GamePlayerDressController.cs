@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -23,6 +24,9 @@ namespace TabTale.Zenmenia
 
         [Inject]
         public TallenorAssetsManager assetsManager { get; set; }
+
+        [Inject]
+        public GameData gameData { get; set; }
 
         /// <summary>The categories changed on this dress-up visit.</summary>
         public List<string> changedCategory { get; set; }
@@ -72,6 +76,7 @@ namespace TabTale.Zenmenia
                     }
                 }
                 mCurCharacterController = mCharacterController;
+                mCharacterController.StartCoroutine(PutOnSavedFace());
             }
             if (pResetTrans)
             {
@@ -80,6 +85,17 @@ namespace TabTale.Zenmenia
                 mCharacterController.transform.localScale = Vector3.one;
             }
             return mCharacterController;
+        }
+
+        /// <summary>Once her saved clothes are on, her saved face design is put on her, as the spa
+        /// and the clinic do for theirs.</summary>
+        private IEnumerator PutOnSavedFace()
+        {
+            while (!mCharacterController.IsAllClothReady)
+            {
+                yield return new WaitForEndOfFrame();
+            }
+            gameData.setTargetMorphValueSignal.Dispatch(mCharacterController.transform);
         }
 
         /// <summary>A new character in the current scene, under the name given, with the body of
