@@ -30,10 +30,7 @@ namespace Play
             ClickEvent(forParent, "For_Parents");
             GameObject corner = Make("BottomRight", canvas.transform);
             corner.transform.localPosition = new Vector3(Screen.width / 2f, -Screen.height / 2f);
-            GameObject moreApps = Make("MoreAppsButton", corner.transform);
-            var moreAppsView = moreApps.AddComponent<GameMoreAppsControllerView>();
-            moreAppsView.mTargetTransform = moreApps.transform;
-            moreApps.AddComponent<Button>().onClick.AddListener(moreAppsView.OnClick);
+            GameObject moreApps = MoreAppsButton("MoreAppsButton", corner.transform);
             ClickEvent(moreApps, "More_Apps");
 
             GameObject intro = Make("IntroStep", canvas.transform);
@@ -64,6 +61,16 @@ namespace Play
             flurry.eventName = "Cover_Page";
             flurry.parameterNams = new[] { "Clicks" };
             flurry.parameterValues = new[] { value };
+        }
+
+        /// <summary>The button that slides in once the app shelf is ready and asks for it.</summary>
+        static GameObject MoreAppsButton(string name, Transform parent)
+        {
+            GameObject button = Make(name, parent);
+            var view = button.AddComponent<GameMoreAppsControllerView>();
+            view.mTargetTransform = button.transform;
+            button.AddComponent<Button>().onClick.AddListener(view.OnClick);
+            return button;
         }
 
         static GameObject NameButton(string name, Transform parent)

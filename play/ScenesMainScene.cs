@@ -37,11 +37,8 @@ namespace Play
             GameObject forParent = Make("Button - ForParent", canvas.transform);
             forParent.AddComponent<Image>();
             forParent.AddComponent<GameForParentButtonView>();
-            GameObject moreApps = Make("ButtonMoreApps", canvas.transform);
+            GameObject moreApps = MoreAppsButton("ButtonMoreApps", canvas.transform);
             moreApps.AddComponent<Image>();
-            var moreAppsView = moreApps.AddComponent<GameMoreAppsControllerView>();
-            moreAppsView.mTargetTransform = moreApps.transform;
-            moreApps.AddComponent<Button>().onClick.AddListener(moreAppsView.OnClick);
 
             GameObject mask = Make("Mask", canvas.transform);
             GameObject modelMask = Make("ModelMask", canvas.transform);
