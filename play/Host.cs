@@ -52,8 +52,8 @@ namespace Play
             return (go.transform.parent == null ? string.Empty : Path(go.transform.parent.gameObject)) + "/" + go.name;
         }
 
-        /// <summary>Pointer down, up and click on the object, a frame apart; the finger's
-        /// touch and the tap go to FingerGestures too.</summary>
+        /// <summary>Pointer down, then up and click two frames later (a quick finger), and a frame
+        /// after; the finger's touch and the tap go to FingerGestures too.</summary>
         public static bool Tap(string name)
         {
             GameObject go = Target(name);
@@ -64,8 +64,12 @@ namespace Play
             Func<bool> pressed = Press();
             Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
             Engine.Step();
+            Engine.Step();
             if (pressed()) Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
-            if (pressed()) Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
+            // As Unity's: the click goes only if the finger is still on the object as it lifts.
+            string missed = pressed() ? Missed(go) : null;
+            if (missed != null) Debug.Log("Host: " + name + missed + " as the finger lifts: no click");
+            else if (pressed()) Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
             FingerGestures.Raise(new TapGesture());
             FingerGestures.Raise(new FingerUpEvent());
             PointerOver(null);
@@ -138,29 +142,38 @@ namespace Play
                 Debug.Log("Host: no active object named " + name);
                 return null;
             }
-            if (EventSystem.current == null || !EventSystem.current.enabled)
-            {
-                Debug.Log("Host: input is off, " + name + " is not reached");
-                return null;
-            }
-            if (!Hittable(go))
-            {
-                Debug.Log("Host: " + name + " takes no touch (not a raycast target, or scaled to nothing)");
-                return null;
-            }
+            string missed = Missed(go);
+            if (missed == null) return go;
+            Debug.Log("Host: " + name + missed);
+            return null;
+        }
+
+        // Why a touch does not reach the object now (null when it does).
+        static string Missed(GameObject go)
+        {
+            if (EventSystem.current == null || !EventSystem.current.enabled) return " is not reached: input is off";
+            if (!go.activeInHierarchy || !Hittable(go)) return " takes no touch (not a raycast target, or scaled to nothing)";
             GameObject[] popups = TouchablePopups();
-            if (popups != null && !popups.Any(p => Within(go.transform, p)))
-            {
-                Debug.Log("Host: " + name + " is under a popup's mask");
-                return null;
-            }
+            if (popups != null && !popups.Any(p => Within(go.transform, p))) return " is under a popup's mask";
             Vector3 point = ScreenPoint(go);
-            if (!(point.x >= 0f && point.x <= Screen.width && point.y >= 0f && point.y <= Screen.height && point.z >= 0f))
-            {
-                Debug.Log("Host: " + name + " is off the screen");
-                return null;
-            }
-            return go;
+            if (!(point.x >= 0f && point.x <= Screen.width && point.y >= 0f && point.y <= Screen.height && point.z >= 0f)) return " is off the screen";
+            GameObject cover = Cover(go, point);
+            return cover == null ? null : " is under " + cover.name;
+        }
+
+        // As Unity's raycast: a raycast-target graphic of a canvas sorted above the object's own
+        // that stands over the point takes the touch.
+        static GameObject Cover(GameObject go, Vector2 point)
+        {
+            Canvas own = go.GetComponentInParent<Canvas>();
+            int order = own == null ? 0 : own.sortingOrder;
+            foreach (Canvas canvas in UnityEngine.Object.FindObjectsOfType<Canvas>().Where(c => c.enabled && c.sortingOrder > order))
+                foreach (UnityEngine.UI.Graphic g in canvas.GetComponentsInChildren<UnityEngine.UI.Graphic>())
+                {
+                    Vector2 offset = point - (Vector2)g.transform.position, size = g.rectTransform.sizeDelta;
+                    if (g.enabled && Hittable(g.gameObject) && Mathf.Abs(offset.x) <= size.x / 2f && Mathf.Abs(offset.y) <= size.y / 2f) return g.gameObject;
+                }
+            return null;
         }
 
         static bool Within(Transform t, GameObject root)

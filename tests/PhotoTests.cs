@@ -18,14 +18,15 @@ namespace Tests
         static GameData Data { get { return Host.Get<GameData>(); } }
 
         /// <summary>Enters the photo studio as a load button does, bought or not.</summary>
-        static void EnterPhoto(bool bought = true)
+        static void EnterPhoto(bool bought = true, string tapping = null)
         {
             MapTests.SaveAvatar();
             Host.Tap("AgeGateOK");
             if (bought)
                 GameRun.Buy(GameProductID.Photo);
             Host.Get<GameLoadLevelSignal>().Dispatch(GameSceneID.PhotoStudio);
-            Host.Wait(7f);
+            for (float end = Time.time + 7f; Time.time < end; Host.Wait(0.03f))
+                if (tapping != null) Host.Tap(tapping);
         }
 
         /// <summary>The names of the textures on the three background images, left to right.</summary>
@@ -198,7 +199,11 @@ namespace Tests
         {
             using (var run = new GameRun())
             {
-                EnterPhoto(false);
+                // Taps in every frame of the switch reach nothing: the transition's overlay, then
+                // the lock mask, take them.
+                EnterPhoto(false, "Button_ScreenShot");
+                Assert.Contains("Host: Button_ScreenShot is under UI Scene Transition(Clone)", run.Log);
+                Assert.DoesNotContain("PhotoStudio_Photo_Prefab", run.Log);
                 Assert.Equal("PhotoStudio", Engine.activeScene);
                 Assert.True(Host.Get<StoreData>().IsCurSceneLock);
                 // The mask over the scene opens the mini store by itself.

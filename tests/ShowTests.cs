@@ -183,7 +183,9 @@ namespace Tests
                 Assert.Equal("Studio Nine", Text("Songs/Grid/ShowMusicSongItem(Clone)/Artist"));
                 Assert.Contains("Analytics: UM_Song_list_online {Scene=Show, Step=2e}", run.Log);
 
-                Host.Tap("Songs/Grid/ShowMusicSongItem(Clone)");
+                // The songs stand one under another, each on the screen.
+                Assert.True(Host.Tap("Songs/Grid/ShowMusicSongItem(Clone)#2"));
+                Assert.True(Host.Tap("Songs/Grid/ShowMusicSongItem(Clone)"));
                 Assert.Contains("Application.OpenURL: music://", run.Log);
                 Assert.False(Data.havePickedSong);
                 Assert.Null(Data.pickedSongInfo);

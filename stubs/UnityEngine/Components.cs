@@ -207,6 +207,13 @@ namespace UnityEngine
         public bool blocksRaycasts { get { return m_BlocksRaycasts; } set { m_BlocksRaycasts = value; } }
     }
 
+    /// <summary>A screen-space canvas: those of a higher sortingOrder are drawn, and take touches,
+    /// above those of a lower one and above objects under no canvas (0).</summary>
+    public class Canvas : Behaviour
+    {
+        public int sortingOrder { get; set; }
+    }
+
     public class Light : Behaviour { }
 
     /// <summary>There is no physics: a collider has no shape to hit, so its Raycast finds nothing.</summary>
