@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: the built-in components that the scripts drive (sound, camera,
-// particles, renderers, colliders, lights, canvas groups, text meshes). Nothing is heard, drawn or
-// simulated: each keeps the state the scripts set and read back, timed on the game clock.
+// particles, renderers, colliders, lights, canvases and canvas groups, text meshes). Nothing is
+// heard, drawn or simulated: each keeps the state the scripts set and read back, timed on the game
+// clock.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.Audio;
