@@ -67,9 +67,12 @@ namespace Play
             Engine.Step();
             if (pressed()) Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
             // As Unity's: the click goes only if the finger is still on the object as it lifts.
-            string missed = pressed() ? Missed(go) : null;
-            if (missed != null) Debug.Log("Host: " + name + missed + " as the finger lifts: no click");
-            else if (pressed()) Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
+            if (pressed())
+            {
+                string missed = Missed(go);
+                if (missed == null) Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
+                else Debug.Log("Host: " + name + missed + " as the finger lifts: no click");
+            }
             FingerGestures.Raise(new TapGesture());
             FingerGestures.Raise(new FingerUpEvent());
             PointerOver(null);
