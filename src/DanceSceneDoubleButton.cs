@@ -152,7 +152,7 @@ public class DanceSceneDoubleButton : GameView
         }
 
         // Both buttons missed: two zero scores are sent so each button is accounted for.
-        if (!isButton1Clicked && !isButton2Clicked)
+        if (!isButton1Clicked && !button1Clicked && !isButton2Clicked && !button2Clicked)
         {
             isButton1Clicked = true;
             isButton2Clicked = true;
@@ -180,7 +180,7 @@ public class DanceSceneDoubleButton : GameView
             StartCoroutine(showMissEffect());
 
         }
-        else if (isButton1Clicked && !isButton2Clicked)
+        else if ((isButton1Clicked || button1Clicked) && !isButton2Clicked && !button2Clicked)
         {
             isButton2Clicked = true;
             mOnceScore = 0;
@@ -198,7 +198,7 @@ public class DanceSceneDoubleButton : GameView
             StartCoroutine(showMissEffect());
 
         }
-        else if (!isButton1Clicked && isButton2Clicked)
+        else if (!isButton1Clicked && !button1Clicked && (isButton2Clicked || button2Clicked))
         {
             isButton1Clicked = true;
             mOnceScore = 0;
