@@ -121,7 +121,7 @@ public class GameDanceTrainingView : GameView
     /// </summary>
     void CalculateOver(int num)
     {
-        if(num >= 100)
+        if(num >= 100 && enableSelf && isInGame)
         {
             StopGame();
             if(OnGameOverCallBack != null)
