@@ -87,13 +87,17 @@ public class GameFinishedStarView : GameView
         {
             StopCoroutine(effectCoro);
         }
+        if (starUI != null)
+        {
+            starUI.transform.localScale = recordScale;
+        }
 
         GetComponent<AppModalView>().Close();
     }
 
     /// <summary>
     /// Requires an object named "statesIcon" with a Camera in its parents. Its scale is stored so
-    /// the star path can restore it after the dance path has set it to zero.
+    /// it can be restored as the popup closes after the icon-only path has set it to zero.
     /// </summary>
     void Start(){
 
@@ -572,6 +576,7 @@ public class GameFinishedStarView : GameView
             #endregion
         }
 
+        starUI.transform.localScale = recordScale;
         gameData.OpenBubbleAni.Dispatch();
 
         GetComponent<AppModalView>().Close();

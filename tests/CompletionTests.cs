@@ -148,14 +148,19 @@ namespace Tests
                 Assert.Equal(0.3f, Record.styleProgress, 3);
                 Assert.Contains("Analytics: Skills_Progress {Style=Level_5_Skill_30}", run.Log);
 
-                // The show gives no star: its icon alone flies, the scene's star is hidden, and
-                // from level 8 the gain stays at 0.15.
+                // The show gives no star: its icon alone flies, the scene's star is hidden while it
+                // flies and shown again after, and from level 8 the gain stays at 0.15.
                 Record.currentStar = 1;
                 Record.danceLevel = 9;
-                ShowPopup(GameSceneID.Show);
+                Data.CurSceneID = GameSceneID.Show;
+                Host.Get<IModalityManager>().Add(new AppModalHandle("UIPrefabs/FinishedStarPrefab", IModalMaskType.NonMasked), true, false);
+                Host.Wait(1f);
+                Assert.Equal(Vector3.zero, Host.Find("statesIcon").transform.localScale);
+                Host.Wait(7f);
+                Assert.Null(Host.Find(Popup));
                 Assert.Equal(0.15f, Record.danceProgress, 3);
                 Assert.Equal(1, Record.currentStar);
-                Assert.Equal(Vector3.zero, Host.Find("statesIcon").transform.localScale);
+                Assert.Equal(Vector3.one, Host.Find("statesIcon").transform.localScale);
                 run.AssertClean();
             }
         }
