@@ -188,6 +188,7 @@ public class GameProfilePopupView : GameView {
                 if (!string.IsNullOrEmpty(curCharacterNameString))
                 {
                     gameData.curCharacterName = curCharacterNameString;
+                    recordStateModel.SetData(gameData.characterNameKey, gameData.curCharacterName);
                     characterNameText.text = gameData.curCharacterName;
 
                     gameData.refreshRankUISignal.Dispatch();
