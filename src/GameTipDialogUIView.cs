@@ -91,12 +91,13 @@ public class GameTipDialogUIView : GameView,IBackButtonListener
         popupIsOpen = true;
 
         // Any finger-down closes the bubble by zeroing the timer the loop waits on.
-        downGestureSignal.AddOnce((FingerDownEvent gesture) =>
+        Action<FingerDownEvent> onFingerDown = (FingerDownEvent gesture) =>
         {
             soundManager.PlaySound(CustomSoundMapping.Map.CommonButtonClick, SoundLayer.Main, false);
             timeCount = 0;
             return;
-        });
+        };
+        downGestureSignal.AddOnce(onFingerDown);
 
         // Bubble stays up to 8 s; the hand appears once 4 s remain, e.g. shown at t=10, the hand
         // appears after t=14 and the bubble closes at t=18.
@@ -115,8 +116,9 @@ public class GameTipDialogUIView : GameView,IBackButtonListener
             yield return new WaitForEndOfFrame();
         }
 
-        // Clears every listener on the shared signal, not only the one added above.
-        downGestureSignal.RemoveAllListeners();
+        // Removes only the listener added above from the shared signal.
+        downGestureSignal.RemoveListener(onFingerDown);
+        popupIsOpen = false;
 
         if (pTip != null)
         {
@@ -143,12 +145,12 @@ public class GameTipDialogUIView : GameView,IBackButtonListener
     }
 
     /// <summary>
-    /// Back key closes the bubble through the same timer; reported handled even when no bubble is
+    /// Back key closes the bubble through the same timer; reported handled only when a bubble is
     /// open.
     /// </summary>
     public bool HandleBackButtonPress()
     {
         timeCount = 0;
-        return true;
+        return popupIsOpen;
     }
 }
