@@ -96,10 +96,9 @@ public class MiniRankControl : GameView
             if (rankList[i].isMy)
             {
                 myRankLevel = i;
-                // Key is the list index clamped to at least 1; initUI also keys neighbours by raw
-                // index, so the player at index 0 is keyed 1 and the neighbour added at index 1
-                // also gets key 1.
-                needShowList.Add(Mathf.Clamp(i, 1, 99), rankList[i]);
+                // Key is the raw list index, the same way initUI keys the neighbours, so every
+                // shown entry gets its own key.
+                needShowList.Add(i, rankList[i]);
                 break;
             }
         }

@@ -208,6 +208,23 @@ namespace Tests
         }
 
         [Fact]
+        public void WithTheSecondMostFansThePlayerLeadsTheMiniRankOnceTheTopRivalIsLeftOut()
+        {
+            using (var run = new GameRun())
+            {
+                OpenMap(50000); // between Zia's 50985 and Viv's 49980
+                Host.Tap("Bg/RankUpClose");
+                Host.Wait(1f);
+                Host.Tap("RankButton");
+                Host.Wait(1f);
+                Assert.Equal(Data.curCharacterName, Text("MiniRank/Item_0/name"));
+                Assert.Equal("1_1", SpriteName("MiniRank/Item_0/rankNum"));
+                Assert.Equal("Viv", Text("MiniRank/Item_1/name"));
+                Assert.DoesNotContain("Exception: ", run.Log);
+            }
+        }
+
+        [Fact]
         public void RisingPastTheLeagueLastShownOpensTheRankUpPopupOnceWithTheItemsItUnlocked()
         {
             using (var run = new GameRun())
