@@ -84,9 +84,8 @@ public class MiniStoreManager : CCPopupView
 
             if (test[i].ProductID == GameProductID.FullVersion)
             {
-                // Scales the whole popup to 0.7 when it holds a full-version item, not only that
-                // button.
-                gameObject.transform.localScale = Vector3.one*0.7f;
+                // Starts the full-version item button at 0.7 so it pulses up to full size.
+                test[i].gameObject.transform.localScale = Vector3.one*0.7f;
                 LeanTween.scale(test[i].gameObject, Vector3.one * (1.0f), 0.7f).setLoopPingPong();
 
             }
