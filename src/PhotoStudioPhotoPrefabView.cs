@@ -96,9 +96,12 @@ public class PhotoStudioPhotoPrefabView : TabTale.GameView {
 	
 	private IEnumerator showDisAppear(){
 		LeanTween.scale(base.gameObject, Vector3.zero, 0.5f).setIgnoreTimeScale(true);
-		// Waits the same 0.5 s as the shrink tween; this wait uses scaled time while the tween
-		// ignores time scale, so a paused time scale would delay the close.
-		yield return new WaitForSeconds(0.5f);
+		// Waits the same 0.5 s as the shrink tween; this wait uses unscaled time like the tween,
+		// so a paused time scale does not delay the close.
+		float closeTime = Time.unscaledTime + 0.5f;
+		while (Time.unscaledTime < closeTime) {
+			yield return null;
+		}
 		base.GetComponent<TabTale.AppModalView>().Close();
 	}
 	
