@@ -144,6 +144,12 @@ using LitJson;
 
 				videoButton = null;
 			}
+
+			Button rowButton = GetComponent<Button>();
+			if(rowButton != null)
+			{
+				rowButton.onClick.RemoveListener(onVideoButtonClick);
+			}
 			
 			if(avatarButton != null)
 			{
