@@ -103,6 +103,12 @@ public class RequestPickImageByAlbumCommand : Command
 		mProcessResult										= ProcessResult.ProcessSucceed;
 
 		Texture2D pPhotoTexture2D 							= EtceteraAndroid.textureFromFileAtPath( targetImagePath );
+		if( pPhotoTexture2D == null )
+		{
+			targetImagePath									= string.Empty;
+			mProcessResult									= ProcessResult.ProcessFailed;
+			return;
+		}
 		// Each pick gets a new file from the shared index: albumtexture_0.png, then
 		// albumtexture_1.png, and so on. Earlier picks stay on disk.
 		targetImagePath 									= Application.persistentDataPath + "/albumtexture_" + pluginManager.curAlbumImageIndex.ToString() + ".png";
