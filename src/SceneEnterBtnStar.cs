@@ -105,6 +105,7 @@ public class SceneEnterBtnStar : GameView
 			anim.Play ();
 			GameObject effectGo = CCTool.AddChild (m_CompleteStarGo, Resources.Load (prticlePresfabsName) as GameObject);
 			effectGo.layer = m_CompleteStarGo.layer;
+			effectGo.transform.SetParent (m_CompleteStarGo.transform.parent, true);
 			ParticleSystem effect = effectGo.GetComponent<ParticleSystem> ();
 			effect.Play ();
 
