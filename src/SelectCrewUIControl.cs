@@ -372,6 +372,7 @@ public class SelectCrewUIControl : GameView
     {    
         ControlAllUI(false);
         SetProgressBarUIPanel(true);
+        IsShowSelectCrewPanel = false;
 
         if (mModelMask.material != null)
         {
