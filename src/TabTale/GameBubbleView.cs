@@ -34,6 +34,7 @@ namespace TabTale
 			[Inject]
 			public GameMainController mainController{get;set;}
             private bool isShowAnim = false;
+            private Coroutine prepareRoutine;
 
             protected override void OnRegister()
             {
@@ -88,7 +89,7 @@ namespace TabTale
                 }
                 if (!isShowAnim)
                 {   
-                    StartCoroutine(PrepareToClose());
+                    prepareRoutine = StartCoroutine(PrepareToClose());
                 }
             }
             void PingpongAnim()
@@ -151,16 +152,19 @@ namespace TabTale
             {
                 // isShowAnim stays true through the 20 s pause, so reshowBubble and
                 // FirstAppearTips do not start a second cycle.
-                StopCoroutine(PrepareToClose());
+                if (prepareRoutine != null)
+                {
+                    StopCoroutine(prepareRoutine);
+                }
                 
                 yield return new WaitForSeconds(20f);
-                StartCoroutine(PrepareToClose());
+                prepareRoutine = StartCoroutine(PrepareToClose());
             }
             void reshowBubble()
             {
                 if (!isShowAnim)
                 {
-                    StartCoroutine(PrepareToClose());
+                    prepareRoutine = StartCoroutine(PrepareToClose());
                 }
                 
             }
