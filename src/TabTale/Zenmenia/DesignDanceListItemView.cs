@@ -210,7 +210,7 @@ namespace TabTale.Zenmenia
 		{
 			// A locked or empty slot stores -1, which marks no move in the shared array.
 			gameData.designDanceDataArray[targetIndex] = (isLocked || !isInit) ? -1 : targetAnimIndex;
-			gameData.designDanceAdvancedArray[targetIndex] = false;
+			gameData.designDanceAdvancedArray[targetIndex] = (isLocked || !isInit) ? false : gameData.designDanceAdvancedArray[targetIndex];
 			gameData.danceListItemPosArray[targetIndex] = this.transform;
 
 			// Unlocked slots are added once to the available list; locked slots are never removed
