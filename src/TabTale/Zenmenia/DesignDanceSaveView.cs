@@ -159,6 +159,7 @@ namespace TabTale.Zenmenia
             if (m_Status != Status.ShowSaved)
                 return;
 
+            m_SavedPopup.DisappearPopupView();
             SaveFinish();
         }
 
