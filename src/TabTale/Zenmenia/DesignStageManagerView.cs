@@ -136,6 +136,14 @@ namespace TabTale.Zenmenia
 			{
 				targetHomeButton.transform.localPosition = new Vector3(60f, targetHomeButton.transform.localPosition.y, targetHomeButton.transform.localPosition.z);
 				gameData.curDanceCategorySelectSignal.Dispatch(DanceStep.DesignStage, "UIPrefabs/Show_Items_Musics");
+
+				if (showStep && recordStateModel.ShowCompleteTimes >= 2)
+				{
+					downGestureSignal.RemoveListener(onDownGestureEvent);
+					upGestureSignal.RemoveListener(onUpGestureEvent);
+					downGestureSignal.AddListener(onDownGestureEvent);
+					upGestureSignal.AddListener(onUpGestureEvent);
+				}
 				
 				// The flag pairs each duration start with exactly one end, even when the same step
 				// is sent more than once.
@@ -147,6 +155,8 @@ namespace TabTale.Zenmenia
 			}
 			else
 			{
+				downGestureSignal.RemoveListener(onDownGestureEvent);
+				upGestureSignal.RemoveListener(onUpGestureEvent);
 				HideVButtonTip();
 				gameData.hideFeedTipHandSignal.Dispatch(1);
 				gameData.hideFeedTipHandSignal.Dispatch(2);
@@ -297,7 +307,7 @@ namespace TabTale.Zenmenia
 
 				// After two finished shows, the category and item tips are skipped and the flow
 				// goes straight to the Next-button step.
-				if (recordStateModel.ShowCompleteTimes >= 2)
+				if (recordStateModel.ShowCompleteTimes >= 2 && !showStep)
 				{
 					showCategoryTip = false;
 					showItemTip = false;
@@ -321,8 +331,8 @@ namespace TabTale.Zenmenia
 				}
 				else
 				{
-					// These listeners are removed only in OnUnRegister, so each touch stops the
-					// hint and each release starts the 4-second timer again.
+					// These listeners are removed when the step changes, so during this step each
+					// touch stops the hint and each release starts the 4-second timer again.
 					downGestureSignal.AddListener(onDownGestureEvent);
 					upGestureSignal.AddListener(onUpGestureEvent);
 					showTipCoro = StartCoroutine(ShowTipAfterUnhandleTime());
