@@ -68,6 +68,9 @@ namespace Tests
                 Assert.Equal(4, Host.Find("ColorGrid").transform.childCount);
                 Assert.Equal(4, Host.Find("HairTypeGrid").transform.childCount);
 
+                // Back from the first step: nothing moves and the tools still take the touch.
+                Assert.True(Host.Tap("StepPrevious"));
+                Host.Wait(1f);
                 Rub("Shampo");
                 Assert.Equal(18f, Score); // five coins: 4, 4, 4, 4 and 2
                 Assert.Null(Host.Find("Shampo"));

@@ -475,7 +475,7 @@ namespace TabTale.Zenmenia
             if (hairObj!=null&&active)
             {
                 hairObj.gameObject.SetActive(true);
-            }else if (hairObj==null&&!active)
+            }else if (!active)
             {
                 // Hides the first-level children whose name contains "hair". If several match,
                 // hairObj keeps the last one.
@@ -558,7 +558,7 @@ namespace TabTale.Zenmenia
             mPayItemAnimationSignal.RemoveListener(ChangeChangeNextItem);
             mChageHairColorSignal.RemoveListener(ChangeHairColor);
             mPlayIdleAniSignal.RemoveListener(PlayIdleAnim);
-            mSceneRootTrans.localPosition = Vector3.zero;
+            mSceneRootTrans.localPosition = initPos;
             StopCoroutine("PlayCharacterAnimation");
             StopCoroutine("PlayIdleAnima");
             mChangeMaterialColorSignal.RemoveListener(SetMaterialColor);
@@ -740,9 +740,9 @@ namespace TabTale.Zenmenia
                     haveShowIndex = currentIndex;
                     ShowGuideTip();
                 }
-                gameMainController.SetTouchEnable(true);
             }
 
+            gameMainController.SetTouchEnable(true);
             processNextItem = false;
         }
 
