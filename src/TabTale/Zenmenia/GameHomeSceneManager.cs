@@ -200,6 +200,7 @@ namespace TabTale.Zenmenia{
 
 			gameData.curDanceButtonUIPressSignal.RemoveListener (ProcessDesignFaceUIItemPressEvent);
 			giftGoldMoveFinishSignal.RemoveListener (SceneTimesAdd);
+			gameData.GameOver.RemoveListener (GameIsOver);
 			categoryButtonSelectSignal.RemoveListener (ProcessCategorySelectEventNew);
 			//end duration flurry event
 			if (StoreData.Instance.IsCurSceneLock) {
@@ -354,6 +355,7 @@ namespace TabTale.Zenmenia{
 				}
 			}
 			//hair add
+			glass = null;
 			if (dressController.mCharacterController.GetDressupStatusRef (AssetCategoryType.Dressup_Hairdeco) != null) {
 				glass = dressController.mCharacterController.GetDressupStatusRef (AssetCategoryType.Dressup_Hairdeco);
 			}
