@@ -602,6 +602,7 @@ namespace TabTale.Zenmenia
         public void OnEndDrag(PointerEventData eventData)
         {
             gameData.isTouched.Dispatch(false);
+            EndStroke();
             if (tallenorAssetData.targetCategoryType == AssetCategoryType.Makeup_Eyeline ||
 				tallenorAssetData.targetCategoryType == AssetCategoryType.Makeup_EyeShadow)
 			{
@@ -889,6 +890,27 @@ namespace TabTale.Zenmenia
 			}
             
             audioSource.Play();
+		}
+		
+		private void EndStroke()
+		{
+			AssetCategoryType type = tallenorAssetData.targetCategoryType;
+			if(type == AssetCategoryType.Makeup_Eyeline || type == AssetCategoryType.Makeup_EyeShadow)
+			{
+				if(makeupController.mMakeupEyeShadowKit != null) makeupController.mMakeupEyeShadowKit.PaintEnd();
+			}
+			else if(type == AssetCategoryType.Makeup_Eyelash)
+			{
+				if(makeupController.mMakeupEyeLashKit != null) makeupController.mMakeupEyeLashKit.PaintEnd();
+			}
+			else if(type == AssetCategoryType.Makeup_Painting)
+			{
+				if(makeupController.mMakeupPaintingKit != null) makeupController.mMakeupPaintingKit.PaintEnd();
+			}
+			else if(makeupController.mMakeupKit != null)
+			{
+				makeupController.mMakeupKit.PaintEnd();
+			}
 		}
 		
 		private void StopEffectAudio()
