@@ -333,9 +333,8 @@ namespace TabTale.Zenmenia
        
         public void OnPointerDown(PointerEventData eventData)
         {
-            // Resets the scale height to the default of 768 on each press. InitUiData sets the
-            // real value.
-            uiCanvasScalerHeight = 768;
+            // Reads the scale height from the parent canvas on each press, as InitUiData does.
+            uiCanvasScalerHeight = GetComponentInParent<CanvasScaler>().GetComponent<RectTransform>().GetHeight();
             gameData.destroyGes.Dispatch();
             itemSelectSignal.Dispatch(makeupAssetData);            
             soundManager.PlaySound(CustomSoundMapping.Map.CategoryItemButtonClick, SoundLayer.Main, false);
