@@ -95,11 +95,13 @@ namespace TabTale.Zenmenia
 
 		private void OnMoreAppsButtonShowOrHide(bool pIsShow){
 			if (pIsShow) {
+				if (!mIsNeedShow && !hideIfNotReady) {
+					LeanTween.moveLocal(mTargetTransform.gameObject, showPosVec, 0.5f).setEase(LeanTweenType.easeOutElastic);
+				}
 				mIsNeedShow = true;
 			} else {
 				mIsNeedShow = false;
-				// A later show request sets the flag but does not slide back in once polling has
-				// stopped.
+				// A later show request slides back in directly once polling has stopped.
 				LeanTween.moveLocal(mTargetTransform.gameObject, hidePosVec, 0.5f).setEase(LeanTweenType.easeInBack);
 			}
 		}
