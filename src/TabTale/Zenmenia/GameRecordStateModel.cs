@@ -65,9 +65,8 @@ namespace TabTale.Zenmenia
         {
             get
             {
-                // Ordinal string comparison, not numeric: "1.10" sorts before "1.9", so a version
-                // step like that is not treated as new.
-                bool result = string.Compare(_data.appVersion, TallenorCurrentBundleVersion.version) < 0;
+                // Dot-separated parts are compared numerically, so "1.10" is newer than "1.9".
+                bool result = CompareVersions(_data.appVersion, TallenorCurrentBundleVersion.version) < 0;
                 if (result)
                 {
                     _data.appVersion = TallenorCurrentBundleVersion.version;
@@ -75,6 +74,33 @@ namespace TabTale.Zenmenia
                 }
                 return result;
             }
+        }
+
+        private static int CompareVersions(string a, string b)
+        {
+            string[] pa = (a ?? string.Empty).Split('.');
+            string[] pb = (b ?? string.Empty).Split('.');
+            int n = Math.Max(pa.Length, pb.Length);
+            for (int i = 0; i < n; i++)
+            {
+                string sa = i < pa.Length ? pa[i] : "0";
+                string sb = i < pb.Length ? pb[i] : "0";
+                int na, nb;
+                int c;
+                if (int.TryParse(sa, out na) && int.TryParse(sb, out nb))
+                {
+                    c = na.CompareTo(nb);
+                }
+                else
+                {
+                    c = string.Compare(sa, sb);
+                }
+                if (c != 0)
+                {
+                    return c;
+                }
+            }
+            return 0;
         }
 
         public string AppVersion
@@ -873,9 +899,8 @@ namespace TabTale.Zenmenia
                 return 0;
             }
             string str = JsData[key].ToJson();
-            // Parses with the current culture, so a decimal-comma locale can fail on JSON text
-            // such as "1.5".
-            return float.Parse(str);
+            // Parses with the invariant culture to match JSON number text such as "1.5".
+            return float.Parse(str, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public string GetString(string key)
