@@ -494,6 +494,7 @@ namespace TabTale.Zenmenia
 					mChangeMaterialColorSignal.Dispatch();
 					PlaySoundEffect(false);
 				}else{
+					PlaySoundEffect(false);
 					isCanPlayPar=true;
 				}
 				// Clearing maxValue makes the next stroke choose its progress channel again.
