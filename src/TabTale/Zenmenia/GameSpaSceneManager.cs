@@ -499,12 +499,12 @@ namespace TabTale.Zenmenia
             }
             // The collider stays off for half a second after setup, so drags cannot hit the
             // character while it is being placed.
-            pCollider.enabled = false;
+            if (pCollider != null) { pCollider.enabled = false; }
             spaSetupSignal.Dispatch(mCharacterTrans);
             // The state active now becomes the idle reference used by Update.
             recordAnimIndex = characterAnimator.GetCurrentAnimatorStateInfo(0).fullPathHash;
             yield return new WaitForSeconds(0.5f);
-            pCollider.enabled = true;
+            if (pCollider != null) { pCollider.enabled = true; }
             delayLoadLevelSignal.Dispatch(false);
             yield break;
         }
