@@ -13,8 +13,8 @@ namespace TabTale.Zenmenia
 
         void Update()
         {
-            // GetKey is true every held frame, so holding A starts a new playback each frame.
-            if (Input.GetKey(KeyCode.A))
+            // GetKeyDown is true only on the press frame, so holding A starts a single playback.
+            if (Input.GetKeyDown(KeyCode.A))
             {
                 StartCoroutine(playCharaterAnimation());
             }
