@@ -694,11 +694,12 @@ namespace TabTale.Zenmenia
         IEnumerator ProcessTimeCount(float pTime, GameObject pTip = null)
         {
             // 添加监听处理，当玩家点击时直接结束等待
-            downGestureSignal.AddOnce((gesture) =>
+            System.Action<FingerDownEvent> onFingerDown = (gesture) =>
                 {
                     soundManager.PlaySound(CustomSoundMapping.Map.CommonButtonClick, SoundLayer.Main, false);
                     timeCount = 0;
-                });
+                };
+            downGestureSignal.AddOnce(onFingerDown);
 
             // The wait ends after pTime seconds or on the first tap, which sets timeCount to 0.
             // With pTime = 8, the tip appears once fewer than 4 s remain, about 4 s in.
@@ -713,9 +714,9 @@ namespace TabTale.Zenmenia
                 }
                 yield return new WaitForEndOfFrame();
             }
-            // This clears every listener on downGestureSignal, not only the one added above.
-            // Without a tap, the AddOnce listener would otherwise stay attached.
-            downGestureSignal.RemoveAllListeners();
+            // Removes only the listener added above, which without a tap would otherwise stay
+            // attached.
+            downGestureSignal.RemoveListener(onFingerDown);
 
             // The tip is hidden again whether the wait timed out or was tapped away.
             if(pTip != null)

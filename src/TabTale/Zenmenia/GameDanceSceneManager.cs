@@ -414,17 +414,18 @@ namespace TabTale.Zenmenia
             bool pUseGesture = false;
             // The first tap within 4 seconds cancels the skill tip. With no tap, the tip is shown
             // and the next tap hides it again.
-            downGestureSignal.AddOnce((gesture) =>
+            System.Action<FingerDownEvent> onFingerDown = (gesture) =>
             {
                 pTime = 0;
                 pUseGesture = true;
-            });
+            };
+            downGestureSignal.AddOnce(onFingerDown);
             while(pTime > Time.time)
             {
                 yield return new WaitForEndOfFrame();
             }
-            // This removes every listener on downGestureSignal, not only the AddOnce above.
-            downGestureSignal.RemoveAllListeners();
+            // Removes only the listener added above.
+            downGestureSignal.RemoveListener(onFingerDown);
             if (!pUseGesture)
             {
                 gameData.showSkillItemTipByDisSignal.Dispatch(bottomLeftPoint.transform);

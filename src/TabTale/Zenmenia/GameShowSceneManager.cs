@@ -658,24 +658,24 @@ namespace TabTale.Zenmenia
 
         /// <summary>
         /// Waits up to 4 seconds for any touch; without one it points at the skill items and hides
-        /// that tip on the next touch. RemoveAllListeners also drops other listeners on
-        /// downGestureSignal.
+        /// that tip on the next touch.
         /// </summary>
         IEnumerator ShowSkillItemTipAfterFTUE()
         {
             yield return new WaitForSeconds(0.5f);
             float pTime = Time.time + 4f;
             bool pUseGesture = false;
-            downGestureSignal.AddOnce((gesture) =>
+            System.Action<FingerDownEvent> onFingerDown = (gesture) =>
             {
                 pTime = 0;
                 pUseGesture = true;
-            });
+            };
+            downGestureSignal.AddOnce(onFingerDown);
             while (pTime > Time.time)
             {
                 yield return new WaitForEndOfFrame();
             }
-            downGestureSignal.RemoveAllListeners();
+            downGestureSignal.RemoveListener(onFingerDown);
             if (pUseGesture == false)
             {
                 gameData.showSkillItemTipByDisSignal.Dispatch(bottomLeftPoint.transform);
@@ -772,11 +772,12 @@ namespace TabTale.Zenmenia
             yield return new WaitForSeconds(0.4f);
             timeCount = Time.time + pTimeAutoClose;
             bool pTipShowed = false;
-            downGestureSignal.AddOnce((gesture) =>
+            System.Action<FingerDownEvent> onFingerDown = (gesture) =>
             {
                 soundManager.PlaySound(CustomSoundMapping.Map.CommonButtonClick, SoundLayer.Main, false);
                 timeCount = 0f;
-            });
+            };
+            downGestureSignal.AddOnce(onFingerDown);
             while (timeCount > Time.time)
             {
                 if (!pTipShowed && timeCount < Time.time + 4)
@@ -787,8 +788,8 @@ namespace TabTale.Zenmenia
 
                 yield return new WaitForEndOfFrame();
             }
-            // Removes every listener on downGestureSignal, including one the tap never triggered.
-            downGestureSignal.RemoveAllListeners();
+            // Removes the listener added above, also when no tap triggered it.
+            downGestureSignal.RemoveListener(onFingerDown);
             tipHandEffect.SetActive(false);
             LeanTween.scale(pText.transform.parent.gameObject, Vector3.zero, 0.3f).setEase(LeanTweenType.easeInBack);
             yield return new WaitForSeconds(0.4f);

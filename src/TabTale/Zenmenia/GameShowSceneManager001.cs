@@ -1386,11 +1386,12 @@ namespace TabTale.Zenmenia
             yield return new WaitForSeconds(0.4f);
             bgShield.SetActive(false);
             timeCount = Time.time + 8;
-            downGestureSignal.AddOnce((gesture) =>
+            System.Action<FingerDownEvent> onFingerDown = (gesture) =>
             {
                 soundManager.PlaySound(CustomSoundMapping.Map.CommonButtonClick, SoundLayer.Main, false);
                 timeCount = 0;
-            });
+            };
+            downGestureSignal.AddOnce(onFingerDown);
             Transform pTip = judgeDialogUI.transform.FindNode("TipHandParent", true).GetChild(0);
             bool pTipShowed = false;
             while (timeCount > Time.time)
@@ -1410,7 +1411,7 @@ namespace TabTale.Zenmenia
             {
                 pTip.gameObject.SetActive(false);
             }
-            downGestureSignal.RemoveAllListeners();
+            downGestureSignal.RemoveListener(onFingerDown);
             LeanTween.scale(pText.transform.parent.parent.gameObject, Vector3.zero, 0.3f).setEase(LeanTweenType.easeInBack);
             yield return new WaitForSeconds(0.3f);
             LeanTween.moveLocalX(mentorDialogUI, -1200, 0.3f);
@@ -1464,17 +1465,18 @@ namespace TabTale.Zenmenia
         IEnumerator ShowVoteVideoTip(string pTexcontent, bool pNeedDelay = false)
         {
             timeCount = Time.time + 3f;
-            downGestureSignal.AddOnce((gesture) =>
+            System.Action<FingerDownEvent> onFingerDown = (gesture) =>
             {
                 timeCount = 0;
                 soundManager.PlaySound(CustomSoundMapping.Map.CommonButtonClick, SoundLayer.Main, false);
-            });
+            };
+            downGestureSignal.AddOnce(onFingerDown);
             while (timeCount > Time.time)
             {
                 yield return new WaitForEndOfFrame();
             }
             gameData.delayPlayVideo = false;
-            downGestureSignal.RemoveAllListeners();
+            downGestureSignal.RemoveListener(onFingerDown);
 
         }
 

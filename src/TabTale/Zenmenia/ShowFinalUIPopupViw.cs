@@ -376,10 +376,11 @@ namespace TabTale.Zenmenia
 				judgeBgShield.SetActive(false);
 				// A tap zeroes timeCount, which ends the wait loop below early. Without a tap, the
 				// dialog stays for 8 s and the hand hint appears once 4 s remain.
-				fingerDownSignal.AddOnce((gesture)=>{
+				System.Action<FingerDownEvent> onFingerDown = (gesture)=>{
 					timeCount = 0;
 					soundManager.PlaySound(CustomSoundMapping.Map.CommonButtonClick,SoundLayer.Main);
-				});
+				};
+				fingerDownSignal.AddOnce(onFingerDown);
 				timeCount = UnityEngine.Time.time + 8;
 				bool tipShowed = false;
 				Transform tip = judgeDialogUI.transform.FindNode ("TipHandParent", true).GetChild(0);
@@ -394,7 +395,7 @@ namespace TabTale.Zenmenia
 				}
 				// This also drops the AddOnce listener if no tap came, so a later tap will not
 				// reach it.
-				fingerDownSignal.RemoveAllListeners();
+				fingerDownSignal.RemoveListener(onFingerDown);
 				if(tip != null)
 				{
 					tip.gameObject.SetActive(false);
