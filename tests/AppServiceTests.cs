@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>J04–J08 and J51: the plugin manager's bookkeeping, notifications, permissions,
+    /// <summary>The plugin manager's bookkeeping, notifications, permissions,
     /// dress codes, analytics, and the entitlements in StoreData.</summary>
     public class AppServiceTests
     {

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>J30, the clinic: the eight tools used on the patient, the treatments they play and
+    /// <summary>The clinic: the eight tools used on the patient, the treatments they play and
     /// their stars, the tray, the win, and what leaving resets; the patient's hair and the lock over
     /// the scene.</summary>
     public class ClinicTests

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>J27, the completion that the activity scenes share, in the hair salon: coins fill
+    /// <summary>The completion that the activity scenes share, in the hair salon: coins fill
     /// the score bar, a full bar asks for the gift, the star and skill popup raises the skill and
     /// the stars, then the next button and the thought bubble show.</summary>
     public class CompletionTests

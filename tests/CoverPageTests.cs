@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>J09–J13 and J56: the cover page (start and intro, age gate and Game Center, music,
+    /// <summary>The cover page (start and intro, age gate and Game Center, music,
     /// terms and for parents, more apps) and the rate-us popup.</summary>
     public class CoverPageTests
     {

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>J22: choosing the crew and its skin colours, and unlocking a crew.</summary>
+    /// <summary>Choosing the crew and its skin colours, and unlocking a crew.</summary>
     public class CrewTests
     {
         static GameRecordStateModel Record { get { return Host.Get<GameRecordStateModel>(); } }

@@ -8,8 +8,8 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>J37 (design the routine), J38 (preview and save it), J39 (pause, leave and the
-    /// music list) in the Dance scene.</summary>
+    /// <summary>Designing the routine, previewing and saving it, pausing, leaving and the music
+    /// list in the Dance scene.</summary>
     public class DanceDesignTests
     {
         static GameData Data { get { return Host.Get<GameData>(); } }

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>J23, dress up: the categories and clothes of the catalogue, clothes put on and taken
+    /// <summary>Dress up: the categories and clothes of the catalogue, clothes put on and taken
     /// off the player's character, the coins they give, the finish, and the outfit kept in the
     /// record.</summary>
     public class DressTests

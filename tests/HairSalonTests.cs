@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>J28, the hair salon: its steps done with their tools, the colour and style grids,
+    /// <summary>The hair salon: its steps done with their tools, the colour and style grids,
     /// the dye, and the hair the player leaves with; the locks of its items.</summary>
     public class HairSalonTests
     {

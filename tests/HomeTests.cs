@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>J20 and J21 at Home: the face design built from the asset catalogue, and the
+    /// <summary>At Home: the face design built from the asset catalogue, and the
     /// player's name.</summary>
     public class HomeTests
     {

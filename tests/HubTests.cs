@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>J18 and J19 in the hub: the activity panel, the stars of finished scenes, the stage
+    /// <summary>In the hub: the activity panel, the stars of finished scenes, the stage
     /// door, and the tutorial's guide, tip bubbles and tip hands, as the hub's manager leads them.</summary>
     public class HubTests
     {

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>J24–J26, make-up: the scene's categories, items and tools, the finished categories
+    /// <summary>Make-up: the scene's categories, items and tools, the finished categories
     /// and the next buttons; the tools dragged over the face paint their layers through their
     /// masks, the wear items go on the character, the items used are recorded; the clear tool takes
     /// a category's layers off again; the locks, the coins and the clean-up they rest on.</summary>

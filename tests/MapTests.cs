@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>J14–J17 and J07 on the map: entering it (stars, rank, music, rate-us, drags),
+    /// <summary>On the map: entering it (stars, rank, music, rate-us, drags),
     /// travelling to a venue, its widgets, the status popups and the day's dress codes.</summary>
     public class MapTests
     {

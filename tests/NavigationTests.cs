@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>J01 (load a scene) and J02 (the lock mask over a locked scene).</summary>
+    /// <summary>Loading a scene, and the lock mask over a locked scene.</summary>
     public class NavigationTests
     {
         static GameLoadLevelButtonView Button(string name, GameSceneID target)

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>J31–J34, the photo studio: backgrounds, gestures and the device camera; a picture
+    /// <summary>The photo studio: backgrounds, gestures and the device camera; a picture
     /// picked from the album; a photo taken and saved; a magazine cover chosen; and the lock,
     /// button shield, gesture tips and clean-up that they rest on.</summary>
     public class PhotoTests

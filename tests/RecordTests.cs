@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>J03: the persistent player record.</summary>
+    /// <summary>The persistent player record.</summary>
     public class RecordTests
     {
         [Fact]

@@ -13,9 +13,9 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>J40 (the entry gate), J41 (design the stage), J42 (pick a song), J43 (effect
-    /// packs), J44 (perform), J45 (save the show), J46 (voting video, final score, exits, replay)
-    /// and the Show part of J39 (pause and leave) in the Show scene.</summary>
+    /// <summary>The entry gate, designing the stage, picking a song, the effect packs, performing,
+    /// saving the show, the voting video, final score, exits and replay, and pausing and leaving
+    /// in the Show scene.</summary>
     public class ShowTests
     {
         static GameData Data { get { return Host.Get<GameData>(); } }

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>J29, the spa: its paint kit on the stand-in's face, the treatments' tools (cleanser
+    /// <summary>The spa: its paint kit on the stand-in's face, the treatments' tools (cleanser
     /// and mask put on and rinsed off with the nozzle, the other tools let go over the face), the
     /// stars and score of a finished treatment; the lock over the scene.</summary>
     public class SpaTests

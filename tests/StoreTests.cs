@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>J51–J55 and the lock-mask popup of J02: the store item buttons, the main, mini and
+    /// <summary>The lock mask's popup, the store item buttons, the main, mini and
     /// rank stores, the rewarded-video lock, and the purchase and ad checks they rest on.</summary>
     public class StoreTests
     {

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>J35 and J36, the training room: its lock, the difficulty, the tips, the hats, the
+    /// <summary>The training room: its lock, the difficulty, the tips, the hats, the
     /// rotate, jump and balance games on the music's tap buttons, the score bar and the next
     /// scene.</summary>
     public class TrainingTests

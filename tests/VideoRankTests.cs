@@ -11,9 +11,8 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>J47 (my dances: the saved videos and their replay), J46 (the voting popup), J48 (the
-    /// rank list and the rivals' videos), J49 (the rank-up popup), J50 (the profile) and J57 (the
-    /// developer tools).</summary>
+    /// <summary>My dances (the saved videos and their replay), the voting popup, the rank list and
+    /// the rivals' videos, the rank-up popup, the profile and the developer tools.</summary>
     public class VideoRankTests
     {
         static GameRecordStateModel Record { get { return Host.Get<GameRecordStateModel>(); } }
@@ -49,7 +48,7 @@ namespace Tests
             Host.Wait(2f);
         }
 
-        /// <summary>A show saved as the show scene saves it at its end (area A14): the player in a
+        /// <summary>A show saved as the show scene saves it at its end: the player in a
         /// helmet with the first crew, a stage, eight moves from the first one given, two effects and
         /// a cheer.</summary>
         static void SaveShow(string name, int firstMove)
