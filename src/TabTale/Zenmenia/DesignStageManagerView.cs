@@ -139,8 +139,6 @@ namespace TabTale.Zenmenia
 
 				if (showStep && recordStateModel.ShowCompleteTimes >= 2)
 				{
-					downGestureSignal.RemoveListener(onDownGestureEvent);
-					upGestureSignal.RemoveListener(onUpGestureEvent);
 					downGestureSignal.AddListener(onDownGestureEvent);
 					upGestureSignal.AddListener(onUpGestureEvent);
 				}
