@@ -29,11 +29,17 @@ namespace Tests
             Host.Wait(wait);
         }
 
-        /// <summary>The popup as a finished scene opens it, waited for until it closes.</summary>
-        static void ShowPopup(GameSceneID scene)
+        /// <summary>The popup as a finished scene opens it.</summary>
+        static void OpenPopup(GameSceneID scene)
         {
             Data.CurSceneID = scene;
             Host.Get<IModalityManager>().Add(new AppModalHandle("UIPrefabs/FinishedStarPrefab", IModalMaskType.NonMasked), true, false);
+        }
+
+        /// <summary>The popup opened, waited for until it closes.</summary>
+        static void ShowPopup(GameSceneID scene)
+        {
+            OpenPopup(scene);
             Host.Wait(8f);
             Assert.Null(Host.Find(Popup));
         }
@@ -152,8 +158,7 @@ namespace Tests
                 // flies and shown again after, and from level 8 the gain stays at 0.15.
                 Record.currentStar = 1;
                 Record.danceLevel = 9;
-                Data.CurSceneID = GameSceneID.Show;
-                Host.Get<IModalityManager>().Add(new AppModalHandle("UIPrefabs/FinishedStarPrefab", IModalMaskType.NonMasked), true, false);
+                OpenPopup(GameSceneID.Show);
                 Host.Wait(1f);
                 Assert.Equal(Vector3.zero, Host.Find("statesIcon").transform.localScale);
                 Host.Wait(7f);
