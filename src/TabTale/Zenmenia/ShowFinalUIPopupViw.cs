@@ -467,7 +467,7 @@ namespace TabTale.Zenmenia
 		IEnumerator ProcessCups ()
 		{
 			int cupsNum = 0;
-			// Thresholds are above 241 for 3 cups, 122 to 241 for 2, exactly 121 for 1, and 0
+			// Thresholds are above 241 for 3 cups, 122 to 241 for 2, 1 to 121 for 1, and 0
 			// otherwise. Completion counts 1 to 5 then override this with fixed counts.
 			if (totalScore > 241) 
 			{
@@ -477,7 +477,7 @@ namespace TabTale.Zenmenia
 			{
 				cupsNum = 2;
 			}
-			else if(totalScore > 120)
+			else if(totalScore > 0)
 			{
 				cupsNum = 1;
 			}
