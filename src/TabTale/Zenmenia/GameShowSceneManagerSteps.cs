@@ -570,8 +570,8 @@ namespace TabTale.Zenmenia
                     // entered again, for example after a replay.
                     if (curShowTimes != recordStateModel.showTimes)
                     {
-                        curShowTimes = recordStateModel.showTimes;
                         recordStateModel.showTimes++;
+                        curShowTimes = recordStateModel.showTimes;
                         FirstTimeShowFinishedFlurry();
                     }
 
@@ -1980,8 +1980,8 @@ IEnumerator ShowTrainButton()
             float speed = 0;
             ButtonType type = ButtonType.None;
 
-            // Uses curShowTimes, the value before the increment, while ShowTrainButton uses the
-            // incremented showTimes, so the two can pick different levels.
+            // Uses curShowTimes, the show's count after its increment, the level that
+            // ShowTrainButton takes from showTimes.
             int tapGameTimes = Mathf.Clamp(curShowTimes, 1, 11);
             TapGameData levelData = gameData.tapGameLevelInfo[tapGameTimes];
             // Whole numbers 1 to 100 compared with doubleBtnRate as a percentage.
