@@ -229,6 +229,7 @@ namespace Tests
                 Host.Tap("CloseButton"); // the tap game's tips, once
                 Host.Wait(1f);
                 Assert.Equal(DanceStep.PlayDance, Data.curDanceStep);
+                Assert.Equal(2, Record.showTimes); // the same show, danced again
                 WaitFor(() => Data.curDanceStep == DanceStep.Finished, 120f);
                 Assert.Equal(71, Data.danceScore); // eight moves, no tap: 55, and 30 % more for pack 3
                 Assert.Equal(2, Record.ShowCompleteTimes);
@@ -339,6 +340,23 @@ namespace Tests
                 Host.Wait(1f);
                 Texture preview = Host.Find("Grid/ShowRecordVideoItemPrefab(Clone)/Preview").GetComponent<RawImage>().texture;
                 Assert.Equal(Screen.width / 2, preview.width);
+                Assert.DoesNotContain("Exception: ", run.Log);
+            }
+        }
+
+        [Fact]
+        public void AfterTheFifthShowALowTotalStillEarnsOneCup()
+        {
+            using (var run = new GameRun())
+            {
+                ReturningPlayer(5);
+                Record.designDanceStepDataList = Enumerable.Range(0, 4).ToList();
+                Host.Open("Show");
+                WaitFor(() => Data.curDanceStep == DanceStep.Finished, 120f);
+                VoteForTheOtherShow();
+                Assert.InRange(Data.styleScore + Data.fitnessScore + Data.danceScore, 1, 120); // no taps, four moves
+                Assert.Equal(Vector3.one, Host.Find("Cup_0/Cup").transform.localScale);
+                Assert.Equal(Vector3.zero, Host.Find("Cup_1/Cup").transform.localScale);
                 Assert.DoesNotContain("Exception: ", run.Log);
             }
         }
